@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// A rail piece; all geometry comes from Segment.
+/// </summary>
+public class RailSegment : Segment
+{
+}

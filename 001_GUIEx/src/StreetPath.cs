@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Street variant of SegmentTrack with no extra behaviour.
+/// </summary>
+public class StreetPath : SegmentTrack
+{
+
+}
