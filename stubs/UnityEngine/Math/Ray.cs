@@ -1,0 +1,26 @@
+// Stand-in for UnityEngine.Ray (not Unity's code): written from the project's calls.
+// origin is internal: read by the camera and physics stand-ins.
+
+namespace UnityEngine
+{
+    public struct Ray
+    {
+        private Vector3 m_Origin;
+        private Vector3 m_Direction;
+
+        /// <summary>The direction is normalized.</summary>
+        public Ray(Vector3 origin, Vector3 direction)
+        {
+            m_Origin = origin;
+            m_Direction = direction.normalized;
+        }
+
+        internal Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
+        public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
+
+        public override string ToString()
+        {
+            return "Origin: " + m_Origin + ", Dir: " + m_Direction;
+        }
+    }
+}
