@@ -7,12 +7,12 @@ namespace UnityEngine
 {
     public struct Quaternion
     {
-        internal float x;
-        internal float y;
-        internal float z;
-        internal float w;
+        public float x;
+        public float y;
+        public float z;
+        public float w;
 
-        internal Quaternion(float x, float y, float z, float w)
+        public Quaternion(float x, float y, float z, float w)
         {
             this.x = x;
             this.y = y;
