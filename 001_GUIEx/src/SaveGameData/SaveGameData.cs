@@ -98,4 +98,111 @@ namespace SaveGameData
         public SStackHolder[] queue;
         public SStackHolder[] stackHolder;
     }
+
+    // vector
+    [System.Serializable]
+    public struct SVector3
+    {
+        public float x;
+        public float y;
+        public float z;
+
+        [System.Xml.Serialization.XmlIgnore]
+        public UnityEngine.Vector3 Vector3
+        {
+            get { return new UnityEngine.Vector3(x, y, z); }
+            set { x = value.x; y = value.y; z = value.z; }
+        }
+    }
+
+    // rotation
+    [System.Serializable]
+    public struct SQuaternion
+    {
+        public float x;
+        public float y;
+        public float z;
+        public float w;
+
+        [System.Xml.Serialization.XmlIgnore]
+        public UnityEngine.Quaternion Quaternion
+        {
+            get { return new UnityEngine.Quaternion(x, y, z, w); }
+            set { x = value.x; y = value.y; z = value.z; w = value.w; }
+        }
+    }
+
+    // arrival or departure of a contract
+    [System.Serializable]
+    public struct SSubTask
+    {
+        public uint day;
+        public Storage.Type storageType;
+        public float timer;
+        public bool recordTime;
+        public float activeTime;
+        public bool isComplete;
+        /// <summary>
+        /// Indices into the contract's container list.
+        /// </summary>
+        public int[] containerIndices;
+    }
+
+    // transport of a queue
+    [System.Serializable]
+    public struct STransport
+    {
+        /// <summary>
+        /// Stores a Transport.State cast to int.
+        /// </summary>
+        public int state;
+        public float delay;
+        public float distance;
+        public float heading;
+        public bool firstQuery;
+        public bool reverse;
+    }
+
+    // task manager
+    [System.Serializable]
+    public struct STaskManager
+    {
+        public int seed;
+        public float difficultyBias;
+        public SContract[] activeTasks;
+        public SContract[] availableTasks;
+    }
+
+    // vehicle
+    [System.Serializable]
+    public struct SVehicle
+    {
+        public bool enabled;
+        public string name;
+        public SVector3 position;
+        public SQuaternion rotation;
+        public SVehicleComponent[] components;
+    }
+
+    // joint-driven part of a vehicle
+    [System.Serializable]
+    public struct SVehicleComponent
+    {
+        public SVector3 position;
+        public SQuaternion rotation;
+        public SVector3 otherPosition;
+        public SQuaternion otherRotation;
+    }
+
+    // tutorial
+    [System.Serializable]
+    public struct STutorial
+    {
+        /// <summary>
+        /// Index of the current step; the number of steps once the tutorial is done.
+        /// </summary>
+        public int step;
+        public bool impactShown;
+        public bool leftStreetShown;
+    }
 }
