@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using GUIEx;
 using Logic;
+using Contract = Logic.Contract;
 using UnityEngine;
 
 /// <summary>

@@ -242,7 +242,7 @@ namespace GUIEx
 
 		public StorageDescription() { }
 
-		public Logic.Storage Storage { private get; set; }
+		public Storage Storage { private get; set; }
 
 		#endregion
 

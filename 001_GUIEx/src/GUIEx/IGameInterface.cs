@@ -14,8 +14,8 @@ namespace GUIEx
 		bool IsCashNegative { get; }
 		string Difficulty { get; }
 
-		IList<Contract> AvailableContracts { get; }
-		IList<Contract> ActiveContracts { get; }
+		IList<Logic.Contract> AvailableContracts { get; }
+		IList<Logic.Contract> ActiveContracts { get; }
 		IRolloutElement[] Buildings { get; }
 
 		// events

@@ -9,7 +9,7 @@ namespace GUIEx
 	/// </summary>
 	public class QuestLogEntry : IRolloutElement
 	{
-		public readonly Contract contract;
+		public readonly Logic.Contract contract;
 		public readonly SubTask task;
 
 		public GUIContent content;
@@ -27,7 +27,7 @@ namespace GUIEx
 
 		private static GUIContent contentAutoComplete;
 
-		public QuestLogEntry(Contract contract, SubTask task)
+		public QuestLogEntry(Logic.Contract contract, SubTask task)
 		{
 			this.contract = contract;
 			this.task = task;

@@ -226,7 +226,7 @@ namespace GUIEx
 			{
 			  result = new GUIStyle();
 
-			  var storage = Logic.Storage.FindStorageOfType(type);
+			  var storage = Storage.FindStorageOfType(type);
 			  result.normal.background = storage.description.icon;
 			  result.hover.background = storage.description.iconHover;
 			  // The size comes from the icon texture, so the found storage must have an icon.
@@ -246,7 +246,7 @@ namespace GUIEx
 			{
 			  result = new GUIStyle();
 
-			  var storage = Logic.Storage.FindStorageOfType(type);
+			  var storage = Storage.FindStorageOfType(type);
 			  result.normal.background = storage.transportIcon;
 			  result.hover.background = storage.transportIconHover;
 			  result.fixedWidth = result.normal.background.width;

@@ -121,7 +121,7 @@ namespace Logic
         /// </summary>
         public bool Add(Contract contract)
         {
-            for (int i = 0; i < contract.Tasks.Length; i++)
+            for (int i = 0; i < contract.Tasks.Count; i++)
             {
                 SubTask task = contract.Tasks[i];
                 if (!Add(task, false))
@@ -234,7 +234,7 @@ namespace Logic
         public bool CheckContract(Contract contract, ContractCheckResult result)
         {
             bool valid = true;
-            for (int i = 0; i < contract.Tasks.Length; i++)
+            for (int i = 0; i < contract.Tasks.Count; i++)
             {
                 SubTask task = contract.Tasks[i];
                 if (!CheckTask(i, task, result))

@@ -59,6 +59,18 @@ namespace UI
 			instance = new ModalDialog(text, numButtons, callback, userData);
 		}
 
+		//! Shows a new modal dialog window with the given buttons
+		public static void Show(string text, ButtonState buttons, OnDialogResult callback)
+		{
+			Show(text, (int)buttons, callback, 0);
+		}
+
+		//! Shows a message box with a single button
+		public static void Show(string text)
+		{
+			Show(text, ButtonState.Ok, null);
+		}
+
 		//! Shows the standard 'Are you sure' message box
 		public static void ShowDefault(OnDialogResult callback, int userData)
 		{
@@ -197,6 +209,14 @@ namespace UI
 			No,
 			//! Non commital reaction.
 			Cancel
+		};
+
+		//! The buttons of a dialog; the value is their number.
+		public enum ButtonState
+		{
+			Ok = 1,
+			YesNo,
+			YesNoCancel
 		};
 		#endregion Public mixins
 
