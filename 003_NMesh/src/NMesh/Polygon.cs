@@ -324,11 +324,11 @@ namespace NMesh
             int num2 = 0;
             while (i < this.points.Length)
             {
-                if (point2 == this.points[i])
+                array[num2++] = this.points[i];
+                if (point == this.points[i])
                 {
                     array[num2++] = split;
                 }
-                array[num2++] = this.points[i];
                 i++;
             }
             Edge[] array2 = new Edge[this.edges.Length + 1];
