@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Ray (not Unity's code): written from the project's calls.
-// origin is internal: read by the camera and physics stand-ins.
 
 namespace UnityEngine
 {
@@ -15,7 +14,7 @@ namespace UnityEngine
             m_Direction = direction.normalized;
         }
 
-        internal Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
+        public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
         public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
 
         public override string ToString()
