@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// The player at the wheel. SetVehicle takes control of a vehicle and releases the one before; while
 /// driving, the input axes and buttons are fed to the vehicle every frame, the main camera rides on
-/// the vehicle's camera marker, and DrawGUI draws the driving HUD with the scene's VehicleUIs and
+/// the vehicle's camera marker (turned to the view target list's focus), and DrawGUI draws the driving HUD with the scene's VehicleUIs and
 /// the vehicle's VehicleHelp.
 /// </summary>
 public class PlayerController : MonoBehaviour
@@ -115,8 +115,14 @@ public class PlayerController : MonoBehaviour
 		Transform marker = firstPerson ? vehicle.FPSCamera : vehicle.TPSCamera;
 		if (marker != null)
 		{
-			Camera.main.transform.position = marker.position;
-			Camera.main.transform.rotation = marker.rotation;
+			Transform view = Camera.main.transform;
+			view.position = marker.position;
+			view.rotation = marker.rotation;
+
+			// A target chosen through the view target list turns the view to it.
+			IViewTarget focus = ViewTargetList.Instance != null ? ViewTargetList.Instance.Focus : null;
+			if (focus != null && focus.Transform != null)
+				view.LookAt(focus.Transform.position, Vector3.up);
 		}
 	}
 
