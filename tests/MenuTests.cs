@@ -1,0 +1,319 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using GUIEx;
+using Host;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The main menu and what it hands on, through the host's scenes: saving from the options window,
+/// loading and deleting from the menu, leaving and starting afresh, the options kept in
+/// PlayerPrefs, the credits and the tutorial question; then the save round trip and the
+/// tutorial's order of steps.
+/// </summary>
+[Collection("Loca")]
+public class MenuTests : IDisposable {
+    readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+    readonly List<string> failures = new List<string>();
+
+    public MenuTests() {
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", folder);
+    }
+
+    public void Dispose() {
+        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+    }
+
+    [Fact]
+    public void Save_FromOptionsWindow_WritesFileAndShowsItsNameForFiveSeconds() {
+        StartMenu();
+        NewGame();
+        Click("Menu");
+        Click("Save game");
+
+        Assert.Single(Directory.GetFiles(folder, "savegame_*.xml"));
+        string name = SaveGameManager.Instance.GetSaveGameName(0);
+        Assert.True(Has("Box", "Saved:" + name));
+        EngineLoop.Run(240);
+        Assert.True(Has("Box", "Saved:" + name));
+        EngineLoop.Run(20);
+        Assert.False(Has("Box", "Saved:" + name));
+        Assert.Empty(failures);
+    }
+
+    [Fact]
+    public void Load_FromMenu_RestoresDayCashCameraAndStorageWithoutWelcome() {
+        StartMenu();
+        NewGame();
+        BuyRailTerminal();
+        NextDay();
+        Rect buildings = Controls("Toggle").First(c => c.Text == "Buildings").Rect;
+        ClickAt(buildings.xMax - 20f, buildings.y + 14f);
+        EngineLoop.Run(30);
+        float row = Controls("Label").First(c => c.Text == "Truck stop").Rect.y;
+        Click(c => c.Image == "btn_focus" && Math.Abs(c.Rect.y - row) < 20f);
+        Click("Menu");
+        Click("Save game");
+        string date = Game.Date;
+        Vector3 cameraPosition = Camera.main.transform.position;
+        Leave();
+        NewGame();
+        Assert.NotEqual(date, Game.Date);
+        Assert.NotEqual(cameraPosition, Camera.main.transform.position);
+        Leave();
+
+        LoadFirstSave();
+        Assert.False(Has("Window", "Welcome"));
+        Assert.Equal(date, Game.Date);
+        Assert.True(Has("Box", "$490,000"));
+        Assert.True(RailTerminal.enabled);
+        Assert.Equal(cameraPosition, Camera.main.transform.position);
+        Assert.Empty(failures);
+    }
+
+    [Fact]
+    public void Delete_FromLoadMenu_AsksAndRemovesTheSave() {
+        StartMenu();
+        NewGame();
+        Click("Menu");
+        Click("Save game");
+        Leave();
+        Click("Load game");
+        EngineLoop.Run(60);
+        string name = SaveGameManager.Instance.GetSaveGameName(0);
+        Click(name);
+        Click("Delete");
+        EngineLoop.Run(60);
+        Assert.True(Has("Label", "Are you sure?"));
+        Click("OK");
+        EngineLoop.Run(60);
+
+        Assert.Empty(Directory.GetFiles(folder, "savegame_*.xml"));
+        Assert.DoesNotContain(GUIRecorder.Controls, c => c.Text == name);
+        Click("Back");
+        EngineLoop.Run(60);
+        Assert.True(Has("Label", "Load game"));
+        Assert.Empty(failures);
+    }
+
+    [Fact]
+    public void LeaveLoadedGame_ThenNewGame_StartsFresh() {
+        StartMenu();
+        NewGame();
+        BuyRailTerminal();
+        Click("Menu");
+        Click("Save game");
+        Leave();
+        LoadFirstSave();
+        Assert.True(Has("Box", "$490,000"));
+        Leave();
+
+        NewGame();
+        Assert.True(Has("Box", "$500,000"));
+        Assert.False(RailTerminal.enabled);
+        Assert.Equal(1u, Game.Day);
+        Assert.Empty(failures);
+    }
+
+    [Fact]
+    public void Options_ApplyKeepsThemForTheGameAndTheNextRun_BackRestores() {
+        StartMenu();
+        Click("Options");
+        EngineLoop.Run(60);
+        Click("Toggle", "Shadows");
+        ClickAt(Controls("Slider")[2].Rect.x + 60f, Controls("Slider")[2].Center.y);
+        Click("Apply");
+        Click("Toggle", "Changing weather");
+        Click("Back");
+
+        Assert.Equal(0, PlayerPrefs.GetInt("Shadows", 1));
+        Assert.Equal(1, PlayerPrefs.GetInt("Weather", 0));
+        float music = PlayerPrefs.GetFloat("VolumeMusic", 1f);
+        Assert.InRange(music, 0.1f, 0.4f);
+        Assert.Equal(LightShadows.None, ((Light)UnityEngine.Object.FindObjectOfType(typeof(Light))).shadows);
+        MainMenu menu = (MainMenu)UnityEngine.Object.FindObjectOfType(typeof(MainMenu));
+        Assert.Equal(music, menu.transform.GetChild(0).GetComponent<AudioSource>().volume);
+
+        EngineLoop.Run(60);
+        NewGame();
+        Assert.Equal(LightShadows.None, ((Skydome)UnityEngine.Object.FindObjectOfType(typeof(Skydome))).sunLight.shadows);
+
+        StartMenu();
+        Click("Options");
+        EngineLoop.Run(60);
+        Assert.Equal("off", Controls("Toggle").First(c => c.Text == "Shadows").State);
+        Assert.Equal("on", Controls("Toggle").First(c => c.Text == "Changing weather").State);
+        Assert.True(Has("Label", Mathf.RoundToInt(music * 100f) + "%"));
+        Assert.Empty(failures);
+    }
+
+    [Fact]
+    public void Credits_ScrollUpWithSectionTitlesStripped() {
+        StartMenu();
+        Click("Credits");
+        EngineLoop.Run(1500);
+        GUIRecord title = Controls("Label").First(c => c.Text == "Game design");
+        Assert.DoesNotContain(GUIRecorder.Controls, c => c.Text.StartsWith("%%"));
+        Assert.True(Has("Label", "The game team"));
+        EngineLoop.Run(50);
+        Assert.True(Controls("Label").First(c => c.Text == "Game design").Rect.y < title.Rect.y);
+        Assert.Empty(failures);
+    }
+
+    [Fact]
+    public void NewGame_AsksForTheTutorial_YesShowsItsFirstMessageAndMentor() {
+        StartMenu(true);
+        Click("New game");
+        EngineLoop.Run(60);
+        Assert.True(Has("Label", "Do you want to play the tutorial?"));
+        Click("Yes");
+        EngineLoop.Run(60);
+        CloseWelcome();
+
+        Assert.True(Has("Button", LocaMgr.GetLocaText("Tutorial.Welcome")));
+        Assert.Contains(GUIRecorder.Controls, c => c.Image == "mentor");
+        Assert.Empty(failures);
+    }
+
+    [Fact]
+    public void NewGame_WithoutTutorial_ShowsNoneOfIt() {
+        StartMenu(true);
+        Click("New game");
+        EngineLoop.Run(60);
+        Click("No");
+        EngineLoop.Run(60);
+        CloseWelcome();
+
+        Assert.DoesNotContain(GUIRecorder.Controls, c => c.Image == "icon_tutor" || c.Image == "mentor");
+        Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(Tutorial)));
+        Assert.Empty(Game.ActiveContracts);
+        Assert.Empty(failures);
+    }
+
+    [Fact]
+    public void Tutorial_StepsEndOnlyOnTheirOwnTriggerInOrder() {
+        StartMenu();
+        NewGame();
+        string[] texts = { "Welcome", "Pickup", "Drop", "FinishTasks", "NextDay", "FreightMarket", "AcceptContract", "Purchase" };
+        TutorialTrigger[] triggers = { TutorialTrigger.ActiveContracts, TutorialTrigger.ContainerPickup, TutorialTrigger.ContainerDrop,
+            TutorialTrigger.CanFinishDay, TutorialTrigger.NextDay, TutorialTrigger.FreightMarket, TutorialTrigger.AcceptContract,
+            TutorialTrigger.Purchase };
+        for (int i = 0; i < texts.Length; i++) {
+            Assert.Equal(new[] { LocaMgr.GetLocaText("Tutorial." + texts[i]) }, TutorTexts());
+            Tutorial.OnTrigger(triggers[(i + 1) % triggers.Length]);
+            EngineLoop.Run(2);
+            Assert.Equal(new[] { LocaMgr.GetLocaText("Tutorial." + texts[i]) }, TutorTexts());
+            Tutorial.OnTrigger(triggers[i]);
+            EngineLoop.Run(2);
+        }
+        Assert.Empty(TutorTexts());
+        Assert.DoesNotContain(GUIRecorder.Controls, c => c.Image == "mentor");
+        Assert.Empty(failures);
+    }
+
+    // The steps to the scenes, as the player takes them.
+
+    static IGameInterface Game {
+        get { return (IGameInterface)UnityEngine.Object.FindObjectOfType(typeof(Main)); }
+    }
+
+    static Storage RailTerminal {
+        get { return ((Storage[])UnityEngine.Object.FindObjectsOfType(typeof(Storage))).First(s => s.name == "Transshipment"); }
+    }
+
+    /// <summary>Starts the program over in the same data folder; afterStart: a game was started before.</summary>
+    void StartMenu(bool afterStart = false) {
+        EngineLoop.Reset();
+        EngineLoop.Log += (condition, stackTrace, type) => {
+            if (type != LogType.Log) failures.Add(type + ": " + condition);
+        };
+        if (afterStart) PlayerPrefs.SetInt("GameWasStarted", 1);
+        Scenes.Register();
+        EngineLoop.LoadScene(Scenes.Menu);
+        EngineLoop.Run(30);
+    }
+
+    /// <summary>New Game, without the tutorial when asked.</summary>
+    static void NewGame() {
+        Click("New game");
+        EngineLoop.Run(60);
+        if (Has("Button", "No")) {
+            Click("No");
+            EngineLoop.Run(60);
+        }
+        CloseWelcome();
+    }
+
+    static void CloseWelcome() {
+        if (Has("Window", "Welcome")) Click(c => c.Image == "btn_close");
+        EngineLoop.Run(2);
+    }
+
+    static void BuyRailTerminal() {
+        Click("Rail terminal");
+        Click("Buy");
+        Click("Yes");
+        Click(c => c.Image == "btn_close");
+    }
+
+    static void NextDay() {
+        uint day = Game.Day;
+        Click("Next day");
+        Click(c => c.Image == "btn_close");
+        for (int i = 0; i < 1000 && Game.Day == day; i++) EngineLoop.Step();
+        EngineLoop.Run(2);
+        Assert.Equal(day + 1, Game.Day);
+    }
+
+    static void Leave() {
+        Click("Menu");
+        Click("Back to main menu");
+        Click("Yes");
+        EngineLoop.Run(40);
+    }
+
+    static void LoadFirstSave() {
+        Click("Load game");
+        EngineLoop.Run(60);
+        Click(SaveGameManager.Instance.GetSaveGameName(0));
+        Click("Load game");
+        EngineLoop.Run(60);
+    }
+
+    static List<string> TutorTexts() {
+        return GUIRecorder.Controls.Where(c => c.Image == "icon_tutor").Select(c => c.Text).ToList();
+    }
+
+    static bool Has(string kind, string text) {
+        return GUIRecorder.Controls.Any(c => c.Kind == kind && c.Text == text);
+    }
+
+    static List<GUIRecord> Controls(string kind) {
+        return GUIRecorder.Controls.Where(c => c.Kind == kind).ToList();
+    }
+
+    static void Click(string text) {
+        Click("Button", text);
+    }
+
+    static void Click(string kind, string text) {
+        Click(c => c.Kind == kind && c.Text == text);
+    }
+
+    static void Click(Func<GUIRecord, bool> match) {
+        Vector2 center = GUIRecorder.Controls.First(match).Center;
+        ClickAt(center.x, center.y);
+    }
+
+    static void ClickAt(float x, float y) {
+        Input.SetMousePosition(x, y);
+        EngineLoop.Step();
+        Input.SetMouseButton(0, true);
+        EngineLoop.Step();
+        Input.SetMouseButton(0, false);
+        EngineLoop.Step();
+        EngineLoop.Step();
+    }
+}
