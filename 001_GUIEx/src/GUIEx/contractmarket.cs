@@ -200,11 +200,9 @@ public class ContractMarket : BaseWindow
 				}
 			}
 		}
-		else
-		{
-			// Reset non scheduled contracts.
-			gameInterface.UpdateSchedule ( null, false );
-		}
+		// The working set is cleared either way, so that accepted contracts are scheduled once, as
+		// active ones, and the offers left are checked again.
+		gameInterface.UpdateSchedule ( null, false );
 		base.OnClose ();
 	}
 

@@ -44,6 +44,7 @@ namespace Logic
 				timer += 3f;
 			}
 			ActiveToday = true;
+			BeginCountdown();
 		}
 
 		public override void CheckForCompletion()

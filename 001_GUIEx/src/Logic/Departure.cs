@@ -38,6 +38,7 @@ namespace Logic
 			}
 			
 			ActiveToday = true;
+			BeginCountdown();
 		}
 
         /// <summary>
