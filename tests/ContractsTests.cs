@@ -1,0 +1,469 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using GUIEx;
+using Host;
+using Logic;
+using Contract = Logic.Contract;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Contracts and the day through the host's in-game scene, as the player plays them: the freight
+/// market, a truck's arrival, the day's end with its pay, cancelling and a countdown running out,
+/// debts; then the rules they rest on. Offers are drawn from the date, so each game here asks for
+/// two containers an offer, a day of storage and 20 seconds a container at the truck stop.
+/// </summary>
+[Collection("Loca")]
+public class ContractsTests : IDisposable {
+    readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+    readonly List<string> failures = new List<string>();
+    IGameInterface game;
+
+    public ContractsTests() {
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", folder);
+        // Other tests of the collection load their own tables into the shared manager.
+        GarvoMex.ILocaManager.Instance().Load(Path.Combine(AppContext.BaseDirectory, "Resources", "loca", "texts_en.xml"));
+        EngineLoop.Reset();
+        EngineLoop.Log += (condition, stackTrace, type) => {
+            if (type == LogType.Exception || type == LogType.Error) failures.Add(condition);
+        };
+        Scenes.Register();
+    }
+
+    public void Dispose() {
+        EngineLoop.Reset();
+        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+    }
+
+    // ---- jobs ----
+
+    [Fact]
+    public void Market_TickedOffersAccepted_BecomeActiveContracts() {
+        NewGame();
+        OpenMarket();
+        Assert.Equal(3, Offers().Count());
+        Assert.False(Button("Accept").Enabled);
+        Tick();
+        Tick();
+        // Two offers of two fill the truck's four places on their day: the third can't be ticked.
+        Assert.False(Offers().Single(c => c.State == "off").Enabled);
+        Click(Button("Accept"));
+
+        Assert.Equal(2, game.ActiveContracts.Count);
+        Assert.Single(game.AvailableContracts);
+        Click(Button("Contracts"));
+        Assert.Contains(GUIRecorder.Controls, c => c.Kind == "Window" && c.Text == "Active contracts");
+        foreach (Contract contract in game.ActiveContracts)
+            Assert.Contains(GUIRecorder.Controls, c => c.Text == contract.ID.ToString());
+        Assert.Empty(failures);
+    }
+
+    [Fact]
+    public void Market_AfterAccept_OffersLeftAreCheckedAgainstTheActiveContractOnce() {
+        NewGame();
+        OpenMarket();
+        Tick();
+        Click(Button("Accept"));
+        // Again, from the buildings rollout.
+        Click(GUIRecorder.Controls.First(c => c.Kind == "Toggle" && c.Text == "Buildings"));
+        Click(GUIRecorder.Controls.First(c => c.Image == "icon_administration" && c.Text != "Administration"));
+        Assert.True(Drawn(c => c.Kind == "Window" && c.Text == "Freight market"));
+        GUIRecord offer = Offers().First();
+        Click(offer);
+        Click(offer);
+
+        // Two of the truck's four places are taken: both offers left still fit.
+        Assert.All(game.AvailableContracts, o => Assert.True(o.CanAccept));
+        Assert.All(Offers(), o => Assert.True(o.Enabled));
+        Assert.Empty(failures);
+    }
+
+    [Fact]
+    public void Arrival_TruckBringsTheContainers_NextDayWaitsForTheTask() {
+        NewGame();
+        Accept(1);
+        Contract contract = game.ActiveContracts[0];
+        NextDay();
+        Assert.True(Drawn(c => c.Text == "Truck is on its way to the truck stop."));
+        StreetTransport truck = Find<StreetTransport>();
+        RunUntil(() => truck.HasArrived);
+        EngineLoop.Step();
+
+        Assert.True(Drawn(c => c.Text == "Truck has arrived at the truck stop."));
+        QueueHolder queue = truck.GetComponentInChildren<QueueHolder>();
+        Assert.Equal(2, queue.Count);
+        Assert.All(contract.GetContainerList(), ci => Assert.True(queue.Contains(ci)));
+        Assert.True(Drawn(c => c.Kind == "Label" && c.Text == "Unload 20 ft container from Truck: 0 / 2"));
+        GUIRecord nextDay = Button("Next day");
+        Assert.False(nextDay.Enabled);
+        Assert.Equal("Some of today's tasks are not finished.", nextDay.Tooltip);
+        Assert.Empty(failures);
+    }
+
+    [Fact]
+    public void DayEnd_ContractFinished_IsPaidWithItsConditionBonus() {
+        NewGame();
+        Accept(1);
+        Contract contract = game.ActiveContracts[0];
+        NextDay();
+        StreetTransport truck = Find<StreetTransport>();
+        QueueHolder queue = truck.GetComponentInChildren<QueueHolder>();
+        RunUntil(() => truck.HasArrived);
+        foreach (ContainerObject box in Boxes()) Release(box, Stack(Storage.Type.TruckStop));
+        RunUntil(() => game.DayState == Main.DayState.Ok);
+        Assert.True(Drawn(c => c.Text == "All of today's tasks are done."));
+        Assert.True(Drawn(c => c.Text == "Truck is leaving: Truck stop."));
+
+        NextDay();
+        RunUntil(() => truck.HasArrived);
+        foreach (ContainerObject box in Boxes()) Release(box, queue);
+        RunUntil(() => game.DayState == Main.DayState.Ok);
+        int bonus = Mathf.FloorToInt(0.15f * contract.Money);
+        List<string> finance = NextDay();
+
+        Assert.Equal(Money(contract.Money), After(finance, contract.FinanceText));
+        Assert.Equal(Money(bonus), After(finance, "Container condition bonus (100%)"));
+        Assert.Equal(Money(500000 + contract.Money + bonus), game.Cash.text);
+        Assert.Empty(game.ActiveContracts);
+        Assert.Empty(failures);
+    }
+
+    [Fact]
+    public void Cancel_AsksThenFines_AndAnExpiredCountdownFailsTheOther() {
+        NewGame();
+        Accept(2);
+        NextDay();
+        StreetTransport truck = Find<StreetTransport>();
+        RunUntil(() => truck.HasArrived);
+        Contract[] accepted = game.ActiveContracts.ToArray();
+
+        Click(Button("Contracts"));
+        Click(GUIRecorder.Controls.First(c => c.Image == "btn_remove"));
+        Assert.True(Drawn(c => c.Text == "Cancel this contract? You will have to pay a fine."));
+        Assert.Equal(Money(500000), game.Cash.text);
+        Click(Button("Yes"));
+        Contract cancelled = accepted.Single(c => !game.ActiveContracts.Contains(c));
+        Contract other = game.ActiveContracts.Single();
+        Assert.True(cancelled.GetFine() > 0);
+        Assert.Equal(Money(500000 - cancelled.GetFine()), game.Cash.text);
+
+        string abort = LocaMgr.Format("Message.AbortTimer", other.ID, other.GetFine());
+        RunUntil(() => Drawn(c => c.Text == abort));
+        EngineLoop.Run(2);
+        Assert.Equal(ContractResult.Failed, other.Result);
+        Assert.True(Button("Next day").Enabled);
+        Assert.True(truck.IsActive);
+        List<string> finance = NextDay();
+
+        Assert.Equal(Money(-other.GetFine()), After(finance, other.FinanceText));
+        Assert.Equal(Money(500000 - cancelled.GetFine() - other.GetFine()), game.Cash.text);
+        Assert.False(truck.IsActive);
+        Assert.Empty(failures);
+    }
+
+    [Fact]
+    public void Debt_BelowZeroWarns_BelowTheLimitTheGameIsOver() {
+        NewGame(() => Find<Main>().startCash = 1000);
+        Accept(2);
+        CancelFirst();
+        RunUntil(() => Drawn(c => c.Kind == "Label" && c.Text.StartsWith("Your cash is below zero.")));
+        Assert.StartsWith("Debt limit: $-", game.Cash.tooltip);
+        Click(Button("Yes"));
+
+        Find<GameConfig>().contractPayment.specialContractFine = 1000f;
+        CancelFirst();
+        RunUntil(() => Drawn(c => c.Kind == "Label" && c.Text == "Game over: your debts are too high."));
+        Click(Button("Yes"));
+        RunUntil(() => Find<MainMenu>() != null);
+        Assert.Null(Find<Main>());
+        Assert.Empty(failures);
+    }
+
+    // ---- rules ----
+
+    [Fact]
+    public void DayState_TellsWhyTheDayCannotChange() {
+        NewGame();
+        Accept(1);
+        NextDay();
+        StreetTransport truck = Find<StreetTransport>();
+        RunUntil(() => truck.HasArrived);
+        ContainerObject[] boxes = Boxes();
+        StackHolder stack = Stack(Storage.Type.TruckStop);
+
+        boxes[0].Connect(null);
+        Assert.Equal(Main.DayState.UnfinishedAndMisplaced, StateAfterStep());
+        Release(boxes[0], stack);
+        Assert.Equal(Main.DayState.UnfinishedTasks, StateAfterStep());
+        Release(boxes[1], stack);
+        Assert.Equal(Main.DayState.Ok, StateAfterStep());
+        boxes[1].Connect(null);
+        Assert.Equal(Main.DayState.ContainerMisplaced, StateAfterStep());
+        EngineLoop.Step();
+        Assert.Equal("Some containers are not in their place.", Button("Next day").Tooltip);
+        Assert.False(Button("Next day").Enabled);
+        Release(boxes[1], stack);
+        Assert.Equal(Main.DayState.Ok, StateAfterStep());
+        Assert.Empty(failures);
+    }
+
+    [Fact]
+    public void Payment_AddsStorageEarlyTimerAndPreciousBonuses_FineOnlyForSpecialContracts() {
+        GameConfig config = Config(1f);
+        // Three containers stored three days with a change of storage type, offered two days early.
+        Assert.Equal(3016, Offer(3, 5, Storage.Type.TruckStop, 8, Storage.Type.Warehouse, 0f, false, 3).Money);
+        Contract timed = Offer(2, 5, Storage.Type.TruckStop, 5, Storage.Type.TruckStop, 60f, false, 4);
+        Assert.Equal(6300, timed.Money);
+        Assert.Equal(7200, Offer(2, 5, Storage.Type.TruckStop, 5, Storage.Type.TruckStop, 0f, true, 4).Money);
+        // Priced after its first day: no early bonus.
+        Assert.Equal(1500, Offer(2, 5, Storage.Type.TruckStop, 5, Storage.Type.TruckStop, 0f, false, 6).Money);
+
+        Assert.Equal(4095, timed.GetFine());
+        Assert.Equal(0, Offer(2, 5, Storage.Type.TruckStop, 5, Storage.Type.TruckStop, 0f, false, 4).GetFine());
+        Assert.Equal(6300 + 945, timed.RetrievePayment());
+        // One container hit at 15 loses a tenth: the bonus follows the mean condition, 0.95.
+        Assert.Equal(0.1f, timed.GetContainerList()[0].OnImpact(15f), 4);
+        Assert.Equal(6300 + 897, timed.RetrievePayment());
+
+        config.difficultySettings[1].moneyScale = 0.5f;
+        Assert.Equal(3150, Offer(2, 5, Storage.Type.TruckStop, 5, Storage.Type.TruckStop, 60f, false, 4).Money);
+    }
+
+    [Fact]
+    public void Difficulty_RisesWithFinishedContractsAndDays_DecaysWithoutContracts_StaysInRange() {
+        TaskManager tasks = GameScene();
+        Assert.Equal("Easy", tasks.Difficulty);
+        tasks.OnDayEnd(Finished(10));    // -1 + 10 * 0.1 + 0.05
+        Assert.Equal("Easy-Hard", tasks.Difficulty);
+        tasks.OnDayEnd(Finished(0));     // no contracts: - 0.03
+        Assert.Equal("Easy-Hard", tasks.Difficulty);
+        tasks.OnDayEnd(Finished(0));
+        Assert.Equal("Easy", tasks.Difficulty);
+        tasks.OnDayEnd(Finished(40));    // clamped to 1
+        Assert.Equal("Hard", tasks.Difficulty);
+        tasks.OnDayEnd(Finished(0));
+        Assert.Equal("Easy-Hard", tasks.Difficulty);
+    }
+
+    [Fact]
+    public void Schedule_ChecksEachDaysQueuePlacesByTaskType() {
+        GameScene();
+        StorageSchedule schedule = new StorageSchedule();
+        // The truck has four places; three arrive on day 5 and leave on day 7.
+        Assert.True(schedule.Add(Offer(3, 5, Storage.Type.TruckStop, 7, Storage.Type.TruckStop, 0f, false, 4)));
+
+        Assert.True(Checked(schedule, Offer(1, 5, Storage.Type.TruckStop, 6, Storage.Type.TruckStop, 0f, false, 4)).CanAccept);
+        Contract tooMany = Checked(schedule, Offer(2, 5, Storage.Type.TruckStop, 6, Storage.Type.TruckStop, 0f, false, 4));
+        Assert.False(tooMany.CanAccept);
+        Assert.Equal("Not enough room in: Truck stop", tooMany.CheckResult.Trim());
+        Assert.False(tooMany.IsTaskInvalid(1));
+        // On day 7 the truck comes to fetch: no arrival fits in it that day.
+        Assert.False(Checked(schedule, Offer(1, 7, Storage.Type.TruckStop, 8, Storage.Type.TruckStop, 0f, false, 4)).CanAccept);
+        Assert.True(Checked(schedule, Offer(1, 6, Storage.Type.TruckStop, 7, Storage.Type.TruckStop, 0f, false, 4)).CanAccept);
+        Contract noDepot = Checked(schedule, Offer(1, 6, Storage.Type.TrainDepot, 7, Storage.Type.TrainDepot, 0f, false, 4));
+        Assert.Equal("Missing storage: Train depot", noDepot.CheckResult.Trim());
+        // A contract's own tasks share the places: two arrivals of three on one day don't fit.
+        Contract twice = Offer(3, 6, Storage.Type.TruckStop, 8, Storage.Type.TruckStop, 0f, false, 4, 3);
+        Assert.False(Checked(schedule, twice).CanAccept);
+        Assert.True(twice.IsTaskInvalid(1));
+    }
+
+    [Fact]
+    public void Countdown_StartsOnce_RunsOutOnce() {
+        Arrival task = new Arrival(1, 5, Storage.Type.TruckStop, 90f);
+        Assert.True(task.UpdateCountdown());
+        Assert.Equal("1:30", task.Countdown);
+        task.BeginCountdown();
+        for (int i = 0; i < 730; i++) Assert.True(task.UpdateCountdown());    // 14.6 s
+        Assert.Equal("1:15", task.Countdown);
+        Assert.Equal(Color.green, task.CountdownColor);
+        task.BeginCountdown();
+        Assert.True(task.UpdateCountdown());
+        Assert.Equal("1:15", task.Countdown);
+
+        int expired = 0;
+        for (int i = 0; i < 5000; i++) if (!task.UpdateCountdown()) expired++;
+        Assert.Equal(1, expired);
+        Assert.Equal("0:00", task.Countdown);
+        Assert.Equal(Color.white, task.CountdownColor);
+
+        Arrival untimed = new Arrival(1, 5, Storage.Type.TruckStop, 0f);
+        untimed.BeginCountdown();
+        Assert.True(untimed.UpdateCountdown());
+        Assert.Equal(Color.white, untimed.CountdownColor);
+    }
+
+    // ---- the player's steps ----
+
+    /// <summary>New Game from the menu; setup changes the scene before its Start; the welcome
+    /// window is closed.</summary>
+    void NewGame(Action setup = null) {
+        EngineLoop.LoadScene(Scenes.Menu);
+        EngineLoop.Run(30);
+        Click(Button("New game"));
+        RunUntil(() => Find<Main>() != null);
+        ContractSettings easy = Find<ContractGenerator>().settings[0];
+        easy.minContainer = easy.maxContainer = 2;
+        easy.minStorageDays = easy.maxStorageDays = 1;
+        Find<GameConfig>().countdownSettings = new[] {
+            new GameConfig.CountdownSettings { storageType = Storage.Type.TruckStop, secondsPerContainer = 20f }
+        };
+        setup?.Invoke();
+        RunUntil(() => Drawn(c => c.Kind == "Window" && c.Text == "Welcome"));
+        Click(GUIRecorder.Controls.First(c => c.Image == "btn_close"));
+        game = Find<Main>();
+    }
+
+    void OpenMarket() {
+        Click(Button("Administration"));
+        Assert.True(Drawn(c => c.Kind == "Window" && c.Text == "Freight market"));
+    }
+
+    /// <summary>The accept toggles of the market's rows, top down.</summary>
+    static IEnumerable<GUIRecord> Offers() {
+        return GUIRecorder.Controls.Where(c => c.Kind == "Toggle" && c.Text == "" && c.Rect.height == 32f).OrderBy(c => c.Rect.y);
+    }
+
+    static void Tick() {
+        Click(Offers().First(c => c.State == "off" && c.Enabled));
+    }
+
+    void Accept(int offers) {
+        OpenMarket();
+        for (int i = 0; i < offers; i++) Tick();
+        Click(Button("Accept"));
+        Assert.Equal(offers, game.ActiveContracts.Count);
+    }
+
+    /// <summary>Next day: returns the finance window's labels, closes it and runs the sky to sunrise.</summary>
+    List<string> NextDay() {
+        uint day = game.Day;
+        Click(Button("Next day"));
+        RunUntil(() => Drawn(c => c.Kind == "Window" && c.Text == "Finance"));
+        List<string> labels = GUIRecorder.Controls.Where(c => c.Kind == "Label").Select(c => c.Text).ToList();
+        Click(GUIRecorder.Controls.First(c => c.Image == "btn_close"));
+        RunUntil(() => game.Day == day + 1);
+        EngineLoop.Step();
+        return labels;
+    }
+
+    void CancelFirst() {
+        Click(Button("Contracts"));
+        Click(GUIRecorder.Controls.First(c => c.Image == "btn_remove"));
+        Click(Button("Yes"));
+    }
+
+    /// <summary>Puts the container down on the holder's next free place, as a vehicle's release does.</summary>
+    static void Release(ContainerObject box, StackHolder holder) {
+        int x, y, z;
+        Assert.True(holder.FindEmpty(out x, out y, out z));
+        Vector3 position;
+        Quaternion rotation;
+        holder.GetWorldTransform(x, y, z, out position, out rotation);
+        box.transform.position = position;
+        box.transform.rotation = rotation;
+        box.Connect(holder);
+        Assert.Same(holder, box.StackHolder);
+    }
+
+    Main.DayState StateAfterStep() {
+        EngineLoop.Step();
+        return game.DayState;
+    }
+
+    static ContainerObject[] Boxes() {
+        return UnityEngine.Object.FindObjectsOfType(typeof(ContainerObject)).Cast<ContainerObject>().ToArray();
+    }
+
+    static StackHolder Stack(Storage.Type type) {
+        return UnityEngine.Object.FindObjectsOfType(typeof(StackHolder)).Cast<StackHolder>()
+            .First(h => !(h is QueueHolder) && h.ParentStorage.type == type);
+    }
+
+    static string Money(long amount) {
+        return LocaMgr.Format("Text.Currency", amount);
+    }
+
+    /// <summary>The label after the given one: a finance row's amount.</summary>
+    static string After(List<string> labels, string text) {
+        int i = labels.IndexOf(text);
+        Assert.True(i >= 0, text);
+        return labels[i + 1];
+    }
+
+    // ---- rules' pieces ----
+
+    /// <summary>The in-game scene without the menu, after its first frame: its task manager.</summary>
+    static TaskManager GameScene() {
+        EngineLoop.LoadScene(Scenes.Game);
+        EngineLoop.Step();
+        return Find<TaskManager>();
+    }
+
+    /// <summary>A game config with the default pay and the given money scale at the default difficulty.</summary>
+    static GameConfig Config(float moneyScale) {
+        GameConfig config = new GameObject("GameConfig").AddComponent<GameConfig>();
+        config.contractPayment = new GameConfig.ContractPayment();
+        config.difficultySettings = new[] {
+            new GameConfig.DifficultySettings(), new GameConfig.DifficultySettings { moneyScale = moneyScale }
+        };
+        return config;
+    }
+
+    /// <summary>An offer of n containers arriving on one day (in as many arrivals as given) and
+    /// leaving together on another, priced on the given day.</summary>
+    static Contract Offer(int n, uint arrivalDay, Storage.Type from, uint departureDay, Storage.Type to,
+            float timer, bool precious, uint day, int arrivals = 1) {
+        Container kind = new Container { name = "Dry20", paymentScale = 1f };
+        List<ContainerInstance> all = new List<ContainerInstance>();
+        Arrival[] arrival = new Arrival[arrivals];
+        for (int a = 0; a < arrivals; a++) {
+            arrival[a] = new Arrival(1, arrivalDay, from, timer);
+            arrival[a].container = Enumerable.Range(all.Count, n).Select(i => new ContainerInstance(kind, 1, i, null)).ToArray();
+            all.AddRange(arrival[a].container);
+        }
+        Departure departure = new Departure(1, departureDay, to, 0f) { container = all.ToArray() };
+        Contract contract = new Contract(new Company { name = "Test" }, 1, arrival, new[] { departure }, precious);
+        contract.EvaluatePayment(day);
+        return contract;
+    }
+
+    static Contract Checked(StorageSchedule schedule, Contract contract) {
+        contract.CheckConditions(schedule);
+        return contract;
+    }
+
+    static List<Contract> Finished(int count) {
+        return new List<Contract>(new Contract[count]);
+    }
+
+    // ---- GUI ----
+
+    static T Find<T>() where T : UnityEngine.Object {
+        return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
+    }
+
+    static bool Drawn(Func<GUIRecord, bool> match) {
+        return GUIRecorder.Controls.Any(match);
+    }
+
+    static GUIRecord Button(string text) {
+        return GUIRecorder.Controls.First(c => c.Kind == "Button" && c.Text == text);
+    }
+
+    static void Click(GUIRecord control) {
+        Input.SetMousePosition(control.Center.x, control.Center.y);
+        Input.SetMouseButton(0, true);
+        EngineLoop.Step();
+        Input.SetMouseButton(0, false);
+        EngineLoop.Step();
+        EngineLoop.Step();
+    }
+
+    static void RunUntil(Func<bool> done, int frames = 3000) {
+        for (int i = 0; i < frames && !done(); i++) EngineLoop.Step();
+        Assert.True(done(), "still waiting after " + frames + " frames");
+    }
+}
