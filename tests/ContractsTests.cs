@@ -164,6 +164,25 @@ public class ContractsTests : IDisposable {
     }
 
     [Fact]
+    public void PreciousCargo_Damaged_FailsTheContractWithItsFine() {
+        NewGame(() => Find<ContractGenerator>().settings[0].preciousCargo = 1f);
+        Accept(1);
+        Contract contract = game.ActiveContracts[0];
+        NextDay();
+        QueueHolder queue = Find<StreetTransport>().GetComponentInChildren<QueueHolder>();
+        Assert.Equal(2, queue.Count);
+        contract.GetContainerList()[0].OnImpact(10f);
+        EngineLoop.Run(2);
+
+        Assert.True(Drawn(c => c.Text == LocaMgr.Format("Message.AbortDamage", contract.ID, contract.GetFine())));
+        Assert.Equal(ContractResult.Failed, contract.Result);
+        Assert.Equal(0, queue.Count);
+        Assert.False(Drawn(c => c.Kind == "Label" && c.Text.StartsWith("Unload")));
+        Assert.Equal(Money(-contract.GetFine()), After(NextDay(), contract.FinanceText));
+        Assert.Empty(failures);
+    }
+
+    [Fact]
     public void Debt_BelowZeroWarns_BelowTheLimitTheGameIsOver() {
         NewGame(() => Find<Main>().startCash = 1000);
         Accept(2);
