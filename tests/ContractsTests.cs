@@ -323,6 +323,7 @@ public class ContractsTests : IDisposable {
         EngineLoop.Run(30);
         Click(Button("New game"));
         RunUntil(() => Find<Main>() != null);
+        SaveGameManager.Instance.DisableTutorial = true;    // as No to the tutorial: its contract closes the market
         ContractSettings easy = Find<ContractGenerator>().settings[0];
         easy.minContainer = easy.maxContainer = 2;
         easy.minStorageDays = easy.maxStorageDays = 1;
@@ -417,6 +418,7 @@ public class ContractsTests : IDisposable {
     /// <summary>The in-game scene without the menu, after its first frame: its task manager.</summary>
     static TaskManager GameScene() {
         EngineLoop.LoadScene(Scenes.Game);
+        Find<CustomContract>().enabled = false;    // without the tutorial's contract
         EngineLoop.Step();
         return Find<TaskManager>();
     }

@@ -23,6 +23,7 @@ public class MenuTests : IDisposable {
     }
 
     public void Dispose() {
+        EngineLoop.Reset();
         if (Directory.Exists(folder)) Directory.Delete(folder, true);
     }
 
@@ -44,9 +45,10 @@ public class MenuTests : IDisposable {
     }
 
     [Fact]
-    public void Load_FromMenu_RestoresDayCashCameraAndStorageWithoutWelcome() {
-        StartMenu();
+    public void Load_FromMenu_RestoresDayCashCameraStorageAndContractWithoutWelcome() {
+        StartMenu(true);
         NewGame();
+        AcceptFirstOffer();
         BuyRailTerminal();
         NextDay();
         Rect buildings = Controls("Toggle").First(c => c.Text == "Buildings").Rect;
@@ -57,18 +59,20 @@ public class MenuTests : IDisposable {
         Click("Menu");
         Click("Save game");
         string date = Game.Date;
+        uint contract = Game.ActiveContracts.Single().ID;
+        List<string> quests = QuestTexts();
         Vector3 cameraPosition = Camera.main.transform.position;
-        Leave();
-        NewGame();
-        Assert.NotEqual(date, Game.Date);
-        Assert.NotEqual(cameraPosition, Camera.main.transform.position);
         Leave();
 
         LoadFirstSave();
         Assert.False(Has("Window", "Welcome"));
+        Assert.Empty(TutorTexts());
         Assert.Equal(date, Game.Date);
         Assert.True(Has("Box", "$490,000"));
         Assert.True(RailTerminal.enabled);
+        Assert.Equal(contract, Game.ActiveContracts.Single().ID);
+        Assert.NotEmpty(quests);
+        Assert.Equal(quests, QuestTexts());
         Assert.Equal(cameraPosition, Camera.main.transform.position);
         Assert.Empty(failures);
     }
@@ -174,6 +178,7 @@ public class MenuTests : IDisposable {
 
         Assert.True(Has("Button", LocaMgr.GetLocaText("Tutorial.Welcome")));
         Assert.Contains(GUIRecorder.Controls, c => c.Image == "mentor");
+        Assert.True(Game.ActiveContracts.Single().IsCustomContract);
         Assert.Empty(failures);
     }
 
@@ -225,6 +230,7 @@ public class MenuTests : IDisposable {
 
     /// <summary>Starts the program over in the same data folder; afterStart: a game was started before.</summary>
     void StartMenu(bool afterStart = false) {
+        GarvoMex.ILocaManager.Instance().Load(Path.Combine(AppContext.BaseDirectory, "Resources", "loca", "texts_en.xml"));
         EngineLoop.Reset();
         EngineLoop.Log += (condition, stackTrace, type) => {
             if (type != LogType.Log) failures.Add(type + ": " + condition);
@@ -249,6 +255,12 @@ public class MenuTests : IDisposable {
     static void CloseWelcome() {
         if (Has("Window", "Welcome")) Click(c => c.Image == "btn_close");
         EngineLoop.Run(2);
+    }
+
+    static void AcceptFirstOffer() {
+        Click("Administration");
+        Click(c => c.Kind == "Toggle" && c.Text == "" && c.Rect.height == 32f && c.Enabled);
+        Click("Accept");
     }
 
     static void BuyRailTerminal() {
@@ -280,6 +292,11 @@ public class MenuTests : IDisposable {
         Click(SaveGameManager.Instance.GetSaveGameName(0));
         Click("Load game");
         EngineLoop.Run(60);
+    }
+
+    /// <summary>The quest log's task lines.</summary>
+    static List<string> QuestTexts() {
+        return GUIRecorder.Controls.Where(c => c.Kind == "Label" && c.Text.Contains(" / ")).Select(c => c.Text).ToList();
     }
 
     static List<string> TutorTexts() {

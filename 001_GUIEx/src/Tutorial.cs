@@ -148,10 +148,12 @@ public class Tutorial : MonoBehaviour
 
 	void Start()
 	{
-		// Main removes the tutorial of a loaded game itself; a new game only has the menu's choice.
+		// Main removes the tutorial of a loaded game itself (its OnGameLoaded may already have asked
+		// for a text); a new game only has the menu's choice.
 		if (SaveGameManager.Instance != null && SaveGameManager.Instance.DisableTutorial)
 		{
 			instance = null;
+			showStep = false;
 			Destroy(gameObject);
 			return;
 		}

@@ -34,9 +34,9 @@ namespace Host
 
             BuildConfig();
             BuildHUD();
-            BuildTutorial();
             BuildSky();
             BuildContracts();
+            BuildTutorial();
             BuildStorages();
             BuildVehicles();
             BuildTraffic();
@@ -90,9 +90,15 @@ namespace Host
             Make.Object("ContainerUI").AddComponent<ContainerUI>();
         }
 
-        /// <summary>The tutorial on its own object (a loaded game without it destroys that), with the mentor's portrait.</summary>
+        /// <summary>The tutorial on its own object (a loaded game without it destroys that), with the mentor's
+        /// portrait, and its first contract on the TaskManager: two containers by truck today, leaving tomorrow.</summary>
         private static void BuildTutorial()
         {
+            CustomContract first = ((TaskManager)Object.FindObjectOfType(typeof(TaskManager))).gameObject.AddComponent<CustomContract>();
+            first.storageType = Storage.Type.TruckStop;
+            first.numContainer = 2;
+            first.departureAtDay = 1;
+
             GameObject root = Make.Object("Tutorial");
             Tutorial tutorial = root.AddComponent<Tutorial>();
             GameObject portrait = Make.Object("Mentor", root.transform);
