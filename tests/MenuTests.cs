@@ -178,7 +178,9 @@ public class MenuTests : IDisposable {
 
         Assert.True(Has("Button", LocaMgr.GetLocaText("Tutorial.Welcome")));
         Assert.Contains(GUIRecorder.Controls, c => c.Image == "mentor");
-        Assert.True(Game.ActiveContracts.Single().IsCustomContract);
+        Logic.Contract first = Game.ActiveContracts.Single();
+        Assert.True(first.IsCustomContract);
+        Assert.DoesNotContain(Game.AvailableContracts, offer => offer.ID == first.ID);
         Assert.Empty(failures);
     }
 
@@ -194,6 +196,33 @@ public class MenuTests : IDisposable {
         Assert.DoesNotContain(GUIRecorder.Controls, c => c.Image == "icon_tutor" || c.Image == "mentor");
         Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(Tutorial)));
         Assert.Empty(Game.ActiveContracts);
+        Assert.Empty(failures);
+    }
+
+    [Fact]
+    public void SaveLoad_RoundTrip_KeepsEveryPart() {
+        StartMenu();
+        NewGame();
+        Click("Contracts");    // the tutorial's first step ends
+        Click("Contracts");
+        Transport truck = Find<Transport>("Truck");
+        for (int i = 0; i < 3000 && !truck.HasArrived; i++) EngineLoop.Step();
+        Assert.True(truck.HasArrived);
+        // One container set down on the truck stop's stack, as a vehicle would.
+        ContainerObject moved = Find<ContainerObject>(null);
+        StackHolder stack = Find<StackHolder>("Stack1", "TruckStop");
+        Holder(moved).Remove(moved.ContainerInstance);
+        Assert.True(stack.Put(moved.ContainerInstance, 1, 0, 0));
+        EngineLoop.Run(2);
+        List<string> before = State();
+
+        Click("Menu");
+        Click("Save game");
+        Leave();
+        LoadFirstSave();
+
+        Assert.Equal(before, State());
+        Assert.Equal(new[] { LocaMgr.GetLocaText("Tutorial.Pickup") }, TutorTexts());
         Assert.Empty(failures);
     }
 
@@ -292,6 +321,44 @@ public class MenuTests : IDisposable {
         Click(SaveGameManager.Instance.GetSaveGameName(0));
         Click("Load game");
         EngineLoop.Run(60);
+    }
+
+    /// <summary>What a save keeps, as seen in the scene: storages and holders, every container's slot and
+    /// place, the transports, the contracts with their quest lines, the camera, day and cash.</summary>
+    static List<string> State() {
+        List<string> state = new List<string> { Game.Date, Game.Cash.text, Camera.main.transform.position.ToString() };
+        foreach (Storage storage in All<Storage>()) state.Add(storage.name + " " + storage.enabled);
+        foreach (StackHolder holder in All<StackHolder>()) state.Add(PathOf(holder.transform) + " " + holder.enabled);
+        foreach (ContainerObject container in All<ContainerObject>()) {
+            int x, y, z;
+            StackHolder holder = Holder(container);
+            holder.Find(container.ContainerInstance, out x, out y, out z);
+            state.Add(container.name + " " + container.ContainerInstance.ContractId + "/" + container.ContainerInstance.ContractIndex
+                + " in " + PathOf(holder.transform) + " " + x + "," + y + "," + z + " at " + container.transform.position);
+        }
+        foreach (Transport transport in All<Transport>())
+            state.Add(transport.name + " " + transport.IsActive + " " + transport.HasArrived + " " + transport.transform.position);
+        foreach (Logic.Contract contract in Game.ActiveContracts) state.Add("active " + contract.ID);
+        foreach (Logic.Contract contract in Game.AvailableContracts) state.Add("offer " + contract.ID);
+        state.AddRange(QuestTexts().Select(q => "quest " + q));
+        return state;
+    }
+
+    static StackHolder Holder(ContainerObject container) {
+        return All<StackHolder>().Single(h => h.Contains(container.ContainerInstance));
+    }
+
+    static string PathOf(Transform t) {
+        return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+    }
+
+    static IEnumerable<T> All<T>() where T : Component {
+        return ((T[])UnityEngine.Object.FindObjectsOfType(typeof(T))).OrderBy(c => PathOf(c.transform));
+    }
+
+    /// <summary>The first of its kind with this name (any with null) under a parent of that name (any with null).</summary>
+    static T Find<T>(string name, string parent = null) where T : Component {
+        return All<T>().First(c => (name == null || c.name == name) && (parent == null || c.transform.parent.name == parent));
     }
 
     /// <summary>The quest log's task lines.</summary>

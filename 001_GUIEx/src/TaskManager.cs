@@ -164,7 +164,8 @@ public class TaskManager : MonoBehaviour
 			}
 		}
 
-		OnDayBegin(baseId, day, storageList);
+		// The day's offers take the ids after the custom contracts'.
+		OnDayBegin(taskId, day, storageList);
 	}
 
 	public void OnDayBegin(uint baseId, uint day, IList<Storage> storageList)
