@@ -150,7 +150,35 @@ namespace Host
             Console.WriteLine(go == null
                 ? "WHERE: no object '" + name + "'"
                 : "WHERE: " + name + " " + go.transform.position + " rotation " + go.transform.eulerAngles
-                    + (go.activeInHierarchy ? " active" : " inactive"));
+                    + (go.activeInHierarchy ? " active" : " inactive") + State(go));
+        }
+
+        /// <summary>What the jobs left on the object's light, sound, camera and bloom (nothing is drawn or heard).</summary>
+        private static string State(GameObject go)
+        {
+            CultureInfo c = CultureInfo.InvariantCulture;
+            string state = string.Empty;
+            Light light = go.GetComponent<Light>();
+            if (light != null)
+            {
+                state += string.Format(c, " light {0:0.###} {1} shadows {2}", light.intensity, light.enabled ? "on" : "off", light.shadows);
+            }
+            AudioSource sound = go.GetComponent<AudioSource>();
+            if (sound != null)
+            {
+                state += string.Format(c, " sound {0:0.##} {1}", sound.volume, sound.isPlaying ? "playing" : "stopped");
+            }
+            Camera camera = go.GetComponent<Camera>();
+            if (camera != null && camera.CompareTag("MainCamera"))
+            {
+                state += string.Format(c, " far {0:0.#} hdr {1} fog {2:0.#####}", camera.farClipPlane, camera.hdr ? "on" : "off", RenderSettings.fogDensity);
+            }
+            Bloom bloom = go.GetComponent<Bloom>();
+            if (bloom != null)
+            {
+                state += " bloom " + (bloom.enabled ? "on" : "off");
+            }
+            return state;
         }
 
         /// <summary>The first object of that name in the scene, inactive ones included (templates not).</summary>

@@ -26,8 +26,9 @@ public class CameraMouseInput : CameraInput {
     }
 
     void Update() {
-        // Ignore the mouse if the cursor is over a HUD element
-        if (HUDHelper.IsMouseOverHUD)
+        // Ignore the mouse if the cursor is over a HUD element, unless a drag or scroll begun
+        // outside goes on (else its last push would keep moving the camera)
+        if (HUDHelper.IsMouseOverHUD && mode == Mode.STATIC && !bMouseWheel)
             return;
 
         Vector2 mousePos = Input.mousePosition;

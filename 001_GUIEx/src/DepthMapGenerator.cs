@@ -58,7 +58,8 @@ public class DepthMapGenerator : MonoBehaviour
 	{
 		// visibleObjectMgr is fetched in Start from this object and must be present. When it is
 		// disabled, a cube is used instead: its side is 2 * maxDistance and its centre is
-		// maxDistance ahead of the main camera. For example, maxDistance 10 gives a 20-unit cube
+		// maxDistance ahead of the main camera, taken into the yaw-only space that
+		// SetupOrthogonalProjection turns back. For example, maxDistance 10 gives a 20-unit cube
 		// whose near face reaches the camera.
 		if (visibleObjectMgr.enabled)
 		{
@@ -70,7 +71,7 @@ public class DepthMapGenerator : MonoBehaviour
 			float maxDistance = visibleObjectMgr.maxDistance;
 			Vector3 center = Camera.main.transform.position;
 				center += Camera.main.transform.forward * maxDistance;
-			Bounds bounds = new Bounds(center, 2.0f * maxDistance * Vector3.one);
+			Bounds bounds = new Bounds(Quaternion.Inverse(rotation) * center, 2.0f * maxDistance * Vector3.one);
 
 			SetupOrthogonalProjection(rotation, bounds);
 		}
@@ -150,7 +151,7 @@ public class DepthMapGenerator : MonoBehaviour
 		Vector3 projPoint = new Vector3(Mathf.Clamp(posScreen.x, -1.0f, 1.0f), Mathf.Clamp(posScreen.y, -1.0f, 1.0f));
 
 		// ignore if out of screen bounds
-		if (!Mathf.Approximately(projPoint.x - posScreen.x + projPoint.y - posScreen.y, 0.0f))
+		if (!Mathf.Approximately(projPoint.x, posScreen.x) || !Mathf.Approximately(projPoint.y, posScreen.y))
 		{
 			return false;
 		}

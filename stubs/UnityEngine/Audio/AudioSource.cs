@@ -43,9 +43,11 @@ namespace UnityEngine
         {
         }
 
-        /// <summary>Nothing is heard.</summary>
+        /// <summary>Nothing is heard: prints the clip, where and how loud (like OpenURL prints the address).</summary>
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
         {
+            System.Console.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture,
+                "PlayClipAtPoint: {0} at {1} volume {2:0.##}", clip != null ? clip.name : "null", position, volume));
         }
     }
 }

@@ -35,6 +35,20 @@ namespace UnityEngine
             keywords.Remove(keyword);
         }
 
+        /// <summary>Stand-in API for tests (Unity's name): the value set, 0 if none.</summary>
+        public float GetFloat(string propertyName)
+        {
+            object value;
+            return properties.TryGetValue(propertyName, out value) && value is float f ? f : 0f;
+        }
+
+        /// <summary>Stand-in API for tests (Unity's name): the value set, zero if none.</summary>
+        public Vector4 GetVector(string propertyName)
+        {
+            object value;
+            return properties.TryGetValue(propertyName, out value) && value is Vector4 v ? v : Vector4.zero;
+        }
+
         public void SetColor(string propertyName, Color color)
         {
             properties[propertyName] = color;

@@ -47,17 +47,20 @@ namespace UnityEngine
 
         /// <summary>
         /// Copies the source rect of the active render target to (destX, destY). Nothing is drawn in the stand-in,
-        /// so the copied pixels are (0, 0, 0, 0).
+        /// so the copied pixels are (0, 0, 0, 0) unless a test gave the target its pixels.
         /// </summary>
         public void ReadPixels(Rect source, int destX, int destY)
         {
+            RenderTexture target = RenderTexture.active;
+            Color[] drawn = target != null ? target.pixels : null;
             for (int y = 0; y < (int)source.height; y++)
             {
                 for (int x = 0; x < (int)source.width; x++)
                 {
                     if (destX + x < width && destY + y < height)
                     {
-                        pixels[Index(destX + x, destY + y)] = new Color(0f, 0f, 0f, 0f);
+                        int from = ((int)source.y + y) * (target != null ? target.width : 0) + (int)source.x + x;
+                        pixels[Index(destX + x, destY + y)] = drawn != null && from < drawn.Length ? drawn[from] : new Color(0f, 0f, 0f, 0f);
                     }
                 }
             }
