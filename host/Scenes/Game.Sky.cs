@@ -80,7 +80,8 @@ namespace Host
             depth.AddComponent<DepthMapGenerator>().depthOnlyShader = Shader.Find("Custom/DepthOnly");
             VisibleObjectManager volume = depth.AddComponent<VisibleObjectManager>();
             volume.useFixedSceneBounds = true;
-            volume.fixedBounds = new Bounds(new Vector3(900f, 10f, 0f), new Vector3(900f, 40f, 900f));
+            // The volume takes fixedBounds.extents as the full size: the yard x 450..1350, y 0..20, z -450..450.
+            volume.fixedBounds = new Bounds(new Vector3(900f, 10f, 0f), new Vector3(1800f, 40f, 1800f));
 
             GameObject splashes = Make.Object("RainSplashes", root.transform);
             splashes.tag = "Rain";
