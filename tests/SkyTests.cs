@@ -59,11 +59,21 @@ public class SkyTests : IDisposable {
         Assert.True(Mathf.Abs(Mathf.DeltaAngle(yaw, cam.transform.eulerAngles.y)) > 5f);
     }
 
-    // 2. A focus button moves the overview camera to its building; while driving the focus goes to the
-    // view target list, and leaving the vehicle brings the overview camera to it.
+    // 2. A notification click and a focus button move the overview camera to their target; while driving
+    // the focus goes to the view target list, and leaving the vehicle brings the overview camera to it.
     [Fact]
-    public void Focus_ButtonOrDriving_BringsTheViewToTheTarget() {
+    public void Focus_NotificationButtonOrDriving_BringsTheViewToTheTarget() {
         StartGame();
+        Click(c => c.Kind == "Button" && c.Text == "Administration");
+        Click(c => c.Kind == "Toggle" && c.Text == "" && c.Rect.height == 32f);
+        Click(c => c.Kind == "Button" && c.Text == "Accept");
+        NextDay(0);
+        const string arrived = "Truck has arrived at the truck stop.";
+        for (int i = 0; i < 1500 && !GUIRecorder.Controls.Any(c => c.Text == arrived); i++) EngineLoop.Step();
+        Click(c => c.Text == arrived);
+        EngineLoop.Step();
+        AssertGround(Find("Truck").transform.position, Orbit());
+
         ClickAfter(c => c.Kind == "Toggle" && c.Text == "Buildings", "btn_rollout");
         EngineLoop.Run(30);
         ClickAfter(c => c.Kind == "Label" && c.Text == "Warehouse", "btn_focus");
