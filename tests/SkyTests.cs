@@ -402,8 +402,9 @@ public class SkyTests : IDisposable {
         Assert.Equal(LightShadows.None, Find("LampLight").GetComponent<Light>().shadows);
     }
 
-    // Rules: rain splashes land on the depth map's surface near the view, sized by the intensity; a point
-    // past a corner of the map is refused; without the visible volume the map covers the view ahead.
+    // Rules: rain splashes land on the depth map's surface near the view, sized by the intensity, and the
+    // streak layers get the intensity and their depths; a point past a corner of the map is refused;
+    // without the visible volume the map covers the view ahead.
     [Fact]
     public void Rain_SplashesLandOnTheDepthMap() {
         StartGame();
@@ -425,6 +426,10 @@ public class SkyTests : IDisposable {
             Assert.InRange(p.size, 0.4f, 0.65f);
             Assert.InRange(Flat(p.position, depth.Origin), 0f, 20f);
         });
+
+        Material streaks = Get<RainScreenFX>().renderer.sharedMaterial;
+        Assert.Equal(0.5f, streaks.GetFloat("_Alpha"));
+        Assert.Equal(new Vector4(0f, 2f, 7f, 17f), streaks.GetVector("_RainDepthStart"));
 
         Matrix4x4 inverse = depth.DepthProjection.inverse;
         Vector3 past = inverse.MultiplyPoint(new Vector3(1.5f, -1.5f, 0f));
