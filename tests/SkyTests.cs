@@ -510,6 +510,7 @@ public class SkyTests : IDisposable {
         Scenes.Register();
         EngineLoop.LoadScene(Scenes.Menu);
         EngineLoop.Run(30);
+        SaveGameManager.Instance.DisableTutorial = true;    // as No to the tutorial: its contract closes the market
         Click(c => c.Kind == "Button" && c.Text == "New game");
         EngineLoop.Run(60);
         Click(c => c.Image == "btn_close");
