@@ -556,6 +556,11 @@ public abstract class VehicleControl : MonoBehaviour, GUIEx.IRolloutElement, IVi
 		// Find location if location is not set.
 		if(null==location)
 		{
+			// Rebuilt here after InvalidateLocationList.
+			if(locationList==null)
+			{
+				locationList = (Location[])FindObjectsOfType(typeof(Location));
+			}
 			for(int i=0;i<locationList.Length;i++)
 			{
 				Location loc = locationList[i];
