@@ -137,7 +137,7 @@ public class VehiclesTests : IDisposable {
     [Fact]
     public void Forklift_ForkTakesEnteringContainer_AndSetsItDownInRackSlot() {
         ForklifterControl forklift = (ForklifterControl)Vehicle("Forklifter");
-        StackHolder rack = InputScript.Find("RackTrigger").GetComponent<RackTrigger>().stackHolder;
+        StackHolder rack = InputScript.Find("Rack").GetComponent<RackTrigger>().stackHolder;
         Logic.ContainerInstance container = new Logic.ContainerInstance(rack.container, 7, 1, null);
         rack.Put(container, 0, 0, 0);
         Transform box = container.ViewTarget.Transform;

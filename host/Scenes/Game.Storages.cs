@@ -6,7 +6,8 @@ namespace Host
     /// <summary>The storages of Main.storageList, one of each type, each with its working area
     /// (Location); the truck stop and the warehouse are owned at the start, the others for sale. The
     /// truck stop and the train depot stack containers and have a transport whose queue holder
-    /// brings and fetches them (Game.Transports.cs); the warehouse only stacks.</summary>
+    /// brings and fetches them (Game.Transports.cs); the warehouse and the rail terminal (under its
+    /// crane, Game.Vehicles.cs) only stack.</summary>
     public sealed partial class GameScene
     {
         private void BuildStorages()
@@ -19,60 +20,14 @@ namespace Host
             AddStack(warehouse, "Stack1", Vector3.zero, 3, 2, 2, dry20, true);
             AddStack(warehouse, "Stack2", new Vector3(10f, 0f, 0f), 3, 2, 2, dry20, false);
 
-            AddStorage(Storage.Type.Transshipment, new Vector3(900f, 0f, 70f), false);
+            Storage railTerminal = AddStorage(Storage.Type.Transshipment, new Vector3(900f, 0f, 70f), false);
+            AddStack(railTerminal, "Stack1", Vector3.zero, 3, 2, 1, dry20, true);
 
             Storage trainDepot = AddStorage(Storage.Type.TrainDepot, new Vector3(930f, 0f, 60f), false);
             AddStack(trainDepot, "Stack1", Vector3.zero, 2, 2, 1, dry40, true);
             AddTrain(trainDepot);
 
             AddStorage(Storage.Type.Port, new Vector3(960f, 0f, 50f), false);
-
-            // Holders to try the vehicles on: a stack and a forklift rack at the warehouse, a stack under the crane.
-            AddStack(storages[1], "Stack1", new Vector3(-6f, 0f, 0f), false);
-            AddStack(storages[1], "Stack2", new Vector3(6f, 0f, 0f), true);
-            AddStack(storages[2], "Stack1", Vector3.zero, false);
-        }
-
-        private Container containerType;
-
-        /// <summary>The 20 ft container: its prefab's pivot at the floor centre, on the Container layer.</summary>
-        private Container ContainerType()
-        {
-            if (containerType == null)
-            {
-                containerType = new Container { name = "Dry20", size = new Vector3(2.5f, 2.6f, 6f) };
-                GameObject visual = Make.Prefab(Make.Object("Dry20"));
-                visual.layer = LayerMask.NameToLayer("Container");
-                visual.AddComponent<Rigidbody>();
-                BoxCollider box = visual.AddComponent<BoxCollider>();
-                box.center = new Vector3(0f, 1.3f, 0f);
-                box.size = containerType.size;
-                containerType.visual = new[] { visual };
-            }
-            return containerType;
-        }
-
-        /// <summary>A 2x2x1 stack holder; a rack has a trigger on the Rack layer for the forklift.</summary>
-        private void AddStack(Storage storage, string name, Vector3 local, bool rack)
-        {
-            GameObject go = Make.Object(name, storage.transform, storage.transform.position + local);
-            StackHolder holder = go.AddComponent<StackHolder>();
-            holder.width = 2;
-            holder.height = 2;
-            holder.length = 1;
-            holder.spacing = new Vector2(0.5f, 1f);
-            holder.heightSpacing = 0.1f;
-            holder.container = ContainerType();
-            if (rack)
-            {
-                GameObject trigger = Make.Object("RackTrigger", go.transform, go.transform.position);
-                trigger.layer = StackHolder.Layer;
-                BoxCollider box = trigger.AddComponent<BoxCollider>();
-                box.isTrigger = true;
-                box.center = new Vector3(1.5f, 2.7f, 0f);
-                box.size = new Vector3(6.5f, 5.6f, 10f);
-                trigger.AddComponent<RackTrigger>().stackHolder = holder;
-            }
         }
 
         /// <summary>A storage named after its type (saves find storages by name).</summary>

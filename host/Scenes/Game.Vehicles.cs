@@ -44,6 +44,14 @@ namespace Host
             Place(forklift, folder, new Vector3(878f, 0f, 30f));
             Storage railTerminal = storages.Find(s => s.type == Storage.Type.Transshipment);
             railTerminal.linkedVehicles = new[] { Place(crane, railTerminal.transform, railTerminal.transform.position) };
+
+            // The warehouse's first stack is a rack the forklift works in: a trigger on the Rack layer around
+            // its 3 x 2 x 2 slots, deep enough that the fork leaves a container before it leaves the rack.
+            Transform stack = storages.Find(s => s.type == Storage.Type.Warehouse).transform.FindChild("Stack1");
+            GameObject rack = Make.Object("Rack", stack, stack.position);
+            Box(rack, new Vector3(9f, 5.6f, 17f), "Rack").isTrigger = true;
+            rack.GetComponent<BoxCollider>().center = new Vector3(3f, 2.7f, 3.5f);
+            rack.AddComponent<RackTrigger>().stackHolder = stack.GetComponent<StackHolder>();
         }
 
         private static VehicleControl Place(VehicleControl prefab, Transform parent, Vector3 position)
@@ -208,7 +216,7 @@ namespace Host
             body.transform.localRotation = Quaternion.Euler(0f, 90f, 0f);
             ContainerHook hook = body.gameObject.AddComponent<ContainerHook>();
             hook.referencedBody = body;
-            hook.containerType = ContainerType();
+            hook.containerType = dry20;
             hook.stillageHighlight = Highlight(root);
         }
 
