@@ -125,7 +125,8 @@ public class ContractsTests : IDisposable {
 
         Assert.Equal(Money(contract.Money), After(finance, contract.FinanceText));
         Assert.Equal(Money(bonus), After(finance, "Container condition bonus (100%)"));
-        Assert.Equal(Money(500000 + contract.Money + bonus), game.Cash.text);
+        // Three day ends, each taking the vehicles' daily costs.
+        Assert.Equal(Money(500000 + contract.Money + bonus - 3 * game.VehicleCosts), game.Cash.text);
         Assert.Empty(game.ActiveContracts);
         Assert.Empty(failures);
     }
@@ -142,12 +143,13 @@ public class ContractsTests : IDisposable {
         Click(Button("Contracts"));
         Click(GUIRecorder.Controls.First(c => c.Image == "btn_remove"));
         Assert.True(Drawn(c => c.Text == "Cancel this contract? You will have to pay a fine."));
-        Assert.Equal(Money(500000), game.Cash.text);
+        int costs = game.VehicleCosts;
+        Assert.Equal(Money(500000 - costs), game.Cash.text);
         Click(Button("Yes"));
         Contract cancelled = accepted.Single(c => !game.ActiveContracts.Contains(c));
         Contract other = game.ActiveContracts.Single();
         Assert.True(cancelled.GetFine() > 0);
-        Assert.Equal(Money(500000 - cancelled.GetFine()), game.Cash.text);
+        Assert.Equal(Money(500000 - costs - cancelled.GetFine()), game.Cash.text);
 
         string abort = LocaMgr.Format("Message.AbortTimer", other.ID, other.GetFine());
         RunUntil(() => Drawn(c => c.Text == abort));
@@ -158,7 +160,7 @@ public class ContractsTests : IDisposable {
         List<string> finance = NextDay();
 
         Assert.Equal(Money(-other.GetFine()), After(finance, other.FinanceText));
-        Assert.Equal(Money(500000 - cancelled.GetFine() - other.GetFine()), game.Cash.text);
+        Assert.Equal(Money(500000 - 2 * costs - cancelled.GetFine() - other.GetFine()), game.Cash.text);
         Assert.False(truck.IsActive);
         Assert.Empty(failures);
     }
