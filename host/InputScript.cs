@@ -8,7 +8,7 @@ namespace Host
 {
     /// <summary>
     /// The input script: one event a line, "&lt;frame&gt; &lt;verb&gt; &lt;arguments&gt;", '#' starts a
-    /// comment. Verbs: key, button, axis, mouse, click, mousebutton, move, where, dump, quit (README).
+    /// comment. Verbs: key, button, axis, mouse, click, mousebutton, move, turn, where, dump, quit (README).
     /// A line's event happens before its frame runs; click presses the left button at its frame and
     /// releases it at the next.
     /// </summary>
@@ -116,6 +116,14 @@ namespace Host
                     string moved = string.Join(" ", a[..^3]);
                     Vector3 position = new Vector3(Float(a[^3]), Float(a[^2]), Float(a[^1]));
                     return () => Move(moved, position);
+                case "turn":
+                    if (a.Length < 2)
+                    {
+                        throw new FormatException("turn needs an object and a heading");
+                    }
+                    string turned = string.Join(" ", a[..^1]);
+                    float heading = Float(a[^1]);
+                    return () => Turn(turned, heading);
                 case "where":
                     Need(a, 1);
                     string name = string.Join(" ", a);
@@ -142,6 +150,17 @@ namespace Host
                 return;
             }
             go.transform.position = position;
+        }
+
+        private static void Turn(string name, float heading)
+        {
+            GameObject go = Find(name);
+            if (go == null)
+            {
+                Console.WriteLine("TURN: no object '" + name + "'");
+                return;
+            }
+            go.transform.rotation = Quaternion.Euler(0f, heading, 0f);
         }
 
         private static void Where(string name)

@@ -223,7 +223,7 @@ namespace Host
         /// <summary>The target slot's highlight: a tinted box, shown by the connector.</summary>
         private static GameObject Highlight(GameObject root)
         {
-            GameObject highlight = Make.Object("Highlight", root.transform);
+            GameObject highlight = Make.Object(root.name + "Highlight", root.transform);
             highlight.AddComponent<Renderer>().sharedMaterial = Make.Material("Particles/Additive");
             highlight.SetActive(false);
             return highlight;
