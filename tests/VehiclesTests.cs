@@ -108,12 +108,8 @@ public class VehiclesTests : IDisposable {
 
         Input.SetAxis("UpDown", -1f);
         EngineLoop.Run(5);
-        float slow = crane.hookMove.joint.targetVelocity.y;
-        Input.SetButton("Turbo", true);
-        EngineLoop.Run(5);
-        Input.SetButton("Turbo", false);
         Input.SetAxis("UpDown", 0f);
-        Assert.True(slow < 0f && crane.hookMove.joint.targetVelocity.y < 3f * slow);
+        Assert.True(crane.hookMove.joint.targetVelocity.y < 0f);
 
         Transform hook = crane.GetComponentInChildren<ContainerHook>().transform;
         hook.position = new Vector3(900.2f, 0f, 70f);
@@ -186,6 +182,59 @@ public class VehiclesTests : IDisposable {
     }
 
     [Fact]
+    public void Tooltip_ShowsTheContainersTask_AMisplacedOneIsReset_AKnockedOneStraightened() {
+        Logic.Contract contract = ArrivedContract(out QueueHolder queue);
+        ContainerObject box = Box(contract, 0);
+        ReacherControl reacher = (ReacherControl)Vehicle("Reacher");
+        game.ControlVehicle(reacher);
+        Transform hook = Place(reacher, box.Position, box.transform.rotation);
+        Press("Connect");
+        reacher.transform.position = new Vector3(837f, 0f, 44f);
+        hook.position = new Vector3(845f, 0f, 50f);
+        EngineLoop.Run(2);
+        Press("Connect");
+        Assert.Equal(Main.DayState.UnfinishedAndMisplaced, game.DayState);
+
+        Hover(box);
+        Assert.Contains(GUIRecorder.Controls, c => c.Text.StartsWith(contract.ID + "\n") && c.Text.EndsWith("Condition: 100%"));
+        Assert.False(GUIRecorder.Controls.First(c => c.Text == "Straighten").Enabled);
+        Click(c => c.Text == "Reset" && c.Enabled);
+        Assert.Same(queue, box.StackHolder);
+
+        box.transform.rotation = Quaternion.Euler(0f, 120f, 0f);
+        reacher.transform.position = new Vector3(827f, 0f, 52f);
+        reacher.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+        Hover(box);
+        Click(c => c.Text == "Straighten" && c.Enabled);
+        Assert.Equal(Quaternion.identity, box.transform.localRotation);
+    }
+
+    [Fact]
+    public void Loop_AContractsContainersUnloadedIntoAStackAndLoadedOntoTheirDeparture_ThePaidContract() {
+        Logic.Contract contract = ArrivedContract(out QueueHolder queue);
+        ReacherControl reacher = (ReacherControl)Vehicle("Reacher");
+        game.ControlVehicle(reacher);
+        StackHolder stack = queue.ParentStorage.StackHolder[0];
+        Carry(reacher, Box(contract, 0), stack, 0, 0, 0);
+        Assert.Contains(GUIRecorder.Controls, c => c.Text == "Unload 20 ft container from Truck: 1 / 2");
+        Carry(reacher, Box(contract, 1), stack, 1, 0, 0);
+        RunUntil(() => game.DayState == Main.DayState.Ok);
+
+        Press("Back");
+        while (game.Day < contract.GetContainerList()[0].Departure.day) NextDay();
+        RunUntil(() => queue.HasTransporterArrived);
+        game.ControlVehicle(reacher);
+        Carry(reacher, Box(contract, 0), queue, 0, 0, 0);
+        Carry(reacher, Box(contract, 1), queue, 0, 0, 1);
+        RunUntil(() => game.DayState == Main.DayState.Ok);
+        Press("Back");
+        List<string> finance = NextDay();
+        int i = finance.IndexOf(contract.FinanceText);
+        Assert.Equal(LocaMgr.Format("Text.Currency", contract.Money), finance[i + 1]);
+        Assert.Empty(game.ActiveContracts);
+    }
+
+    [Fact]
     public void Hook_TakesOnlyAContainerOfItsKind_WithinPositionAndYawTolerance() {
         CraneControl crane = CraneWithContainer(out StackHolder stack, out Logic.ContainerInstance container);
         ContainerHook hook = crane.GetComponentInChildren<ContainerHook>();
@@ -254,6 +303,67 @@ public class VehiclesTests : IDisposable {
         Assert.Equal(expectedName, name);
         hook.ToggleConnection();
         return hook.IsConnected;
+    }
+
+    /// <summary>The first offer accepted and the next day begun, until its truck has brought its containers.</summary>
+    Logic.Contract ArrivedContract(out QueueHolder queue) {
+        Click(c => c.Kind == "Button" && c.Text == "Administration");
+        Click(c => c.Kind == "Toggle" && c.Text == "" && c.Rect.height == 32f);
+        Click(c => c.Text == "Accept");
+        Logic.Contract contract = game.ActiveContracts[0];
+        NextDay();
+        queue = ((Transport)UnityEngine.Object.FindObjectOfType(typeof(StreetTransport))).GetComponentInChildren<QueueHolder>();
+        QueueHolder arriving = queue;
+        RunUntil(() => arriving.HasTransporterArrived);
+        return contract;
+    }
+
+    /// <summary>Next day: the finance window's labels; then the window closed and the sky run to sunrise.</summary>
+    List<string> NextDay() {
+        uint day = game.Day;
+        Click(c => c.Text == "Next day");
+        RunUntil(() => GUIRecorder.Controls.Any(c => c.Kind == "Window" && c.Text == "Finance"));
+        List<string> labels = GUIRecorder.Controls.Where(c => c.Kind == "Label").Select(c => c.Text).ToList();
+        Click(c => c.Image == "btn_close");
+        RunUntil(() => game.Day == day + 1);
+        return labels;
+    }
+
+    /// <summary>With the vehicle, from where the container is to the holder's slot.</summary>
+    static void Carry(VehicleControl vehicle, ContainerObject box, StackHolder target, int x, int y, int z) {
+        Place(vehicle, box.Position, box.transform.rotation);
+        Press("Connect");
+        target.GetWorldTransform(x, y, z, out Vector3 position, out Quaternion rotation);
+        Place(vehicle, position, rotation);
+        Press("Connect");
+        Assert.Same(box.ContainerInstance, target.GetAt(x, y, z));
+    }
+
+    /// <summary>The vehicle there, turned along the container or slot, its hook on the floor centre.</summary>
+    static Transform Place(VehicleControl vehicle, Vector3 position, Quaternion rotation) {
+        vehicle.transform.rotation = rotation;
+        vehicle.transform.position = new Vector3(position.x, 0f, position.z);
+        Transform hook = vehicle.GetComponentInChildren<ContainerHook>().transform;
+        hook.position = position;
+        EngineLoop.Run(2);
+        return hook;
+    }
+
+    /// <summary>The mouse over the container (as the camera sees it after a frame) past the tooltip's delay.</summary>
+    static void Hover(ContainerObject box) {
+        EngineLoop.Step();
+        Vector3 screen = Camera.main.WorldToScreenPoint(box.Position + 1.3f * Vector3.up);
+        Input.SetMousePosition(screen.x, Screen.height - screen.y);
+        EngineLoop.Run(40);
+    }
+
+    static ContainerObject Box(Logic.Contract contract, int index) {
+        return (ContainerObject)contract.GetContainerList()[index].ViewTarget;
+    }
+
+    static void RunUntil(Func<bool> done) {
+        for (int i = 0; i < 20000 && !done(); i++) EngineLoop.Step();
+        Assert.True(done());
     }
 
     /// <summary>The rail terminal bought (its crane comes with it), a container in its stack's first slot,
@@ -329,7 +439,7 @@ public class VehicleRulesTests {
     }
 
     [Fact]
-    public void ComponentControl_RampsAndClampsTheTargetVelocity_ThenZeroesItAndHoldsTheJointWhereItIs() {
+    public void ComponentControl_RampsAndClampsTheTargetVelocity_ZeroesItAndHoldsTheJoint_TurboDoublesTheRamp() {
         Rigidbody carrier = new GameObject("Carrier").AddComponent<Rigidbody>();
         GameObject part = new GameObject("Part");
         part.AddComponent<Rigidbody>();
@@ -357,6 +467,13 @@ public class VehicleRulesTests {
         Assert.Equal(Vector3.zero, joint.targetVelocity);
         Assert.Equal(1f, joint.targetPosition.y);
         Assert.Equal((1f + 1.98f) / 3.96f, control.JointValue, 4);
+
+        // From the hold, Turbo doubles the ramp: change 2 at once, not 1.
+        Input.SetButton("Turbo", true);
+        control.Update(1f, 0.02f);
+        control.FixedUpdate(0.02f);
+        Assert.Equal(0.04f, joint.targetVelocity.y, 4);
+        Assert.Equal(JointDriveMode.Velocity, joint.yDrive.mode);
     }
 
     [Fact]
