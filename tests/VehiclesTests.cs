@@ -155,16 +155,23 @@ public class VehiclesTests : IDisposable {
     }
 
     [Fact]
-    public void Collision_AboveThreshold_DamagesCargoAndWarns_BelowDoesNothing() {
+    public void Collision_AboveThreshold_DamagesCargoPlaysTheCrashAndWarns_BelowDoesNothing() {
         CraneControl crane = CraneWithContainer(out StackHolder stack, out Logic.ContainerInstance container);
         crane.GetComponentInChildren<ContainerHook>().transform.position = new Vector3(900f, 0f, 70f);
         EngineLoop.Run(2);
         Press("Connect");
 
+        // The stand-in prints the sounds played at a point.
+        StringWriter heard = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(heard);
         Collide(crane, container, new Vector3(3f, 1f, 2f));
         Assert.Equal(1f, container.Condition);
         Assert.DoesNotContain(GUIRecorder.Controls, c => c.Text.StartsWith("Careful!"));
+        Assert.Equal("", heard.ToString());
         Collide(crane, container, new Vector3(9f, 0f, 12f));
+        Console.SetOut(console);
+        Assert.Contains("PlayClipAtPoint: crash at (900.0, 0.0, 70.0)", heard.ToString());
         Assert.Equal(0.9f, container.Condition, 4);
         Assert.Contains(GUIRecorder.Controls, c => c.Text == "A container was damaged. Condition: 90%");
         Assert.Contains(GUIRecorder.Controls, c => c.Text.StartsWith("Careful!"));

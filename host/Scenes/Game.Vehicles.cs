@@ -6,7 +6,7 @@ namespace Host
     /// <summary>Vehicles: the player at the wheel with the hook's UI, the vehicle list (the depot that sells
     /// and spawns them, with one prefab of each kind, its vehicle folder and two spawn lots), the placed
     /// vehicles (reach stacker, straddle carrier and forklift in the folder, the crane linked to the rail
-    /// terminal), the driving camera's view targets and the ground the wheels stand on.</summary>
+    /// terminal), the driving camera's view targets and the yard the wheels stand on.</summary>
     public sealed partial class GameScene
     {
         private void BuildVehicles()
@@ -17,9 +17,8 @@ namespace Host
             hookUI.targetScreen = new GUIStyle { fixedWidth = 256f, fixedHeight = 64f, padding = Skins.Offset(8, 8, 8, 8) };
             hookUI.targetMarker = Make.Texture("target_marker", 240, 48);
 
-            // The yard (Street) inside the grass (Ground, a little lower): the wheels ray down onto them.
-            Box(Make.Object("Ground", null, new Vector3(900f, -0.6f, 40f)), new Vector3(600f, 1f, 600f), "Ground");
-            Box(Make.Object("Yard", null, new Vector3(900f, -0.5f, 40f)), new Vector3(200f, 1f, 120f), "Street");
+            // The yard (Street) a little above the terrain (Ground): the wheels ray down onto them.
+            Box(Make.Object("Yard", null, new Vector3(900f, -0.4f, 40f)), new Vector3(200f, 1f, 120f), "Street");
 
             GameObject depot = Make.Object("VehicleList", null, new Vector3(900f, 0f, -20f));
             VehicleList vehicleList = depot.AddComponent<VehicleList>();
