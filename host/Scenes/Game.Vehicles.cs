@@ -18,7 +18,7 @@ namespace Host
             hookUI.targetMarker = Make.Texture("target_marker", 240, 48);
 
             // The yard (Street) a little above the terrain (Ground): the wheels ray down onto them.
-            Box(Make.Object("Yard", null, new Vector3(900f, -0.4f, 40f)), new Vector3(200f, 1f, 120f), "Street");
+            Box(Make.Object("Yard", null, new Vector3(900f, -0.4f, 40f)), new Vector3(200f, 1f, 140f), "Street");
 
             GameObject depot = Make.Object("VehicleList", null, new Vector3(900f, 0f, -20f));
             VehicleList vehicleList = depot.AddComponent<VehicleList>();
