@@ -6,7 +6,8 @@ namespace Host
     /// <summary>The storages of Main.storageList, one of each type, each with its working area
     /// (Location); the truck stop and the warehouse are owned at the start, the others for sale. The
     /// truck stop and the train depot stack containers and have a transport whose queue holder
-    /// brings and fetches them (Game.Transports.cs); the warehouse only stacks.</summary>
+    /// brings and fetches them (Game.Transports.cs); the warehouse and the rail terminal (under its
+    /// crane, Game.Vehicles.cs) only stack.</summary>
     public sealed partial class GameScene
     {
         private void BuildStorages()
@@ -19,7 +20,8 @@ namespace Host
             AddStack(warehouse, "Stack1", Vector3.zero, 3, 2, 2, dry20, true);
             AddStack(warehouse, "Stack2", new Vector3(10f, 0f, 0f), 3, 2, 2, dry20, false);
 
-            AddStorage(Storage.Type.Transshipment, new Vector3(900f, 0f, 70f), false);
+            Storage railTerminal = AddStorage(Storage.Type.Transshipment, new Vector3(900f, 0f, 70f), false);
+            AddStack(railTerminal, "Stack1", Vector3.zero, 3, 2, 1, dry20, true);
 
             Storage trainDepot = AddStorage(Storage.Type.TrainDepot, new Vector3(930f, 0f, 60f), false);
             AddStack(trainDepot, "Stack1", Vector3.zero, 2, 2, 1, dry40, true);
@@ -38,7 +40,7 @@ namespace Host
             storage.description = new BuildingDescription { locaId = type.ToString(), icon = Make.Texture("icon_" + type, 40, 40) };
             storage.transportIcon = Make.Texture("transport_" + type, 40, 40);
             storage.thumbNail = Make.Texture("thumb_" + type, 128, 96);
-            go.AddComponent<Location>();
+            go.AddComponent<Location>().areaSize = new Vector3(30f, 50f, 60f);
             storages.Add(storage);
             return storage;
         }

@@ -1,0 +1,535 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using GUIEx;
+using Host;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The vehicles through the host's in-game scene: a new game is started from the menu, then the player
+/// takes a vehicle, drives it and moves containers with it; input goes in through the stand-in's Input
+/// and motion, which the stand-in's physics does not make, is set on the transforms.
+/// </summary>
+[Collection("Loca")]
+public class VehiclesTests : IDisposable {
+    readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+    readonly List<string> failures = new List<string>();
+    readonly IGameInterface game;
+
+    public VehiclesTests() {
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", folder);
+        EngineLoop.Reset();
+        EngineLoop.Log += (condition, stackTrace, type) => {
+            if (type == LogType.Exception || type == LogType.Error) failures.Add(condition + stackTrace);
+        };
+        Scenes.Register();
+        EngineLoop.LoadScene(Scenes.Menu);
+        EngineLoop.Run(30);
+        Click(c => c.Text == "New game");
+        EngineLoop.Run(60);
+        Click(c => c.Image == "btn_close");
+        game = (IGameInterface)UnityEngine.Object.FindObjectOfType(typeof(Main));
+    }
+
+    public void Dispose() {
+        Assert.Empty(failures);
+        Directory.Delete(folder, true);
+    }
+
+    [Fact]
+    public void TakeControl_ByClickOrRollout_CameraFollows_VehicleUIAndHelp_BackLeaves() {
+        VehicleControl reacher = Vehicle("Reacher");
+        Vector3 screen = Camera.main.WorldToScreenPoint(reacher.transform.position + Vector3.up);
+        Input.SetMousePosition(screen.x, Screen.height - screen.y);
+        EngineLoop.Run(12);
+        Input.SetMouseButton(0, true);
+        EngineLoop.Step();
+        Input.SetMouseButton(0, false);
+        EngineLoop.Run(2);
+        Assert.True(reacher.IsControlled);
+        Assert.Equal(reacher.TPSCamera.position, Camera.main.transform.position);
+        Assert.Contains(GUIRecorder.Controls, c => c.Image == "portrait_Reacher");
+        Assert.Contains(GUIRecorder.Controls, c => c.Kind == "Box" && c.Text == "None");
+        Assert.Contains(GUIRecorder.Controls, c => c.Image == "target_marker");
+        Press(KeyCode.F1);
+        Assert.Contains(GUIRecorder.Controls, c => c.Image == "help_Reacher");
+
+        Press("Back");
+        Assert.False(reacher.IsControlled);
+        Assert.DoesNotContain(GUIRecorder.Controls, c => c.Image == "portrait_Reacher");
+        Click(c => c.Kind == "Toggle" && c.Text == "Vehicles");
+        EngineLoop.Run(25);
+        Click(c => c.Image == "icon_Forklifter");
+        Assert.True(Vehicle("Forklifter").IsControlled);
+        Assert.Contains(GUIRecorder.Controls, c => c.Image == "portrait_Forklifter");
+        Assert.DoesNotContain(GUIRecorder.Controls, c => c.Image == "target_marker");
+    }
+
+    [Fact]
+    public void Drive_AxesGiveTorqueSteerAndBrake_LightsToggle_OffStreetWarns() {
+        WheelVehicleControl forklift = (WheelVehicleControl)Vehicle("Forklifter");
+        game.ControlVehicle(forklift);
+        Input.SetAxis("Vertical", 1f);
+        Input.SetAxis("Horizontal", 1f);
+        EngineLoop.Run(10);
+        // Torque grows 400/s, steer 1 a frame (sign inverted); the wheels get them in the next FixedUpdate.
+        Assert.Equal(72f, forklift.motorizedWheels[0].motorTorque, 3);
+        Assert.Equal(-9f, forklift.steeringWheels[1].steerAngle, 3);
+        Assert.Equal(0f, forklift.steeringWheels[0].motorTorque);
+        // The brake held while uncontrolled is let go at 3/s.
+        Assert.Equal(200f * (1f - 9 * 0.06f), forklift.motorizedWheels[1].brakeTorque, 2);
+        Input.SetAxis("Vertical", 0f);
+        Input.SetAxis("Horizontal", 0f);
+        forklift.GetComponent<Rigidbody>().velocity = 4f * forklift.transform.forward;
+        EngineLoop.Run(30);
+        Input.SetButton("Brake", true);
+        EngineLoop.Run(11);
+        Input.SetButton("Brake", false);
+        Assert.Equal(200f * 10 * 0.012f, forklift.motorizedWheels[0].brakeTorque, 2);
+
+        Light light = forklift.GetComponentInChildren<Light>();
+        Press("Lights");
+        EngineLoop.Run(10);
+        Assert.True(light.enabled && light.intensity > 0f);
+
+        forklift.transform.position = new Vector3(900f, 0f, 150f);
+        EngineLoop.Run(240);
+        Assert.DoesNotContain(GUIRecorder.Controls, c => c.Text == "You left the street.");
+        EngineLoop.Run(15);
+        Assert.Contains(GUIRecorder.Controls, c => c.Text == "You left the street.");
+    }
+
+    [Fact]
+    public void Crane_HookTracesContainer_ConnectPicksItUp_ReleaseStacksIt() {
+        CraneControl crane = CraneWithContainer(out StackHolder stack, out Logic.ContainerInstance container);
+
+        Input.SetAxis("UpDown", -1f);
+        EngineLoop.Run(5);
+        Input.SetAxis("UpDown", 0f);
+        Assert.True(crane.hookMove.joint.targetVelocity.y < 0f);
+
+        Transform hook = crane.GetComponentInChildren<ContainerHook>().transform;
+        hook.position = new Vector3(900.2f, 0f, 70f);
+        EngineLoop.Run(2);
+        // The crosshair moves 30 px for each tolerance (0.75) of offset.
+        GUIRecord box = GUIRecorder.Controls.First(c => c.Kind == "Box" && c.Text == "7-1");
+        GUIRecord crosshair = GUIRecorder.Controls.First(c => c.Image == "target_marker");
+        Assert.Equal(box.Rect.x + 8f, crosshair.Rect.x, 2);
+        Press("Connect");
+        Assert.Equal(0, stack.Count);
+        Assert.Same(hook, container.ViewTarget.Transform.parent);
+
+        hook.position = new Vector3(903f, 0f, 70.3f);
+        EngineLoop.Run(2);
+        Assert.Contains(GUIRecorder.Controls, c => c.Kind == "Box" && c.Text == "Rail terminal: [1,0,0]");
+        Press("Connect");
+        Assert.Same(container, stack.GetAt(1, 0, 0));
+        Assert.Equal(new Vector3(903f, 0f, 70f), container.ViewTarget.Transform.position);
+    }
+
+    [Fact]
+    public void Forklift_ForkTakesEnteringContainer_AndSetsItDownInRackSlot() {
+        ForklifterControl forklift = (ForklifterControl)Vehicle("Forklifter");
+        StackHolder rack = InputScript.Find("Rack").GetComponent<RackTrigger>().stackHolder;
+        Logic.ContainerInstance container = new Logic.ContainerInstance(rack.container, 7, 1, null);
+        rack.Put(container, 0, 0, 0);
+        Transform box = container.ViewTarget.Transform;
+        game.ControlVehicle(forklift);
+
+        // Fork under the container, then both lifted and carried to the next slot, then the fork backs out.
+        forklift.transform.position = box.position + new Vector3(0f, 0.3f, -3.5f);
+        EngineLoop.Run(2);
+        forklift.transform.position += Vector3.up;
+        box.position += Vector3.up;
+        EngineLoop.Run(2);
+        Assert.Equal(0, rack.Count);
+        forklift.transform.position += new Vector3(3f, -1f, 0f);
+        box.position += new Vector3(3f, -1f, 0f);
+        EngineLoop.Run(2);
+        forklift.transform.position += new Vector3(0f, 0f, -4f);
+        EngineLoop.Run(2);
+        Assert.Same(container, rack.GetAt(1, 0, 0));
+    }
+
+    [Fact]
+    public void Collision_AboveThreshold_DamagesCargoPlaysTheCrashAndWarns_BelowDoesNothing() {
+        CraneControl crane = CraneWithContainer(out StackHolder stack, out Logic.ContainerInstance container);
+        crane.GetComponentInChildren<ContainerHook>().transform.position = new Vector3(900f, 0f, 70f);
+        EngineLoop.Run(2);
+        Press("Connect");
+
+        // The stand-in prints the sounds played at a point.
+        StringWriter heard = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(heard);
+        Collide(crane, container, new Vector3(3f, 1f, 2f));
+        Assert.Equal(1f, container.Condition);
+        Assert.DoesNotContain(GUIRecorder.Controls, c => c.Text.StartsWith("Careful!"));
+        Assert.Equal("", heard.ToString());
+        Collide(crane, container, new Vector3(9f, 0f, 12f));
+        Console.SetOut(console);
+        Assert.Contains("PlayClipAtPoint: crash at (900.0, 0.0, 70.0)", heard.ToString());
+        Assert.Equal(0.9f, container.Condition, 4);
+        Assert.Contains(GUIRecorder.Controls, c => c.Text == "A container was damaged. Condition: 90%");
+        Assert.Contains(GUIRecorder.Controls, c => c.Text.StartsWith("Careful!"));
+    }
+
+    [Fact]
+    public void LocationList_Invalidated_IsRebuiltWhenAVehicleLooksForItsLocation() {
+        ReacherControl reacher = (ReacherControl)Vehicle("Reacher");
+        game.ControlVehicle(reacher);
+        EngineLoop.Run(2);
+        VehicleControl.InvalidateLocationList();
+        reacher.transform.position = new Vector3(870f, 0f, 50f);
+        EngineLoop.Run(2);
+        Assert.Equal("Warehouse", reacher.Location.name);
+    }
+
+    [Fact]
+    public void Tooltip_ShowsTheContainersTask_AMisplacedOneIsReset_AKnockedOneStraightened() {
+        Logic.Contract contract = ArrivedContract(out QueueHolder queue);
+        ContainerObject box = Box(contract, 0);
+        ReacherControl reacher = (ReacherControl)Vehicle("Reacher");
+        game.ControlVehicle(reacher);
+        Transform hook = Place(reacher, box.Position, box.transform.rotation);
+        Press("Connect");
+        reacher.transform.position = new Vector3(837f, 0f, 44f);
+        hook.position = new Vector3(845f, 0f, 50f);
+        EngineLoop.Run(2);
+        Press("Connect");
+        Assert.Equal(Main.DayState.UnfinishedAndMisplaced, game.DayState);
+
+        Hover(box);
+        Assert.Contains(GUIRecorder.Controls, c => c.Text.StartsWith(contract.ID + "\n") && c.Text.EndsWith("Condition: 100%"));
+        Assert.False(GUIRecorder.Controls.First(c => c.Text == "Straighten").Enabled);
+        Click(c => c.Text == "Reset" && c.Enabled);
+        Assert.Same(queue, box.StackHolder);
+
+        box.transform.rotation = Quaternion.Euler(0f, 120f, 0f);
+        reacher.transform.position = new Vector3(827f, 0f, 52f);
+        reacher.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+        Hover(box);
+        Click(c => c.Text == "Straighten" && c.Enabled);
+        Assert.Equal(Quaternion.identity, box.transform.localRotation);
+    }
+
+    [Fact]
+    public void Loop_AContractsContainersUnloadedIntoAStackAndLoadedOntoTheirDeparture_ThePaidContract() {
+        Logic.Contract contract = ArrivedContract(out QueueHolder queue);
+        ReacherControl reacher = (ReacherControl)Vehicle("Reacher");
+        game.ControlVehicle(reacher);
+        StackHolder stack = queue.ParentStorage.StackHolder[0];
+        Carry(reacher, Box(contract, 0), stack, 0, 0, 0);
+        Assert.Contains(GUIRecorder.Controls, c => c.Text == "Unload 20 ft container from Truck: 1 / 2");
+        Carry(reacher, Box(contract, 1), stack, 1, 0, 0);
+        RunUntil(() => game.DayState == Main.DayState.Ok);
+
+        Press("Back");
+        while (game.Day < contract.GetContainerList()[0].Departure.day) NextDay();
+        RunUntil(() => queue.HasTransporterArrived);
+        game.ControlVehicle(reacher);
+        Carry(reacher, Box(contract, 0), queue, 0, 0, 0);
+        Carry(reacher, Box(contract, 1), queue, 0, 0, 1);
+        RunUntil(() => game.DayState == Main.DayState.Ok);
+        Press("Back");
+        List<string> finance = NextDay();
+        int i = finance.IndexOf(contract.FinanceText);
+        Assert.Equal(LocaMgr.Format("Text.Currency", contract.Money), finance[i + 1]);
+        Assert.Empty(game.ActiveContracts);
+    }
+
+    [Fact]
+    public void Hook_TakesOnlyAContainerOfItsKind_WithinPositionAndYawTolerance() {
+        CraneControl crane = CraneWithContainer(out StackHolder stack, out Logic.ContainerInstance container);
+        ContainerHook hook = crane.GetComponentInChildren<ContainerHook>();
+        Container other = new Container { name = "Other", size = stack.container.size, visual = stack.container.visual };
+        stack.Put(new Logic.ContainerInstance(other, 7, 2, null), 1, 0, 0);
+        // 0.8 off, 4 degrees off: traced, not taken; the other kind: only the slot above it named; 0.7 and 2
+        // degrees off: taken.
+        Assert.False(TakeAt(hook, new Vector3(900.8f, 0f, 70f), 90f, "7-1"));
+        Assert.False(TakeAt(hook, new Vector3(900f, 0f, 70f), 94f, "7-1"));
+        Assert.False(TakeAt(hook, new Vector3(903f, 0f, 70f), 90f, "Rail terminal: [1,1,0]"));
+        Assert.True(TakeAt(hook, new Vector3(900.7f, 0.7f, 69.3f), 92f, "7-1"));
+        Assert.Equal(1, stack.Count);
+    }
+
+    [Fact]
+    public void Wheels_UncontrolledBrakeFully_TorqueClampsAndDecays_OpposingInputWhileMovingBrakes() {
+        WheelVehicleControl forklift = (WheelVehicleControl)Vehicle("Forklifter");
+        Assert.Equal(200f, forklift.motorizedWheels[0].brakeTorque);
+        game.ControlVehicle(forklift);
+        Input.SetAxis("Vertical", 1f);
+        EngineLoop.Run(30);
+        Assert.Equal(200f, forklift.motorizedWheels[0].motorTorque);
+        Input.SetAxis("Vertical", 0f);
+        EngineLoop.Run(2);
+        Assert.Equal(192f, forklift.motorizedWheels[0].motorTorque, 3);
+        // Standing still without throttle the brake fills at 1/s; against the motion at 10/s.
+        forklift.GetComponent<Rigidbody>().velocity = 4f * forklift.transform.forward;
+        Input.SetAxis("Vertical", -1f);
+        EngineLoop.Run(3);
+        Assert.Equal(200f * (0.04f + 0.4f), forklift.motorizedWheels[0].brakeTorque, 2);
+    }
+
+    [Fact]
+    public void ArmInputs_DriveTheirParts_ModifySwitchesLiftToTiltAndBoomToExtension() {
+        ForklifterControl forklift = (ForklifterControl)Vehicle("Forklifter");
+        game.ControlVehicle(forklift);
+        Input.SetAxis("UpDown", 1f);
+        EngineLoop.Run(3);
+        Assert.True(forklift.forkLift.joint.targetVelocity.y > 0f && forklift.forkLift2.joint.targetVelocity.y > 0f);
+        Assert.Equal(0f, forklift.forkTilt.joint.targetAngularVelocity.x);
+        Input.SetButton("Modify", true);
+        EngineLoop.Run(3);
+        Assert.True(forklift.forkTilt.joint.targetAngularVelocity.x > 0f);
+
+        ReacherControl reacher = (ReacherControl)Vehicle("Reacher");
+        game.ControlVehicle(reacher);
+        Input.SetAxis("LeftRight", 1f);
+        EngineLoop.Run(3);
+        Assert.True(reacher.extractor.joint.targetVelocity.z > 0f && reacher.side.joint.targetVelocity.x > 0f);
+        Assert.Equal(Vector3.zero, reacher.rotator.joint.targetAngularVelocity);
+        Input.SetButton("Modify", false);
+        EngineLoop.Run(3);
+        Assert.True(reacher.rotator.joint.targetAngularVelocity.x > 0f && reacher.hand.joint.targetAngularVelocity.y > 0f);
+
+        SaddleCarrierControl carrier = (SaddleCarrierControl)Vehicle("SaddleCarrier");
+        game.ControlVehicle(carrier);
+        EngineLoop.Run(3);
+        Assert.True(carrier.hookUpDown.joint.targetVelocity.y > 0f && carrier.hookLeftRight.joint.targetVelocity.x > 0f);
+    }
+
+    /// <summary>Traces with the hook at that pose, then connects: whether it took the container.</summary>
+    static bool TakeAt(ContainerHook hook, Vector3 position, float yaw, string expectedName) {
+        hook.transform.position = position;
+        hook.transform.rotation = Quaternion.Euler(0f, yaw, 0f);
+        Assert.True(hook.Trace(out Vector4 offset, out string name));
+        Assert.Equal(expectedName, name);
+        hook.ToggleConnection();
+        return hook.IsConnected;
+    }
+
+    /// <summary>The first offer accepted and the next day begun, until its truck has brought its containers.</summary>
+    Logic.Contract ArrivedContract(out QueueHolder queue) {
+        Click(c => c.Kind == "Button" && c.Text == "Administration");
+        Click(c => c.Kind == "Toggle" && c.Text == "" && c.Rect.height == 32f);
+        Click(c => c.Text == "Accept");
+        Logic.Contract contract = game.ActiveContracts[0];
+        NextDay();
+        queue = ((Transport)UnityEngine.Object.FindObjectOfType(typeof(StreetTransport))).GetComponentInChildren<QueueHolder>();
+        QueueHolder arriving = queue;
+        RunUntil(() => arriving.HasTransporterArrived);
+        return contract;
+    }
+
+    /// <summary>Next day: the finance window's labels; then the window closed and the sky run to sunrise.</summary>
+    List<string> NextDay() {
+        uint day = game.Day;
+        Click(c => c.Text == "Next day");
+        RunUntil(() => GUIRecorder.Controls.Any(c => c.Kind == "Window" && c.Text == "Finance"));
+        List<string> labels = GUIRecorder.Controls.Where(c => c.Kind == "Label").Select(c => c.Text).ToList();
+        Click(c => c.Image == "btn_close");
+        RunUntil(() => game.Day == day + 1);
+        return labels;
+    }
+
+    /// <summary>With the vehicle, from where the container is to the holder's slot.</summary>
+    static void Carry(VehicleControl vehicle, ContainerObject box, StackHolder target, int x, int y, int z) {
+        Place(vehicle, box.Position, box.transform.rotation);
+        Press("Connect");
+        target.GetWorldTransform(x, y, z, out Vector3 position, out Quaternion rotation);
+        Place(vehicle, position, rotation);
+        Press("Connect");
+        Assert.Same(box.ContainerInstance, target.GetAt(x, y, z));
+    }
+
+    /// <summary>The vehicle there, turned along the container or slot, its hook on the floor centre.</summary>
+    static Transform Place(VehicleControl vehicle, Vector3 position, Quaternion rotation) {
+        vehicle.transform.rotation = rotation;
+        vehicle.transform.position = new Vector3(position.x, 0f, position.z);
+        Transform hook = vehicle.GetComponentInChildren<ContainerHook>().transform;
+        hook.position = position;
+        EngineLoop.Run(2);
+        return hook;
+    }
+
+    /// <summary>The mouse over the container (as the camera sees it after a frame) past the tooltip's delay.</summary>
+    static void Hover(ContainerObject box) {
+        EngineLoop.Step();
+        Vector3 screen = Camera.main.WorldToScreenPoint(box.Position + 1.3f * Vector3.up);
+        Input.SetMousePosition(screen.x, Screen.height - screen.y);
+        EngineLoop.Run(40);
+    }
+
+    static ContainerObject Box(Logic.Contract contract, int index) {
+        return (ContainerObject)contract.GetContainerList()[index].ViewTarget;
+    }
+
+    static void RunUntil(Func<bool> done) {
+        for (int i = 0; i < 20000 && !done(); i++) EngineLoop.Step();
+        Assert.True(done());
+    }
+
+    /// <summary>The rail terminal bought (its crane comes with it), a container in its stack's first slot,
+    /// the player in the crane.</summary>
+    CraneControl CraneWithContainer(out StackHolder stack, out Logic.ContainerInstance container) {
+        Click(c => c.Text == "Rail terminal");
+        Click(c => c.Text == "Buy");
+        Click(c => c.Text == "Yes");
+        EngineLoop.Run(2);
+        CraneControl crane = (CraneControl)Vehicle("Crane");
+        stack = crane.Location.StackHolder[0];
+        container = new Logic.ContainerInstance(stack.container, 7, 1, null);
+        stack.Put(container, 0, 0, 0);
+        game.ControlVehicle(crane);
+        return crane;
+    }
+
+    /// <summary>One collision with a contact on the vehicle's body, sent to the vehicle and its cargo.</summary>
+    static void Collide(VehicleControl vehicle, Logic.ContainerInstance cargo, Vector3 velocity) {
+        Collision collision = new Collision(new[] { new ContactPoint(vehicle.transform.position, vehicle.GetComponent<BoxCollider>()) }, velocity);
+        Send(vehicle, "OnCollisionEnter", collision);
+        Send((Component)cargo.ViewTarget, "OnCollisionEnter", collision);
+        EngineLoop.Run(2);
+    }
+
+    static void Send(Component target, string message, object argument) {
+        for (Type type = target.GetType(); type != null; type = type.BaseType) {
+            MethodInfo method = type.GetMethod(message, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+            if (method != null) {
+                method.Invoke(target, new[] { argument });
+                return;
+            }
+        }
+    }
+
+    static VehicleControl Vehicle(string name) {
+        return InputScript.Find(name).GetComponent<VehicleControl>();
+    }
+
+    static void Press(string button) {
+        Input.SetButton(button, true);
+        EngineLoop.Step();
+        Input.SetButton(button, false);
+        EngineLoop.Run(2);
+    }
+
+    static void Press(KeyCode key) {
+        Input.SetKey(key, true);
+        EngineLoop.Step();
+        Input.SetKey(key, false);
+        EngineLoop.Run(2);
+    }
+
+    static void Click(Func<GUIRecord, bool> match) {
+        Vector2 center = GUIRecorder.Controls.First(match).Center;
+        Input.SetMousePosition(center.x, center.y);
+        Input.SetMouseButton(0, true);
+        EngineLoop.Step();
+        Input.SetMouseButton(0, false);
+        EngineLoop.Step();
+    }
+}
+
+/// <summary>
+/// The rules under the vehicle jobs on objects made here: outside a scene a component's Awake runs when
+/// its object is first active, so the settings are made on an inactive object first.
+/// </summary>
+[Collection("Loca")]
+public class VehicleRulesTests {
+    public VehicleRulesTests() {
+        EngineLoop.Reset();
+        new GameObject("GameConfig").AddComponent<GameConfig>();
+    }
+
+    [Fact]
+    public void ComponentControl_RampsAndClampsTheTargetVelocity_ZeroesItAndHoldsTheJoint_TurboDoublesTheRamp() {
+        Rigidbody carrier = new GameObject("Carrier").AddComponent<Rigidbody>();
+        GameObject part = new GameObject("Part");
+        part.AddComponent<Rigidbody>();
+        ConfigurableJoint joint = part.AddComponent<ConfigurableJoint>();
+        joint.connectedBody = carrier;
+        joint.yMotion = ConfigurableJointMotion.Limited;
+        joint.linearLimit.limit = 2f;
+        Vehicle.ComponentControl control = new Vehicle.ComponentControl { joint = joint, acceleration = 50f, velocity = 0.1f };
+        float[] expected = { 0.02f, 0.06f, 0.1f };
+        foreach (float velocity in expected) {
+            control.Update(1f, 0.02f);
+            control.FixedUpdate(0.02f);
+            Assert.Equal(velocity, joint.targetVelocity.y, 4);
+        }
+        Assert.Equal(JointDriveMode.Velocity, joint.yDrive.mode);
+
+        carrier.transform.position = new Vector3(0f, 1f, 0f);
+        int steps = 0;
+        while (joint.yDrive.mode == JointDriveMode.Velocity && steps++ < 100) {
+            control.Update(0f, 0.02f);
+            control.FixedUpdate(0.02f);
+        }
+        // change = -v / 0.7 a step until below 0.1: v is below 0.07 after 13 steps, held in the 14th.
+        Assert.Equal(14, steps);
+        Assert.Equal(Vector3.zero, joint.targetVelocity);
+        Assert.Equal(1f, joint.targetPosition.y);
+        Assert.Equal((1f + 1.98f) / 3.96f, control.JointValue, 4);
+
+        // From the hold, Turbo doubles the ramp: change 2 at once, not 1.
+        Input.SetButton("Turbo", true);
+        control.Update(1f, 0.02f);
+        control.FixedUpdate(0.02f);
+        Assert.Equal(0.04f, joint.targetVelocity.y, 4);
+        Assert.Equal(JointDriveMode.Velocity, joint.yDrive.mode);
+    }
+
+    [Fact]
+    public void StackHolder_SlotPositions_FillOrder_PutRefusals_AndRemovalCompactsTheColumn() {
+        StackHolder holder = Holder(2, 3, 2);
+        Assert.True((new Vector3(3f, 2.9f, 7f) - holder.GetLocalPosition(1, 1, 1)).magnitude < 1e-5f);
+        Logic.ContainerInstance[] c = new Logic.ContainerInstance[4];
+        int[][] order = { new[] { 0, 0, 0 }, new[] { 1, 0, 0 }, new[] { 0, 0, 1 }, new[] { 1, 0, 1 } };
+        for (int i = 0; i < 4; i++) {
+            c[i] = new Logic.ContainerInstance(holder.container, 9, i, null);
+            Assert.True(holder.FindEmpty(out int x, out int y, out int z));
+            Assert.Equal(order[i], new[] { x, y, z });
+            Assert.True(holder.Put(c[i], x, y, z));
+        }
+        Assert.False(holder.Put(c[0], 0, 1, 0));
+        Assert.False(holder.Put(new Logic.ContainerInstance(holder.container, 9, 9, null), 0, 0, 0));
+        Assert.True(holder.FindEmpty(out int ex, out int ey, out int ez));
+        Assert.Equal(new[] { 0, 1, 0 }, new[] { ex, ey, ez });
+
+        // Column (1,*,0): [B, D, -] after moving D on top of B; removing B lets D down.
+        Assert.True(holder.Remove(c[3]));
+        Assert.True(holder.Put(c[3], 1, 1, 0));
+        Assert.True(holder.GetFreeStackPosition(holder.transform.TransformPoint(new Vector3(3.4f, 0f, 0.2f)), out int fx, out int fy, out int fz));
+        Assert.Equal(new[] { 1, 2, 0 }, new[] { fx, fy, fz });
+        Assert.True(holder.Remove(c[1]));
+        Assert.Same(c[3], holder.GetAt(1, 0, 0));
+        Assert.Null(holder.GetAt(1, 1, 0));
+        Assert.Equal(holder.GetLocalPosition(1, 0, 0), c[3].ViewTarget.Transform.localPosition);
+        Assert.Equal(3, holder.Count);
+        Assert.False(holder.Remove(c[1]));
+    }
+
+    /// <summary>A holder of 20 ft containers at (10, 0, 20): pitch 3 x 2.7 x 7 above a 0.2 offset.</summary>
+    static StackHolder Holder(int width, int height, int length) {
+        GameObject visual = new GameObject("Dry20");
+        visual.AddComponent<Rigidbody>();
+        EngineLoop.MakePrefab(visual);
+        GameObject go = new GameObject("Stack");
+        go.SetActive(false);
+        go.transform.position = new Vector3(10f, 0f, 20f);
+        StackHolder holder = go.AddComponent<StackHolder>();
+        holder.width = width;
+        holder.height = height;
+        holder.length = length;
+        holder.spacing = new Vector2(0.5f, 1f);
+        holder.heightOffset = 0.2f;
+        holder.heightSpacing = 0.1f;
+        holder.container = new Container { name = "Dry20", size = new Vector3(2.5f, 2.6f, 6f), visual = new[] { visual } };
+        go.SetActive(true);
+        return holder;
+    }
+}
