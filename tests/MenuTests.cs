@@ -58,7 +58,7 @@ public class MenuTests : IDisposable {
         Click(c => c.Image == "btn_focus" && Math.Abs(c.Rect.y - row) < 20f);
         Click("Menu");
         Click("Save game");
-        string date = Game.Date;
+        string date = Game.Date, cash = Game.Cash.text;
         uint contract = Game.ActiveContracts.Single().ID;
         List<string> quests = QuestTexts();
         Vector3 cameraPosition = Camera.main.transform.position;
@@ -68,7 +68,7 @@ public class MenuTests : IDisposable {
         Assert.False(Has("Window", "Welcome"));
         Assert.Empty(TutorTexts());
         Assert.Equal(date, Game.Date);
-        Assert.True(Has("Box", "$490,000"));
+        Assert.True(Has("Box", cash));
         Assert.True(RailTerminal.enabled);
         Assert.Equal(contract, Game.ActiveContracts.Single().ID);
         Assert.NotEmpty(quests);

@@ -29,7 +29,10 @@ public class VehiclesTests : IDisposable {
         EngineLoop.LoadScene(Scenes.Menu);
         EngineLoop.Run(30);
         Click(c => c.Text == "New game");
-        EngineLoop.Run(60);
+        while (UnityEngine.Object.FindObjectOfType(typeof(Main)) == null) EngineLoop.Step();
+        // The tutorial runs (its hints are heard), without its contract, which would close the market.
+        ((CustomContract)UnityEngine.Object.FindObjectOfType(typeof(CustomContract))).enabled = false;
+        EngineLoop.Run(40);
         Click(c => c.Image == "btn_close");
         game = (IGameInterface)UnityEngine.Object.FindObjectOfType(typeof(Main));
     }
