@@ -213,6 +213,11 @@ public class MenuTests : IDisposable {
         StackHolder stack = Find<StackHolder>("Stack1", "TruckStop");
         Holder(moved).Remove(moved.ContainerInstance);
         Assert.True(stack.Put(moved.ContainerInstance, 1, 0, 0));
+        // The reach stacker driven off its lot with its boom raised, as physics would.
+        VehicleControl reacher = Find<VehicleControl>("Reacher");
+        reacher.transform.position = new Vector3(850f, 0f, 36f);
+        reacher.transform.rotation = Quaternion.Euler(0f, 30f, 0f);
+        reacher.GetComponentsInChildren<ConfigurableJoint>()[0].transform.localPosition += new Vector3(0f, 1.5f, 0f);
         EngineLoop.Run(2);
         List<string> before = State();
 
@@ -324,7 +329,7 @@ public class MenuTests : IDisposable {
     }
 
     /// <summary>What a save keeps, as seen in the scene: storages and holders, every container's slot and
-    /// place, the transports, the contracts with their quest lines, the camera, day and cash.</summary>
+    /// place, the vehicles' parts, the transports, the contracts with their quest lines, the camera, day and cash.</summary>
     static List<string> State() {
         List<string> state = new List<string> { Game.Date, Game.Cash.text, Camera.main.transform.position.ToString() };
         foreach (Storage storage in All<Storage>()) state.Add(storage.name + " " + storage.enabled);
@@ -336,6 +341,9 @@ public class MenuTests : IDisposable {
             state.Add(container.name + " " + container.ContainerInstance.ContractId + "/" + container.ContainerInstance.ContractIndex
                 + " in " + PathOf(holder.transform) + " " + x + "," + y + "," + z + " at " + container.transform.position);
         }
+        foreach (VehicleControl vehicle in All<VehicleControl>())
+            foreach (Transform part in vehicle.GetComponentsInChildren<Transform>())
+                state.Add(PathOf(part) + " " + part.localPosition + " " + part.localRotation.eulerAngles);
         foreach (Transport transport in All<Transport>())
             state.Add(transport.name + " " + transport.IsActive + " " + transport.HasArrived + " " + transport.transform.position);
         foreach (Logic.Contract contract in Game.ActiveContracts) state.Add("active " + contract.ID);
