@@ -150,7 +150,8 @@ namespace Host
             Console.WriteLine(go == null
                 ? "WHERE: no object '" + name + "'"
                 : "WHERE: " + name + " " + go.transform.position + " rotation " + go.transform.eulerAngles
-                    + (go.activeInHierarchy ? " active" : " inactive"));
+                    + (go.activeInHierarchy ? " active" : " inactive")
+                    + (go.light == null ? "" : go.light.enabled ? " light on" : " light off"));
         }
 
         /// <summary>The first object of that name in the scene, inactive ones included (templates not).</summary>

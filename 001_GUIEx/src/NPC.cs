@@ -154,6 +154,7 @@ public class NPC : MonoBehaviour {
 					// Let's move on!
 					targetNPC = null;
 					waitForNPC = false;
+					PickRandomPosition();
 				}
 
 			}
@@ -243,11 +244,10 @@ public class NPC : MonoBehaviour {
 					other.waitForNPC = true;
 					other.targetNPC = this;
 					// An empty path fails the range check in Update, so the partner stands still
-					// until its new path arrives.
+					// until the talk ends.
 					other.path = new Vector3[] {};
 					other.pathIndex = 0;
 					other.targetSpeed = 0.0f;
-					other.PickRandomPosition();
 				}
 			}
 		}

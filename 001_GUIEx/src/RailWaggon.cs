@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The body sits between the front and rear axle movers. The base-class movement hooks do nothing
-/// here.
+/// The body sits between the front and rear axle movers, which the movement hooks move along the
+/// track.
 /// </summary>
 public class RailWaggon : SegmentMover
 {
@@ -22,22 +22,33 @@ public class RailWaggon : SegmentMover
 
 	protected override void OnStart(float distance)
 	{
-
+		// A loaded distance is replayed as one move from the current distance.
+		if (distance > 0.0f)
+		{
+			OnMove(distance - Distance);
+		}
 	}
 	
 	protected override void SetEnabled(bool enabled)
 	{
-		
+		// Each enable puts both axles back where they first stood on the track.
+		if (enabled && null != track)
+		{
+			front.Initialize(track);
+			rear.Initialize(track);
+		}
 	}
 	
 	protected override bool OnMove(float deltaMove)
 	{
-		return true;
+		bool frontMoved = front.Move(deltaMove);
+		return rear.Move(deltaMove) && frontMoved;
 	}
 
 	protected override void OnInvalidateTrack()
 	{
-
+		front.Reset();
+		rear.Reset();
 	}
 	
 	protected override void OnUpdateTransform()

@@ -148,7 +148,7 @@ public class TruckEngine : SegmentMover
 
 	public override void SetToDistance(float distance)
 	{
-		float deltaMove = trackDistance - distance;
+		float deltaMove = distance - trackDistance;
 		OnMove(deltaMove);
 	}
 

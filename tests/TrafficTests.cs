@@ -1,0 +1,332 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Host;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Traffic: the town cars, walkers and street lights of the host's in-game scene, then the rules of
+/// tracks, the street graph and the transports' stops, on small scenes of their own.
+/// </summary>
+[Collection("Loca")]
+public class TrafficTests : IDisposable
+{
+    readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+    readonly List<string> failures = new List<string>();
+
+    public void Dispose()
+    {
+        if (Directory.Exists(folder))
+        {
+            Directory.Delete(folder, true);
+        }
+    }
+
+    void LoadGame()
+    {
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", folder);
+        EngineLoop.Reset();
+        EngineLoop.Log += (condition, stackTrace, type) => { if (type != LogType.Log) failures.Add(type + ": " + condition); };
+        Scenes.Register();
+        EngineLoop.LoadScene(Scenes.Game);
+        EngineLoop.Step();
+    }
+
+    void Load(Action build)
+    {
+        EngineLoop.Reset();
+        EngineLoop.Log += (condition, stackTrace, type) => { if (type != LogType.Log) failures.Add(type + ": " + condition); };
+        EngineLoop.RegisterScene("Traffic", build);
+        EngineLoop.LoadScene("Traffic");
+    }
+
+    static GameObject Find(string name) => InputScript.Find(name);
+
+    static void Near(Vector3 expected, Vector3 actual, float tolerance = 1e-3f) =>
+        Assert.True((expected - actual).magnitude < tolerance, expected + " != " + actual);
+
+    static T Piece<T>(Transform parent, Vector3 position, float heading, float length, float angle = 0f, float speed = 1f) where T : Segment
+    {
+        GameObject go = new GameObject("Piece");
+        go.transform.parent = parent;
+        go.transform.position = position;
+        go.transform.rotation = Quaternion.Euler(0f, heading, 0f);
+        T segment = go.AddComponent<T>();
+        segment.length = length;
+        segment.angle = angle;
+        segment.speed = speed;
+        return segment;
+    }
+
+    [Fact]
+    public void TownCars_DriveTheirRoutesOnTheRightHandLane()
+    {
+        LoadGame();
+        Node[] nodes = (Node[])UnityEngine.Object.FindObjectsOfType(typeof(Node));
+        int onLane = 0;
+        foreach (string name in new[] { "TownCar1", "TownCar2" })
+        {
+            Transform car = Find(name).transform;
+            float driven = 0f;
+            for (int frame = 0; frame < 3000; frame++)
+            {
+                Vector3 before = car.position;
+                EngineLoop.Step();
+                float step = (car.position - before).magnitude;
+                driven += step;
+                // Mid-street, away from corners and end points: a quarter of the width (2) right of the centre line.
+                foreach (Node node in nodes)
+                {
+                    foreach (Node other in node.connections)
+                    {
+                        Vector3 along = (other.Position - node.Position).normalized;
+                        float t = Vector3.Dot(car.position - node.Position, along);
+                        Vector3 offset = car.position - node.Position - along * t;
+                        if (step > 0.05f && t > 15f && t < Vector3.Distance(node.Position, other.Position) - 15f && offset.magnitude < 5f)
+                        {
+                            Assert.InRange(offset.magnitude, 1f, 3f);
+                            Assert.True(Vector3.Dot(offset, car.right) > 0f, name + " left of the centre at " + car.position);
+                            onLane++;
+                        }
+                    }
+                }
+            }
+            Assert.True(driven > 200f, name + " drove " + driven);
+        }
+        Assert.True(onLane > 100, "frames on a lane: " + onLane);
+        Assert.Empty(failures);
+    }
+
+    [Fact]
+    public void Walkers_WalkChatAndWalkOn()
+    {
+        LoadGame();
+        Transform walker = Find("Walker1").transform;
+        Animation animation = walker.GetComponent<Animation>();
+        Vector3? talkedAt = null;
+        float afterTalk = 0f;
+        for (int frame = 0; frame < 20000 && afterTalk < 10f; frame++)
+        {
+            EngineLoop.Step();
+            if (animation["idle_speak"].weight > 0f)
+            {
+                talkedAt = walker.position;
+            }
+            else if (talkedAt.HasValue)
+            {
+                afterTalk = Vector3.Distance(talkedAt.Value, walker.position);
+            }
+        }
+        Assert.True(talkedAt.HasValue, "no talk");
+        Assert.True(afterTalk >= 10f, "stood after the talk");
+        Assert.Empty(failures);
+    }
+
+    [Fact]
+    public void StreetLights_SwitchOnAtNightAndOffByDay()
+    {
+        LoadGame();
+        Light lamp = Find("LampLight0").light;
+        EngineLoop.Run(10);
+        Assert.False(lamp.enabled);
+        EngineLoop.Run(4500);
+        Assert.True(lamp.enabled);
+        ((Skydome)UnityEngine.Object.FindObjectOfType(typeof(Skydome))).FastForward(Skydome.DayTime.Sunrise, null);
+        EngineLoop.Run(500);
+        Assert.False(lamp.enabled);
+        Assert.Empty(failures);
+    }
+
+    /// <summary>A line of 10 along z, then a right turn of 90 degrees (radius 20, half speed); read
+    /// from its start, and the curve alone read from its end.</summary>
+    [Fact]
+    public void SegmentTrack_InterpolatesLinesAndCurvesInBothDirections()
+    {
+        SegmentTrack track = null, backwards = null;
+        Segment curve = null;
+        Load(() =>
+        {
+            GameObject root = new GameObject("Track");
+            Piece<StreetSegment>(root.transform, Vector3.zero, 0f, 10f);
+            curve = Piece<StreetSegment>(root.transform, new Vector3(0f, 0f, 10f), 0f, 10f * Mathf.PI, 90f, 0.5f);
+            track = root.AddComponent<StreetPath>();
+            GameObject back = new GameObject("Back");
+            back.transform.position = new Vector3(20f, 0f, 30f);
+            Piece<StreetSegment>(back.transform, new Vector3(0f, 0f, 10f), 0f, 10f * Mathf.PI, 90f);
+            backwards = back.AddComponent<StreetPath>();
+        });
+        Near(new Vector3(20f, 0f, 30f), curve.CalcEndPosition());
+        Near(new Vector3(20f, 0f, 10f), curve.CalculateArcCenter());
+        Assert.Equal(10f + 10f * Mathf.PI, track.Length, 3);
+
+        float distance = 5f;
+        int hint = -1;
+        Assert.True(track.QueryPosition(ref distance, ref hint, out Vector3 position, out float heading, out float speed));
+        Near(new Vector3(0f, 0f, 5f), position);
+        Assert.Equal(0f, heading, 3);
+        Assert.Equal(0.75f, speed, 3);
+        Assert.Equal(0, hint);
+
+        distance = 10f + 5f * Mathf.PI;
+        Assert.True(track.QueryPosition(ref distance, ref hint, out position, out heading, out speed));
+        Near(new Vector3(5.858f, 0f, 24.142f), position);
+        Assert.Equal(45f, heading, 3);
+        Assert.Equal(1, hint);
+
+        distance = 5f * Mathf.PI;
+        hint = -1;
+        Assert.True(backwards.QueryPosition(ref distance, ref hint, out position, out heading, out speed));
+        Near(new Vector3(5.858f, 0f, 24.142f), position);
+        Near(Quaternion.Euler(0f, 225f, 0f) * Vector3.forward, Quaternion.Euler(0f, heading, 0f) * Vector3.forward);
+
+        distance = track.Length;
+        Assert.False(track.QueryPosition(ref distance, ref hint, out position, out heading, out speed));
+        Assert.Equal(-1, hint);
+        Assert.Equal(10f, track.FindDistance(new Vector3(0.5f, 0f, 10f), out hint), 3);
+    }
+
+    /// <summary>A to C: the short way by B (right-hand lane, width 8) rather than by D; a network whose
+    /// end points are not linked gives back the car's position.</summary>
+    [Fact]
+    public void StreetNetwork_FindsTheShortestRouteWithAStar()
+    {
+        StreetNetwork network = null, broken = null;
+        Load(() =>
+        {
+            network = new GameObject("Streets").AddComponent<StreetNetwork>();
+            Node a = Street(network, new Vector3(0f, 0f, 0f)), b = Street(network, new Vector3(0f, 0f, 10f));
+            Node c = Street(network, new Vector3(10f, 0f, 10f)), d = Street(network, new Vector3(-50f, 0f, 50f));
+            a.connections = new[] { b, d };
+            b.connections = new[] { c };
+            c.connections = new[] { d };
+            End(network, new Vector3(0f, 0f, -10f), a);
+            End(network, new Vector3(20f, 0f, 10f), c);
+            broken = new GameObject("Broken").AddComponent<StreetNetwork>();
+            End(broken, new Vector3(100f, 0f, 0f), Street(broken, new Vector3(100f, 0f, 10f)));
+            End(broken, new Vector3(200f, 0f, 0f), Street(broken, new Vector3(200f, 0f, 10f)));
+        });
+        Vector3[] route = network.FindRandomPath(new Vector3(0f, 0f, -9f));
+        Assert.Equal(5, route.Length);
+        Near(new Vector3(0f, 0f, -10f), route[0]);
+        Near(new Vector3(2f, 0f, 0f), route[1]);
+        Near(new Vector3(1.414f, 0f, 8.586f), route[2]);
+        Near(new Vector3(10f, 0f, 8f), route[3]);
+        Near(new Vector3(20f, 0f, 10f), route[4]);
+
+        Vector3 here = new Vector3(101f, 0f, 0f);
+        Assert.Equal(new[] { here }, broken.FindRandomPath(here));
+    }
+
+    static Node Street(StreetNetwork network, Vector3 position)
+    {
+        GameObject go = new GameObject("Node");
+        go.transform.parent = network.transform;
+        go.transform.position = position;
+        return go.AddComponent<Node>();
+    }
+
+    static void End(StreetNetwork network, Vector3 position, Node node)
+    {
+        GameObject go = new GameObject("End");
+        go.transform.parent = network.transform;
+        go.transform.position = position;
+        go.AddComponent<EndPoint>().connection = node;
+    }
+
+    /// <summary>A truck at speed 50 stopping at the start of the second piece (400): it slows inside
+    /// the brake window, never below the 1 % creep, stops exactly there and can be set back.</summary>
+    [Fact]
+    public void StreetTransport_BrakesToItsWaitingSegment()
+    {
+        StreetTransport truck = null;
+        TruckEngine engine = null;
+        Load(() =>
+        {
+            GameObject road = new GameObject("Road");
+            Piece<StreetSegment>(road.transform, Vector3.zero, 0f, 400f);
+            Piece<StreetSegment>(road.transform, new Vector3(0f, 0f, 400f), 0f, 100f);
+            StreetPath path = road.AddComponent<StreetPath>();
+            GameObject go = new GameObject("Truck");
+            truck = go.AddComponent<StreetTransport>();
+            truck.waitAtSegment = 1;
+            engine = go.AddComponent<TruckEngine>();
+            engine.track = path;
+        });
+        bool arrived = false;
+        truck.SetActive(true, true, 0f, (t, active) => arrived = active);
+        float last = float.MaxValue;
+        for (int frame = 0; frame < 2000 && !arrived; frame++)
+        {
+            EngineLoop.Step();
+            if (!arrived)
+            {
+                Assert.True(engine.Speed <= last + 1e-4f && engine.Speed >= 0.5f, "speed " + engine.Speed + " after " + last);
+                last = engine.Speed;
+            }
+        }
+        Assert.True(arrived);
+        Assert.True(last < 1f);
+        Assert.True(truck.HasArrived);
+        Assert.Equal(400f, engine.Distance, 4);
+        Near(new Vector3(0f, 0f, 400f), truck.transform.position, 0.02f);
+        engine.SetToDistance(390f);
+        Assert.Equal(390f, engine.Distance, 4);
+        Assert.Empty(failures);
+    }
+
+    /// <summary>A waggon whose axles stand 10 apart on a straight piece runs through a curve to its
+    /// waiting distance on the next straight: both axles move alike, the body sits between them facing
+    /// the front one, the wheels turn with the distance.</summary>
+    [Fact]
+    public void TrainTransport_StopsAtItsWaitingDistanceWithTheWaggonOnItsAxles()
+    {
+        TrainTransport train = null;
+        RailWaggon waggon = null;
+        Transform wheel = null;
+        Load(() =>
+        {
+            GameObject rails = new GameObject("Rails");
+            Piece<RailSegment>(rails.transform, Vector3.zero, 0f, 100f);
+            Segment curve = Piece<RailSegment>(rails.transform, new Vector3(0f, 0f, 100f), 0f, 25f * Mathf.PI, 90f);
+            Piece<RailSegment>(rails.transform, curve.CalcEndPosition(), 90f, 300f);
+            Railtrack track = rails.AddComponent<Railtrack>();
+            GameObject go = new GameObject("Train");
+            go.transform.position = new Vector3(0f, 0f, 7f);
+            train = go.AddComponent<TrainTransport>();
+            train.waitDistance = 250f;
+            waggon = go.AddComponent<RailWaggon>();
+            waggon.track = track;
+            waggon.front = Axle(go.transform, 12f);
+            waggon.rear = Axle(go.transform, 2f);
+            wheel = new GameObject("Wheel").transform;
+            wheel.parent = waggon.front.transform;
+            waggon.front.wheels = new[] { wheel };
+            waggon.front.wheelRadius = 0.5f;
+        });
+        bool arrived = false;
+        train.SetActive(true, true, 0f, (t, active) => arrived = active);
+        for (int frame = 0; frame < 3000 && !arrived; frame++)
+        {
+            EngineLoop.Step();
+        }
+        Assert.True(arrived);
+        Assert.InRange(waggon.Distance, 250f, 250.5f);
+        Assert.Equal(waggon.Distance - 10f, waggon.rear.TrackDistance, 3);
+        Near((waggon.front.Position + waggon.rear.Position) * 0.5f, train.transform.position);
+        Near((waggon.front.Position - waggon.rear.Position).normalized, train.transform.forward);
+        Near(new Vector3(50f + waggon.Distance - 100f - 25f * Mathf.PI, 0f, 150f), waggon.front.Position, 1e-2f);
+        EngineLoop.Step();
+        Near(waggon.front.Position, waggon.front.transform.position);
+        Near(Quaternion.Euler((waggon.Distance - 12f) * 180f / (Mathf.PI * 0.5f), 0f, 0f) * Vector3.up, wheel.localRotation * Vector3.up, 1e-2f);
+        Assert.Empty(failures);
+    }
+
+    static RailMover Axle(Transform waggon, float z)
+    {
+        GameObject go = new GameObject("Axle");
+        go.transform.parent = waggon;
+        go.transform.position = new Vector3(0f, 0f, z);
+        return go.AddComponent<RailMover>();
+    }
+}
