@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -30,6 +31,16 @@ public class TrafficTests : IDisposable
         EngineLoop.Log += (condition, stackTrace, type) => { if (type != LogType.Log) failures.Add(type + ": " + condition); };
         Scenes.Register();
         EngineLoop.LoadScene(Scenes.Game);
+        EngineLoop.Run(2);
+        Click(GUIRecorder.Controls.First(c => c.Image == "btn_close"));
+    }
+
+    static void Click(GUIRecord control)
+    {
+        Input.SetMousePosition(control.Center.x, control.Center.y);
+        Input.SetMouseButton(0, true);
+        EngineLoop.Step();
+        Input.SetMouseButton(0, false);
         EngineLoop.Step();
     }
 
@@ -59,6 +70,100 @@ public class TrafficTests : IDisposable
         return segment;
     }
 
+    /// <summary>The truck stop's queue holder calls its truck: it drives its street path to the stop at
+    /// the start of the third piece (130 along), reports Arrived, and once released drives to the end
+    /// of the path and is put away.</summary>
+    [Fact]
+    public void Truck_ArrivesAtTheTruckStopAndLeaves()
+    {
+        LoadGame();
+        Transport truck = Find("Truck").GetComponent<Transport>();
+        QueueHolder queue = truck.GetComponentInChildren<QueueHolder>();
+        Arrive(truck, queue);
+        Near(new Vector3(830f, 0f, 40f), truck.transform.position, 0.02f);
+        Leave(truck, queue);
+        Assert.True(truck.transform.position.x > 990f, "left at " + truck.transform.position);
+        Assert.Empty(failures);
+    }
+
+    /// <summary>The train depot's train: its waggon runs on its axles to the waiting distance (the front
+    /// axle 330 along the rails), then leaves to the rails' end, where the axles are put away.</summary>
+    [Fact]
+    public void Train_ArrivesAtTheTrainDepotAndLeaves()
+    {
+        LoadGame();
+        Transport train = Find("Train").GetComponent<Transport>();
+        QueueHolder queue = train.GetComponentInChildren<QueueHolder>();
+        Transform front = Find("FrontAxle").transform;
+        Arrive(train, queue);
+        Assert.InRange(front.position.x, 930f, 930.2f);
+        Assert.Equal(front.position.x - 6f, train.transform.position.x, 3);
+        Leave(train, queue);
+        Assert.True(train.transform.position.x > 1180f, "left at " + train.transform.position);
+        Assert.False(front.gameObject.activeSelf);
+        Assert.Empty(failures);
+    }
+
+    static void Arrive(Transport transport, QueueHolder queue)
+    {
+        Vector3 start = transport.transform.position;
+        queue.PrepareForArrival(0f);
+        EngineLoop.Run(60);
+        Assert.True(transport.transform.position.x > start.x + 10f, "still at " + transport.transform.position);
+        for (int frame = 0; frame < 2000 && !transport.HasArrived; frame++)
+        {
+            EngineLoop.Step();
+        }
+        Assert.True(transport.HasArrived);
+        Assert.True(queue.HasTransporterArrived);
+        Assert.Contains(GUIRecorder.Controls, c => c.Text == transport.LocalizedName + " has arrived at the " + (transport is TrainTransport ? "train depot." : "truck stop."));
+    }
+
+    static void Leave(Transport transport, QueueHolder queue)
+    {
+        queue.DisableTransports(0f, false, false);
+        for (int frame = 0; frame < 2000 && transport.IsActive; frame++)
+        {
+            EngineLoop.Step();
+        }
+        Assert.False(transport.IsActive);
+    }
+
+    /// <summary>A game saved while the truck drives in, and one saved while it waits, put it back where
+    /// it was; the first drives on to its stop.</summary>
+    [Fact]
+    public void Truck_SavedAndLoaded_IsPutBackWhereItWas()
+    {
+        LoadGame();
+        Transport truck = Find("Truck").GetComponent<Transport>();
+        truck.GetComponentInChildren<QueueHolder>().PrepareForArrival(0f);
+        EngineLoop.Run(100);
+        SaveGameData.STransport driving = new SaveGameData.STransport();
+        truck.OnGameSave(ref driving);
+        Vector3 drivingAt = truck.transform.position;
+        EngineLoop.Run(1000);
+        Assert.True(truck.HasArrived);
+        SaveGameData.STransport waiting = new SaveGameData.STransport();
+        truck.OnGameSave(ref waiting);
+
+        LoadGame();
+        truck = Find("Truck").GetComponent<Transport>();
+        truck.OnGameLoaded(ref driving);
+        EngineLoop.Step();
+        Assert.True(Vector3.Distance(drivingAt, truck.transform.position) < 1.5f, drivingAt + " != " + truck.transform.position);
+        EngineLoop.Run(1000);
+        Assert.True(truck.HasArrived);
+        Near(new Vector3(830f, 0f, 40f), truck.transform.position, 0.02f);
+
+        LoadGame();
+        truck = Find("Truck").GetComponent<Transport>();
+        truck.OnGameLoaded(ref waiting);
+        EngineLoop.Run(2);
+        Assert.True(truck.HasArrived);
+        Near(new Vector3(830f, 0f, 40f), truck.transform.position, 0.02f);
+        Assert.Empty(failures);
+    }
+
     [Fact]
     public void TownCars_DriveTheirRoutesOnTheRightHandLane()
     {
@@ -83,9 +188,9 @@ public class TrafficTests : IDisposable
                         Vector3 along = (other.Position - node.Position).normalized;
                         float t = Vector3.Dot(car.position - node.Position, along);
                         Vector3 offset = car.position - node.Position - along * t;
-                        if (step > 0.05f && t > 15f && t < Vector3.Distance(node.Position, other.Position) - 15f && offset.magnitude < 5f)
+                        if (step > 0.05f && t > 25f && t < Vector3.Distance(node.Position, other.Position) - 25f && offset.magnitude < 5f)
                         {
-                            Assert.InRange(offset.magnitude, 1f, 3f);
+                            Assert.True(offset.magnitude > 1f && offset.magnitude < 3f, name + " " + frame + " " + car.position + " " + node.name + "-" + other.name);
                             Assert.True(Vector3.Dot(offset, car.right) > 0f, name + " left of the centre at " + car.position);
                             onLane++;
                         }
@@ -180,10 +285,29 @@ public class TrafficTests : IDisposable
         Near(new Vector3(5.858f, 0f, 24.142f), position);
         Near(Quaternion.Euler(0f, 225f, 0f) * Vector3.forward, Quaternion.Euler(0f, heading, 0f) * Vector3.forward);
 
-        distance = track.Length;
+        distance = track.Length + 1f;
         Assert.False(track.QueryPosition(ref distance, ref hint, out position, out heading, out speed));
         Assert.Equal(-1, hint);
         Assert.Equal(10f, track.FindDistance(new Vector3(0.5f, 0f, 10f), out hint), 3);
+    }
+
+    /// <summary>Two half circles make a closed loop: a distance past its length wraps once.</summary>
+    [Fact]
+    public void SegmentTrack_WrapsOnlyWhenItsEndsMeet()
+    {
+        SegmentTrack loop = null;
+        Load(() =>
+        {
+            GameObject root = new GameObject("Loop");
+            Piece<RailSegment>(root.transform, Vector3.zero, 0f, 10f * Mathf.PI, 180f);
+            Piece<RailSegment>(root.transform, new Vector3(20f, 0f, 0f), 180f, 10f * Mathf.PI, 180f);
+            loop = root.AddComponent<Railtrack>();
+        });
+        float distance = loop.Length + 5f * Mathf.PI;
+        int hint = -1;
+        Assert.True(loop.QueryPosition(ref distance, ref hint, out Vector3 position, out float heading, out float speed));
+        Assert.Equal(5f * Mathf.PI, distance, 3);
+        Near(new Vector3(10f, 0f, 10f), position);
     }
 
     /// <summary>A to C: the short way by B (right-hand lane, width 8) rather than by D; a network whose

@@ -85,6 +85,7 @@ public class SegmentTrack : MonoBehaviour
 		trackLength += firstSegment.length;
 
 		Segment currentSegment = firstSegment;
+		bool currentStart = trafoStart;
 		// Greedy chaining: each pass attaches the first remaining piece with an end within
 		// tolerance of either end of the current piece. The first gap stops the chain, and
 		// leftover pieces are ignored.
@@ -105,6 +106,7 @@ public class SegmentTrack : MonoBehaviour
 					trackLength += segments[i].length;
 
 					currentSegment = segments[i];
+					currentStart = trafoStart2;
 					segments.RemoveAt(i);
 
 					segmentFound = true;
@@ -118,12 +120,10 @@ public class SegmentTrack : MonoBehaviour
 			}
 		}
 
-		bool trafoStartDummy;
-		bool trafoStart2Dummy;
-		// The track is closed when the last piece meets the first one; distances past Length then
-		// wrap.
-		float sqDist = currentSegment.GetMinSqDistance(firstSegment, out trafoStartDummy, out trafoStart2Dummy);
-		if (sqDist < SEGMENT_EPSILON)
+		// The track is closed when the free end of the last piece meets the start of the first one;
+		// distances past Length then wrap.
+		Vector3 lastEnd = currentStart ? currentSegment.CalcEndPosition() : currentSegment.transform.position;
+		if (Vector3.SqrMagnitude(lastEnd - sortedTrack[0].Position) < SEGMENT_EPSILON)
         {
 			closedTrack = true;
         }
