@@ -8,7 +8,7 @@ namespace Host
 {
     /// <summary>
     /// The input script: one event a line, "&lt;frame&gt; &lt;verb&gt; &lt;arguments&gt;", '#' starts a
-    /// comment. Verbs: key, button, axis, mouse, click, mousebutton, move, where, dump, quit (README).
+    /// comment. Verbs: key, button, axis, mouse, click, mousebutton, move, turn, where, dump, quit (README).
     /// A line's event happens before its frame runs; click presses the left button at its frame and
     /// releases it at the next.
     /// </summary>
@@ -116,6 +116,14 @@ namespace Host
                     string moved = string.Join(" ", a[..^3]);
                     Vector3 position = new Vector3(Float(a[^3]), Float(a[^2]), Float(a[^1]));
                     return () => Move(moved, position);
+                case "turn":
+                    if (a.Length < 2)
+                    {
+                        throw new FormatException("turn needs an object and a heading");
+                    }
+                    string turned = string.Join(" ", a[..^1]);
+                    float heading = Float(a[^1]);
+                    return () => Turn(turned, heading);
                 case "where":
                     Need(a, 1);
                     string name = string.Join(" ", a);
@@ -144,14 +152,52 @@ namespace Host
             go.transform.position = position;
         }
 
+        private static void Turn(string name, float heading)
+        {
+            GameObject go = Find(name);
+            if (go == null)
+            {
+                Console.WriteLine("TURN: no object '" + name + "'");
+                return;
+            }
+            go.transform.rotation = Quaternion.Euler(0f, heading, 0f);
+        }
+
         private static void Where(string name)
         {
             GameObject go = Find(name);
             Console.WriteLine(go == null
                 ? "WHERE: no object '" + name + "'"
                 : "WHERE: " + name + " " + go.transform.position + " rotation " + go.transform.eulerAngles
-                    + (go.activeInHierarchy ? " active" : " inactive")
-                    + (go.light == null ? "" : go.light.enabled ? " light on" : " light off"));
+                    + (go.activeInHierarchy ? " active" : " inactive") + State(go));
+        }
+
+        /// <summary>What the jobs left on the object's light, sound, camera and bloom (nothing is drawn or heard).</summary>
+        private static string State(GameObject go)
+        {
+            CultureInfo c = CultureInfo.InvariantCulture;
+            string state = string.Empty;
+            Light light = go.GetComponent<Light>();
+            if (light != null)
+            {
+                state += string.Format(c, " light {0:0.###} {1} shadows {2}", light.intensity, light.enabled ? "on" : "off", light.shadows);
+            }
+            AudioSource sound = go.GetComponent<AudioSource>();
+            if (sound != null)
+            {
+                state += string.Format(c, " sound {0:0.##} {1}", sound.volume, sound.isPlaying ? "playing" : "stopped");
+            }
+            Camera camera = go.GetComponent<Camera>();
+            if (camera != null && camera.CompareTag("MainCamera"))
+            {
+                state += string.Format(c, " far {0:0.#} hdr {1} fog {2:0.#####}", camera.farClipPlane, camera.hdr ? "on" : "off", RenderSettings.fogDensity);
+            }
+            Bloom bloom = go.GetComponent<Bloom>();
+            if (bloom != null)
+            {
+                state += " bloom " + (bloom.enabled ? "on" : "off");
+            }
+            return state;
         }
 
         /// <summary>The first object of that name in the scene, inactive ones included (templates not).</summary>
