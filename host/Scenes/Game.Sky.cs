@@ -11,6 +11,7 @@ namespace Host
         private void BuildSky()
         {
             GameObject terrain = Make.Object("Terrain", null, new Vector3(900f, 0f, 0f));
+            terrain.layer = LayerMask.NameToLayer("Ground");
             terrain.AddComponent<Terrain>();
             terrain.AddComponent<TerrainCollider>().size = new Vector3(1000f, 0.1f, 1000f);
 
