@@ -31,6 +31,8 @@ public class TrafficTests : IDisposable
         EngineLoop.Log += (condition, stackTrace, type) => { if (type != LogType.Log) failures.Add(type + ": " + condition); };
         Scenes.Register();
         EngineLoop.LoadScene(Scenes.Game);
+        // Without the tutorial's contract, whose truck would already be on its way.
+        ((CustomContract)UnityEngine.Object.FindObjectOfType(typeof(CustomContract))).enabled = false;
         EngineLoop.Run(2);
         Click(GUIRecorder.Controls.First(c => c.Image == "btn_close"));
     }
