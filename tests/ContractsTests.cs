@@ -68,6 +68,7 @@ public class ContractsTests : IDisposable {
         Click(Button("Accept"));
         // Again, from the buildings rollout.
         Click(GUIRecorder.Controls.First(c => c.Kind == "Toggle" && c.Text == "Buildings"));
+        EngineLoop.Run(20);    // the rollout slides open in 0.4 s
         Click(GUIRecorder.Controls.First(c => c.Image == "icon_administration" && c.Text != "Administration"));
         Assert.True(Drawn(c => c.Kind == "Window" && c.Text == "Freight market"));
         GUIRecord offer = Offers().First();

@@ -259,10 +259,12 @@ public class Main : MonoBehaviour, IGameInterface
 
 		administration = (AdministrationBuilding)FindObjectOfType(typeof(AdministrationBuilding));
 
-		// Index 0 is always the administration building. The storages follow in storageList order.
-		buildings = new Building[storageList.Length + 1];
+		// Index 0 is always the administration building. The storages follow in storageList order,
+		// then the vehicle list.
+		buildings = new Building[storageList.Length + 2];
 		buildings[0] = administration;
 		storageList.CopyTo(buildings, 1);
+		buildings[buildings.Length - 1] = vehicleList;
 
 		nonParkingAreas = nonParkingAreaFolder.GetComponentsInChildren<NonParkingArea>();
 

@@ -40,6 +40,7 @@ namespace Host
             BuildStorages();
             BuildVehicles();
             BuildTraffic();
+            BuildPurchases();
 
             main.storageList = storages.ToArray();
         }

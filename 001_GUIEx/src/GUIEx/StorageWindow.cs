@@ -22,6 +22,7 @@ namespace GUIEx
 		private Content contentStacks;
 		private Rect rectQueues;
 		private Content contentQueues;
+		private bool purchasePending;
 
 		private static GUIStyle _styleBackground;
 		private static GUIStyle _styleDescription;
@@ -74,9 +75,9 @@ namespace GUIEx
 				{
 					UISound.Play("Click");
 					this.gameInterface.Purchase(this.storage);
-					// Refresh drops all content, so the next UpdateContent rebuilds texts and
-					// layout for the purchased state.
-					this.Refresh();
+					// Once the dialog is answered, all content is dropped and rebuilt for the
+					// purchased state.
+					this.purchasePending = true;
 				}
 				
 				GUI.enabled = !HUDHelper.Exclusive;
@@ -148,9 +149,8 @@ namespace GUIEx
 				if (GUI.Button (rect, contentBuy.content)) {
 					UISound.Play("Click");
 					this.gameInterface.Purchase (purchasable);
-					this.Refresh ();
-					// Stops drawing right after a purchase because Refresh has just cleared the
-					// content.
+					this.purchasePending = true;
+					// Stops drawing right after a purchase.
 					return;
 				}
 			}
@@ -180,6 +180,12 @@ namespace GUIEx
 				_styleStorage = GUI.skin.GetStyle("_expansion_storage");
 				_styleParking = GUI.skin.GetStyle("_expansion_parking");
 				_styleBackground = GUI.skin.GetStyle("_purchase_bg");
+			}
+
+			if (this.purchasePending && null == UI.ModalDialog.Instance)
+			{
+				this.purchasePending = false;
+				this.Refresh();
 			}
 
 			bool dirty = false;
