@@ -1,0 +1,236 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using GUIEx;
+using Host;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The HUD's windows and the purchases through the host's in-game scene, as the player uses them:
+/// a storage's window, its stacks and lanes, the options window, tooltips and the HUD in front of
+/// the world; then the rules of affording and saving.
+/// </summary>
+[Collection("Loca")]
+public class WindowsTests : IDisposable {
+    readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+    readonly List<string> failures = new List<string>();
+    IGameInterface game;
+
+    public WindowsTests() {
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", folder);
+        GarvoMex.ILocaManager.Instance().Load(Path.Combine(AppContext.BaseDirectory, "Resources", "loca", "texts_en.xml"));
+        EngineLoop.Reset();
+        EngineLoop.Log += (condition, stackTrace, type) => {
+            if (type == LogType.Exception || type == LogType.Error) failures.Add(condition);
+        };
+        Scenes.Register();
+    }
+
+    public void Dispose() {
+        EngineLoop.Reset();
+        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+    }
+
+    // ---- jobs ----
+
+    [Fact]
+    public void Storage_StackLaneAndStorageBought_AfterAskingFirst() {
+        NewGame();
+        Click(Toggle("Buildings"));
+        EngineLoop.Run(20);    // the rollout slides open
+        Assert.False(Drawn(c => c.Kind == "Label" && c.Text == "Train depot"));
+        Click(RolloutIcon("icon_Warehouse"));
+        Assert.True(Drawn(c => c.Kind == "Window" && c.Text == "Warehouse"));
+        Assert.Equal(new[] { "on", "off" }, Holders("expansion_storage"));
+
+        Click(Button("Buy"));
+        Assert.True(Drawn(c => c.Kind == "Label" && c.Text == "Buy Warehouse for $2,000?"));
+        Assert.Equal("$500,000", game.Cash.text);
+        Click(Button("Yes"));
+        Assert.Equal("$498,000", game.Cash.text);
+        Assert.True(Drawn(c => c.Kind == "Label" && c.Text == "All stacks bought"));
+        Assert.Equal(new[] { "on", "on" }, Holders("expansion_storage"));
+        Click(GUIRecorder.Controls.First(c => c.Image == "btn_close"));
+
+        Click(Button("Train depot"));
+        Assert.True(Drawn(c => c.Kind == "Label" && c.Text == "$10,000"));
+        Click(Button("Buy"));
+        Click(Button("Yes"));
+        Assert.Equal("$488,000", game.Cash.text);
+        Assert.True(Drawn(c => c.Kind == "Label" && c.Text == "Train depot"));    // in the rollout now
+        Assert.True(Drawn(c => c.Kind == "Label" && c.Text == "Next lane: $1,500"));
+        Click(Button("Buy"));
+        Click(Button("Yes"));
+        Assert.Equal("$486,500", game.Cash.text);
+        Assert.True(Drawn(c => c.Kind == "Label" && c.Text == "All lanes bought"));
+        Assert.Equal(new[] { "on", "on" }, Holders("expansion_parking"));
+        Assert.Empty(failures);
+    }
+
+    [Fact]
+    public void Options_CancelCloses_SaveWrites_LeaveAsksThenGoesToTheMenu() {
+        NewGame();
+        Click(Button("Menu"));
+        Assert.True(Drawn(c => c.Kind == "Window" && c.Text == "Options"));
+        Assert.False(Drawn(c => c.Text == "Next day"));
+        Click(Button("Cancel"));
+        Assert.False(Drawn(c => c.Kind == "Window"));
+        Assert.True(Button("Next day").Enabled);
+
+        Click(Button("Menu"));
+        Assert.True(Button("Save game").Enabled);
+        Click(Button("Save game"));
+        Assert.Equal(1, SaveGameManager.Instance.NumSaveGames);
+        Assert.True(Drawn(c => c.Kind == "Box" && c.Text.StartsWith("Saved:")));
+
+        Click(Button("Menu"));
+        Click(Button("Back to main menu"));
+        Assert.True(Drawn(c => c.Kind == "Label" && c.Text == "Are you sure?"));
+        Click(Button("No"));
+        Assert.NotNull(Find<Main>());
+        Click(Button("Menu"));
+        Click(Button("Back to main menu"));
+        Click(Button("Yes"));
+        RunUntil(() => Find<MainMenu>() != null);
+        Assert.Null(Find<Main>());
+        Assert.Empty(failures);
+    }
+
+    [Fact]
+    public void Hud_ShowsTooltipAtTheMouse_AndKeepsClicksFromTheWorldBehind() {
+        NewGame();
+        Input.SetMousePosition(30f, 20f);
+        EngineLoop.Step();
+        GUIRecord tip = GUIRecorder.Controls.Single(c => c.Kind == "Box" && c.Text == "Save or leave the game");
+        Assert.True(tip.Rect.x > 30f && tip.Rect.y > 20f);
+
+        Click(Button("Truck stop"));
+        Rect window = GUIRecorder.Controls.Single(c => c.Kind == "Window" && c.Text == "Truck stop").Rect;
+        Rect behind = Button("Administration").Rect;
+        Vector2 both = new Vector2(behind.x + behind.width / 2f, (window.yMin + behind.yMax) / 2f);
+        Assert.True(window.Contains(both) && behind.Contains(both));
+        Input.SetMousePosition(both.x, both.y);
+        EngineLoop.Step();
+        Assert.False(Button("Administration").Enabled);
+        Click(Button("Administration"));
+        Assert.False(Drawn(c => c.Kind == "Window" && c.Text == "Freight market"));
+        Assert.Empty(failures);
+    }
+
+    // ---- rules ----
+
+    [Fact]
+    public void Afford_CashEqualToTheCostBuys_AboveItNothingIsAskedOrTaken() {
+        NewGame(() => Find<Main>().startCash = 10000);
+        Assert.False(Drawn(c => c.Text == "Port"));    // too dear at the day's begin: no button
+        Click(Button("Rail terminal"));
+        Click(Button("Buy"));
+        Click(Button("No"));
+        Assert.Equal("$10,000", game.Cash.text);
+        Assert.False(Storage(global::Storage.Type.Transshipment).enabled);
+        Click(Button("Buy"));
+        Click(Button("Yes"));
+        Assert.Equal("$0", game.Cash.text);
+        Assert.True(Storage(global::Storage.Type.Transshipment).enabled);
+        Click(GUIRecorder.Controls.First(c => c.Image == "btn_close"));
+
+        Click(Button("Warehouse"));
+        Assert.False(Button("Buy").Enabled);
+        StackHolder stack = Storage(global::Storage.Type.Warehouse).StackHolder.First(h => !h.enabled);
+        game.Purchase(stack);
+        EngineLoop.Step();
+        Assert.Null(UI.ModalDialog.Instance);
+        Assert.False(stack.enabled);
+        Assert.Equal("$0", game.Cash.text);
+        Assert.Empty(failures);
+    }
+
+    [Fact]
+    public void Save_RefusedWhileAContainerIsOffItsPlace() {
+        NewGame();
+        Click(Button("Administration"));
+        Click(GUIRecorder.Controls.First(c => c.Kind == "Toggle" && c.Text == "" && c.Rect.height == 32f && c.Enabled));
+        Click(Button("Accept"));
+        Click(Button("Next day"));
+        RunUntil(() => Drawn(c => c.Kind == "Window" && c.Text == "Finance"));
+        Click(GUIRecorder.Controls.First(c => c.Image == "btn_close"));
+        StreetTransport truck = Find<StreetTransport>();
+        RunUntil(() => truck.HasArrived);
+
+        ContainerObject box = Find<ContainerObject>();
+        StackHolder queue = box.StackHolder;
+        box.Connect(null);
+        EngineLoop.Step();
+        Click(Button("Menu"));
+        Assert.False(Button("Save game").Enabled);
+        Click(Button("Cancel"));
+        box.Connect(queue);
+        EngineLoop.Step();
+        Click(Button("Menu"));
+        Assert.True(Button("Save game").Enabled);
+        Assert.Empty(failures);
+    }
+
+    // ---- the player's steps ----
+
+    /// <summary>New Game from the menu; setup changes the scene before its Start; the welcome
+    /// window is closed.</summary>
+    void NewGame(Action setup = null) {
+        EngineLoop.LoadScene(Scenes.Menu);
+        EngineLoop.Run(30);
+        Click(Button("New game"));
+        RunUntil(() => Find<Main>() != null);
+        setup?.Invoke();
+        RunUntil(() => Drawn(c => c.Kind == "Window" && c.Text == "Welcome"));
+        Click(GUIRecorder.Controls.First(c => c.Image == "btn_close"));
+        game = Find<Main>();
+    }
+
+    /// <summary>The toggles of a storage window's holders, left to right: on for bought.</summary>
+    static string[] Holders(string image) {
+        return GUIRecorder.Controls.Where(c => c.Kind == "Toggle" && c.Image == image).OrderBy(c => c.Rect.x).Select(c => c.State).ToArray();
+    }
+
+    static Storage Storage(Storage.Type type) {
+        return global::Storage.FindStorageOfType(type);
+    }
+
+    // ---- GUI ----
+
+    static T Find<T>() where T : UnityEngine.Object {
+        return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
+    }
+
+    static bool Drawn(Func<GUIRecord, bool> match) {
+        return GUIRecorder.Controls.Any(match);
+    }
+
+    static GUIRecord Button(string text) {
+        return GUIRecorder.Controls.First(c => c.Kind == "Button" && c.Text == text);
+    }
+
+    static GUIRecord Toggle(string text) {
+        return GUIRecorder.Controls.First(c => c.Kind == "Toggle" && c.Text == text);
+    }
+
+    /// <summary>A building's icon in the rollout (its world button carries its name too).</summary>
+    static GUIRecord RolloutIcon(string image) {
+        return GUIRecorder.Controls.First(c => c.Kind == "Button" && c.Image == image && c.Text == "");
+    }
+
+    static void Click(GUIRecord control) {
+        Input.SetMousePosition(control.Center.x, control.Center.y);
+        Input.SetMouseButton(0, true);
+        EngineLoop.Step();
+        Input.SetMouseButton(0, false);
+        EngineLoop.Step();
+        EngineLoop.Step();
+    }
+
+    static void RunUntil(Func<bool> done, int frames = 3000) {
+        for (int i = 0; i < frames && !done(); i++) EngineLoop.Step();
+        Assert.True(done(), "still waiting after " + frames + " frames");
+    }
+}
