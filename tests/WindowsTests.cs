@@ -119,6 +119,55 @@ public class WindowsTests : IDisposable {
         Assert.Empty(failures);
     }
 
+    [Fact]
+    public void Vehicle_BoughtAtAFreeLot_AfterAsking_ItsDailyCostTakenAtTheDayChange() {
+        NewGame();
+        Click(Button("Vehicles"));
+        Assert.True(Drawn(c => c.Kind == "Window" && c.Text == "Vehicles"));
+        Assert.Equal(new[] { "Reach stacker", "Straddle carrier", "Forklift" },
+            GUIRecorder.Controls.Where(c => c.Kind == "Box" && c.Rect.x == 448f).Select(c => c.Text));
+        Click(Button("$30,000"));
+        Assert.True(Drawn(c => c.Kind == "Label" && c.Text == "Buy Reach stacker for $30,000?"));
+        Assert.Equal(3, VehicleControl.List.Length);
+        Click(Button("Yes"));
+
+        Assert.Equal("$470,000", game.Cash.text);
+        VehicleControl bought = VehicleControl.List.Last();
+        Assert.Equal("Reacher", bought.name);
+        Assert.Equal(Lot(0), bought.transform.position);
+        Click(GUIRecorder.Controls.First(c => c.Image == "btn_close"));
+        Click(Toggle("Vehicles"));
+        EngineLoop.Run(20);
+        Assert.Equal(2, GUIRecorder.Controls.Count(c => c.Kind == "Label" && c.Text == "Reach stacker"));
+
+        int daily = VehicleControl.List.Sum(v => v.dailyCost);
+        Assert.Equal(580, daily);    // 150 + 200 + 80 placed, 150 bought
+        List<string> finance = NextDay();
+        Assert.Equal("$-580", finance[finance.IndexOf("Vehicle costs") + 1]);
+        Assert.Equal("$469,420", game.Cash.text);
+        Assert.Empty(failures);
+    }
+
+    [Fact]
+    public void VehicleRollout_FocusMovesTheCamera_ResetAsksThenPutsTheVehicleAtAFreeLot() {
+        NewGame();
+        Click(Toggle("Vehicles"));
+        EngineLoop.Run(20);
+        Click(InRow("Forklift", "btn_focus"));
+        EngineLoop.Run(60);
+        Assert.Equal(878f, Camera.main.transform.position.x, 1);
+
+        VehicleControl reacher = VehicleControl.List.First(v => v.name == "Reacher");
+        Click(InRow("Reach stacker", "btn_reset"));
+        Assert.True(Drawn(c => c.Kind == "Label" && c.Text == "Put Reach stacker back at its parking lot?"));
+        Assert.Equal(new Vector3(850f, 0f, 30f), reacher.transform.position);
+        Click(Button("Yes"));
+        Assert.Equal(Lot(0), reacher.transform.position);
+        EngineLoop.Run(60);
+        Assert.Equal(Lot(0).x, Camera.main.transform.position.x, 1);
+        Assert.Empty(failures);
+    }
+
     // ---- rules ----
 
     [Fact]
@@ -153,9 +202,7 @@ public class WindowsTests : IDisposable {
         Click(Button("Administration"));
         Click(GUIRecorder.Controls.First(c => c.Kind == "Toggle" && c.Text == "" && c.Rect.height == 32f && c.Enabled));
         Click(Button("Accept"));
-        Click(Button("Next day"));
-        RunUntil(() => Drawn(c => c.Kind == "Window" && c.Text == "Finance"));
-        Click(GUIRecorder.Controls.First(c => c.Image == "btn_close"));
+        NextDay();
         StreetTransport truck = Find<StreetTransport>();
         RunUntil(() => truck.HasArrived);
 
@@ -173,6 +220,50 @@ public class WindowsTests : IDisposable {
         Assert.Empty(failures);
     }
 
+    [Fact]
+    public void SpawnLots_EachPurchaseTakesTheFirstFree_NoneFreeBlocksBuyingAndReset() {
+        NewGame();
+        Click(Button("Vehicles"));
+        Click(Button("$15,000"));
+        Click(Button("Yes"));
+        Click(Button("$40,000"));
+        Click(Button("Yes"));
+        Assert.Equal(Lot(0), VehicleControl.List.Single(v => v.name == "Forklifter" && v.transform.position != new Vector3(878f, 0f, 30f)).transform.position);
+        Assert.Equal(Lot(1), VehicleControl.List.Last().transform.position);
+        Assert.Equal("$445,000", game.Cash.text);
+        Assert.Equal(3, GUIRecorder.Controls.Count(c => c.Kind == "Label" && c.Text == "The vehicle lot is blocked."));
+        Assert.All(GUIRecorder.Controls.Where(c => c.Text.StartsWith("$") && c.Kind == "Button"), c => Assert.False(c.Enabled));
+
+        game.Purchase(VehicleControl.List.First());
+        VehicleControl stuck = VehicleControl.List.First();
+        game.ResetVehicle(stuck);
+        EngineLoop.Step();
+        Assert.Null(UI.ModalDialog.Instance);
+        Assert.Equal(5, VehicleControl.List.Length);
+        Assert.Equal(new Vector3(850f, 0f, 30f), stuck.transform.position);
+        Assert.Equal("$445,000", game.Cash.text);
+        Assert.Empty(failures);
+    }
+
+    [Fact]
+    public void DebtLimit_FollowsTheWealthOfStoragesHoldersAndVehicles() {
+        NewGame(() => Find<Main>().startCash = 30000);
+        Click(Button("Vehicles"));
+        Click(Button("$30,000"));
+        Click(Button("Yes"));
+        Assert.Equal("$0", game.Cash.text);
+        Click(GUIRecorder.Controls.First(c => c.Image == "btn_close"));
+        Click(Button("Next day"));
+
+        // Truck stop 10,000 + its stack 2,000 + the truck's lane 1,500, warehouse 10,000 + its first
+        // stack 2,000; vehicles 85,000 placed + 30,000 bought: 140,500 x 0.9 in whole thousands.
+        RunUntil(() => Drawn(c => c.Kind == "Label" && c.Text == "Your cash is below zero. If it falls below $-126,000, the game is over."));
+        Assert.Equal("Debt limit: $-126,000", game.Cash.tooltip);
+        Assert.Equal("$-580", game.Cash.text);
+        Click(Button("Yes"));    // the dialog is the game's one: a next one waits for it
+        Assert.Empty(failures);
+    }
+
     // ---- the player's steps ----
 
     /// <summary>New Game from the menu; setup changes the scene before its Start; the welcome
@@ -186,6 +277,28 @@ public class WindowsTests : IDisposable {
         RunUntil(() => Drawn(c => c.Kind == "Window" && c.Text == "Welcome"));
         Click(GUIRecorder.Controls.First(c => c.Image == "btn_close"));
         game = Find<Main>();
+    }
+
+    /// <summary>Next day: returns the finance window's labels, closes it and runs the sky to sunrise.</summary>
+    List<string> NextDay() {
+        uint day = game.Day;
+        Click(Button("Next day"));
+        RunUntil(() => Drawn(c => c.Kind == "Window" && c.Text == "Finance"));
+        List<string> labels = GUIRecorder.Controls.Where(c => c.Kind == "Label").Select(c => c.Text).ToList();
+        Click(GUIRecorder.Controls.First(c => c.Image == "btn_close"));
+        RunUntil(() => game.Day == day + 1);
+        return labels;
+    }
+
+    /// <summary>The vehicle depot's spawn lot.</summary>
+    static Vector3 Lot(int i) {
+        return Find<VehicleList>().GetComponentsInChildren<SpawnTrigger>()[i].transform.position;
+    }
+
+    /// <summary>A button in the rollout row of the named element.</summary>
+    static GUIRecord InRow(string label, string image) {
+        Rect row = GUIRecorder.Controls.First(c => c.Kind == "Label" && c.Text == label).Rect;
+        return GUIRecorder.Controls.First(c => c.Image == image && c.Rect.y >= row.y && c.Rect.y < row.y + 40f);
     }
 
     /// <summary>The toggles of a storage window's holders, left to right: on for bought.</summary>
