@@ -193,6 +193,11 @@ public class WindowsTests : IDisposable {
         Assert.Null(UI.ModalDialog.Instance);
         Assert.False(stack.enabled);
         Assert.Equal("$0", game.Cash.text);
+
+        Click(GUIRecorder.Controls.First(c => c.Image == "btn_close"));
+        Click(Button("Vehicles"));
+        Assert.Equal(3, GUIRecorder.Controls.Count(c => c.Kind == "Label" && c.Text == "You can't afford this."));
+        Assert.False(Button("$15,000").Enabled);
         Assert.Empty(failures);
     }
 
