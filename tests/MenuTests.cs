@@ -117,6 +117,7 @@ public class MenuTests : IDisposable {
         NewGame();
         Assert.True(Has("Box", "$500,000"));
         Assert.False(RailTerminal.enabled);
+        Assert.Empty(Game.ActiveContracts);
         Assert.Equal(1u, Game.Day);
         Assert.Empty(failures);
     }

@@ -278,6 +278,7 @@ public class WindowsTests : IDisposable {
         EngineLoop.Run(30);
         Click(Button("New game"));
         RunUntil(() => Find<Main>() != null);
+        SaveGameManager.Instance.DisableTutorial = true;    // as No to the tutorial: its contract closes the market
         setup?.Invoke();
         RunUntil(() => Drawn(c => c.Kind == "Window" && c.Text == "Welcome"));
         Click(GUIRecorder.Controls.First(c => c.Image == "btn_close"));
