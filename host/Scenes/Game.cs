@@ -40,6 +40,7 @@ namespace Host
             BuildStorages();
             BuildVehicles();
             BuildTraffic();
+            BuildExtras();
 
             main.storageList = storages.ToArray();
         }

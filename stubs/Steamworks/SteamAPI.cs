@@ -49,6 +49,7 @@ namespace Steamworks
             handlers.Clear();
             pending.Clear();
             SteamUserStats.achievements.Clear();
+            SteamUserStats.SetAchievementCalls = 0;
         }
     }
 }

@@ -8,6 +8,9 @@ namespace Steamworks
     {
         internal static readonly Dictionary<string, bool> achievements = new Dictionary<string, bool>();
 
+        /// <summary>Stand-in API: how often SetAchievement was called since the last reset.</summary>
+        public static int SetAchievementCalls { get; internal set; }
+
         /// <summary>Queues a UserStatsReceived_t (OK, this app's game id) for SteamAPI.RunCallbacks on a later frame.</summary>
         public static bool RequestCurrentStats()
         {
@@ -18,6 +21,7 @@ namespace Steamworks
         public static bool SetAchievement(string pchName)
         {
             achievements[pchName] = true;
+            SetAchievementCalls++;
             return true;
         }
 

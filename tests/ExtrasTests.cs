@@ -1,0 +1,151 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Host;
+using Steamworks;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The components nothing in the game enables (Steam achievements, FPS display, data tracker) and
+/// the crash-report dialog, through the host's in-game scene.
+/// </summary>
+[Collection("Loca")]
+public class ExtrasTests {
+    readonly List<string> log = new List<string>();
+
+    [Fact]
+    public void Achievements_OnceEnabled_TakeTheStatsAndUnlockOnce() {
+        Play();
+        SteamAchievements.EAchievement achievement = default(SteamAchievements.EAchievement);
+        SteamAchievements.Unlock(achievement);
+        Assert.Equal(0, SteamUserStats.SetAchievementCalls);
+
+        Find<SteamAchievements>().enabled = true;
+        EngineLoop.Run(3);
+        Assert.Contains("Log: Received stats and achievements from Steam\n", log);
+
+        SteamAchievements.Unlock(achievement);
+        SteamAchievements.Unlock(achievement);
+        Assert.True(SteamUserStats.GetAchievement(achievement.ToString(), out bool achieved) && achieved);
+        Assert.Equal(1, SteamUserStats.SetAchievementCalls);
+    }
+
+    [Fact]
+    public void CrashReport_ExceptionDuringPlay_CancelPlaysOnYesReportsAndQuits() {
+        Play();
+        Fault("first");
+        Assert.Contains(GUIRecorder.Controls, c => c.Kind == "Label" && c.Text.StartsWith("Exception\nInvalidOperationException: first\n"));
+        Click(c => c.Kind == "Button" && c.Text == "Cancel");
+        EngineLoop.Run(2);
+        Assert.False(EngineLoop.QuitRequested);
+        Assert.DoesNotContain(GUIRecorder.Controls, c => c.Kind == "Label" && c.Text.StartsWith("Exception"));
+
+        Fault("second");
+        string printed = Printed(() => Click(c => c.Kind == "Button" && c.Text == "Yes"));
+        Assert.StartsWith("OpenURL: http://bugs.example/mantisbt/bug_report_page.php?project_id=41&summary=1.0.1678:Exception&severity=70&description='InvalidOperationException%3A+second", printed);
+        Assert.True(EngineLoop.QuitRequested);
+    }
+
+    [Fact]
+    public void CrashReport_NoQuitsWithoutReport_OtherLinesOpenNothing() {
+        Play();
+        Debug.LogError("an error");
+        Debug.LogWarning("a warning");
+        Emitter.Throw = "Trying to reload asset from disk";
+        EngineLoop.Run(2);
+        Assert.DoesNotContain(GUIRecorder.Controls, c => c.Kind == "Button" && c.Text == "No");
+
+        Fault("third");
+        Assert.Empty(Printed(() => Click(c => c.Kind == "Button" && c.Text == "No")));
+        Assert.True(EngineLoop.QuitRequested);
+    }
+
+    [Fact]
+    public void FpsDisplay_OnceEnabled_ShowsTheRateColouredByThresholds() {
+        Play();
+        Find<HUDFPS>().enabled = true;
+        foreach ((float step, string text, Color color) in new[] {
+            (0.02f, "50.0 fps", Color.green), (0.05f, "20.0 fps", Color.yellow), (0.1f, "10.0 fps", Color.red) }) {
+            Time.fixedDeltaTime = step;
+            EngineLoop.Run(30);
+            GUIRecord label = GUIRecorder.Controls.Single(c => c.Kind == "Label" && c.Text.EndsWith(" fps"));
+            Assert.Equal(text, label.Text);
+            Assert.Equal(color, label.Color);
+        }
+    }
+
+    [Fact]
+    public void DataTracker_OnceEnabled_PlotsTheMotionIntoItsTexture() {
+        Play();
+        DataTracker tracker = Find<DataTracker>();
+        Assert.DoesNotContain(GUIRecorder.Controls, c => c.Kind == "Texture" && c.Rect.width == 512f);
+        tracker.enabled = true;
+        EngineLoop.Run(1);
+        tracker.transform.position += new Vector3(1f, 0f, -1f);
+        EngineLoop.Run(2);
+
+        Assert.Contains(GUIRecorder.Controls, c => c.Kind == "Texture" && c.Rect.width == 512f);
+        Texture2D texture = (Texture2D)typeof(DataTracker).GetField("texture", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(tracker);
+        Assert.Equal(Color.red, texture.GetPixel(0, 133));
+        Assert.Equal(Color.green, texture.GetPixel(0, 128));
+        Assert.Equal(Color.blue, texture.GetPixel(0, 123));
+    }
+
+    /// <summary>The in-game scene of a new game, welcome window closed.</summary>
+    void Play() {
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
+        EngineLoop.Reset();
+        EngineLoop.Log += (condition, stackTrace, type) => log.Add(type + ": " + condition);
+        Scenes.Register();
+        EngineLoop.LoadScene(Scenes.Game);
+        Emitter.Throw = null;
+        new GameObject("Emitter").AddComponent<Emitter>();
+        EngineLoop.Run(2);
+        Click(c => c.Image == "btn_close");
+    }
+
+    /// <summary>A component that throws once in its Update: an exception during play.</summary>
+    static void Fault(string message) {
+        Emitter.Throw = message;
+        EngineLoop.Run(2);
+    }
+
+    static T Find<T>() where T : UnityEngine.Object {
+        return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
+    }
+
+    static string Printed(Action action) {
+        TextWriter console = Console.Out;
+        StringWriter printed = new StringWriter();
+        Console.SetOut(printed);
+        try {
+            action();
+        } finally {
+            Console.SetOut(console);
+        }
+        return printed.ToString();
+    }
+
+    static void Click(Func<GUIRecord, bool> match) {
+        Vector2 center = GUIRecorder.Controls.First(match).Center;
+        Input.SetMousePosition(center.x, center.y);
+        Input.SetMouseButton(0, true);
+        EngineLoop.Step();
+        Input.SetMouseButton(0, false);
+        EngineLoop.Step();
+    }
+
+    class Emitter : MonoBehaviour {
+        public static string Throw;
+
+        void Update() {
+            string message = Throw;
+            Throw = null;
+            if (message != null) {
+                throw new InvalidOperationException(message);
+            }
+        }
+    }
+}
