@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using GUIEx;
 using Host;
 using Steamworks;
 using UnityEngine;
@@ -91,6 +92,71 @@ public class ExtrasTests {
         Assert.Equal(Color.red, texture.GetPixel(0, 133));
         Assert.Equal(Color.green, texture.GetPixel(0, 128));
         Assert.Equal(Color.blue, texture.GetPixel(0, 123));
+    }
+
+    [Fact]
+    public void NoParking_VehicleOnTheDriveway_GreysNextDayWithTheReason() {
+        Play();
+        Transform forklift = InputScript.Find("Forklifter").transform;
+        Vector3 home = forklift.position;
+        forklift.position = InputScript.Find("Driveway").transform.position;
+        EngineLoop.Run(2);
+        Assert.False(NextDay().Enabled);
+        Assert.Equal("A vehicle is parked in a no-parking zone.", NextDay().Tooltip);
+
+        forklift.position = home;
+        EngineLoop.Run(2);
+        Assert.True(NextDay().Enabled);
+    }
+
+    [Fact]
+    public void SpawnLots_Taken_BlockBuyingAVehicle_TheFreedLotTakesTheNewOne() {
+        Play();
+        IGameInterface game = Find<Main>();
+        VehicleControl forklift = Find<VehicleList>().availableVehicles.Single(v => v.name == "Forklifter");
+        Transform carrier = InputScript.Find("SaddleCarrier").transform;
+        Vector3 home = carrier.position;
+        InputScript.Find("Reacher").transform.position = InputScript.Find("Lot0").transform.position;
+        carrier.position = InputScript.Find("Lot1").transform.position;
+        EngineLoop.Run(2);
+        game.Purchase(forklift);
+        EngineLoop.Run(1);
+        Assert.Null(UI.ModalDialog.Instance);
+
+        carrier.position = home;
+        EngineLoop.Run(2);
+        game.Purchase(forklift);
+        EngineLoop.Run(1);
+        Click(c => c.Kind == "Button" && c.Text == "Yes");
+        EngineLoop.Run(2);
+        Assert.Equal("$485,000", game.Cash.text);
+        Assert.False(game.IsVehicleLotFree());
+    }
+
+    [Fact]
+    public void Triggers_NoParkingCountsVehicleColliders_SpawnLotCountsAnyBody() {
+        Play();
+        StackHolder rack = InputScript.Find("Rack").GetComponent<RackTrigger>().stackHolder;
+        Logic.ContainerInstance container = new Logic.ContainerInstance(rack.container, 7, 1, null);
+        rack.Put(container, 0, 0, 0);
+        ((ContainerObject)container.ViewTarget).Connect(null);
+        Transform box = container.ViewTarget.Transform;
+        NonParkingArea driveway = InputScript.Find("Driveway").GetComponent<NonParkingArea>();
+        SpawnTrigger lot = InputScript.Find("Lot0").GetComponent<SpawnTrigger>();
+
+        box.position = driveway.transform.position;
+        EngineLoop.Run(2);
+        Assert.True(driveway.IsEmpty);
+        box.position = lot.transform.position;
+        EngineLoop.Run(2);
+        Assert.False(lot.IsFree);
+        box.position += new Vector3(0f, 0f, 20f);
+        EngineLoop.Run(2);
+        Assert.True(lot.IsFree);
+    }
+
+    static GUIRecord NextDay() {
+        return GUIRecorder.Controls.Single(c => c.Kind == "Button" && c.Text == "Next day");
     }
 
     /// <summary>The in-game scene of a new game, welcome window closed.</summary>
