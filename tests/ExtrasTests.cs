@@ -13,8 +13,13 @@ using Xunit;
 /// the crash-report dialog, through the host's in-game scene.
 /// </summary>
 [Collection("Loca")]
-public class ExtrasTests {
+public class ExtrasTests : IDisposable {
     readonly List<string> log = new List<string>();
+    readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+
+    public void Dispose() {
+        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+    }
 
     [Fact]
     public void Achievements_OnceEnabled_TakeTheStatsAndUnlockOnce() {
@@ -161,7 +166,9 @@ public class ExtrasTests {
 
     /// <summary>The in-game scene of a new game, welcome window closed.</summary>
     void Play() {
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
+        // Other tests of the collection load their own tables into the shared manager.
+        GarvoMex.ILocaManager.Instance().Load(Path.Combine(AppContext.BaseDirectory, "Resources", "loca", "texts_en.xml"));
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", folder);
         EngineLoop.Reset();
         EngineLoop.Log += (condition, stackTrace, type) => log.Add(type + ": " + condition);
         Scenes.Register();
