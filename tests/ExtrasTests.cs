@@ -2,15 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using GUIEx;
 using Host;
 using Steamworks;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The components nothing in the game enables (Steam achievements, FPS display, data tracker) and
-/// the crash-report dialog, through the host's in-game scene.
+/// Through the host's in-game scene: the components nothing in the game enables (Steam
+/// achievements, FPS display, data tracker), the crash-report dialog, and what the no-parking area
+/// and the spawn lots count through their triggers.
 /// </summary>
 [Collection("Loca")]
 public class ExtrasTests : IDisposable {
@@ -115,27 +115,22 @@ public class ExtrasTests : IDisposable {
     }
 
     [Fact]
-    public void SpawnLots_Taken_BlockBuyingAVehicle_TheFreedLotTakesTheNewOne() {
+    public void SpawnLots_TakenByVehicles_BlockBuying_OneMovedOffFreesALot() {
         Play();
-        IGameInterface game = Find<Main>();
-        VehicleControl forklift = Find<VehicleList>().availableVehicles.Single(v => v.name == "Forklifter");
         Transform carrier = InputScript.Find("SaddleCarrier").transform;
         Vector3 home = carrier.position;
         InputScript.Find("Reacher").transform.position = InputScript.Find("Lot0").transform.position;
         carrier.position = InputScript.Find("Lot1").transform.position;
         EngineLoop.Run(2);
-        game.Purchase(forklift);
-        EngineLoop.Run(1);
-        Assert.Null(UI.ModalDialog.Instance);
+        Click(c => c.Kind == "Button" && c.Text == "Vehicles");
+        Assert.Equal(3, GUIRecorder.Controls.Count(c => c.Kind == "Label" && c.Text == "The vehicle lot is blocked."));
+        Assert.All(Prices(), c => Assert.False(c.Enabled));
 
+        Click(c => c.Image == "btn_close");
         carrier.position = home;
         EngineLoop.Run(2);
-        game.Purchase(forklift);
-        EngineLoop.Run(1);
-        Click(c => c.Kind == "Button" && c.Text == "Yes");
-        EngineLoop.Run(2);
-        Assert.Equal("$485,000", game.Cash.text);
-        Assert.False(game.IsVehicleLotFree());
+        Click(c => c.Kind == "Button" && c.Text == "Vehicles");
+        Assert.Equal(3, Prices().Count(c => c.Enabled));
     }
 
     [Fact]
@@ -162,6 +157,10 @@ public class ExtrasTests : IDisposable {
 
     static GUIRecord NextDay() {
         return GUIRecorder.Controls.Single(c => c.Kind == "Button" && c.Text == "Next day");
+    }
+
+    static IEnumerable<GUIRecord> Prices() {
+        return GUIRecorder.Controls.Where(c => c.Kind == "Button" && c.Text.StartsWith("$"));
     }
 
     /// <summary>The in-game scene of a new game, welcome window closed.</summary>
