@@ -41,6 +41,7 @@ namespace Host
             BuildVehicles();
             BuildTraffic();
             BuildPurchases();
+            BuildExtras();
 
             main.storageList = storages.ToArray();
         }
