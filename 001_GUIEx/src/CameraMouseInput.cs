@@ -26,8 +26,7 @@ public class CameraMouseInput : CameraInput {
     }
 
     void Update() {
-        // Ignore the mouse if the cursor is over a HUD element, unless a drag or scroll begun
-        // outside goes on (else its last push would keep moving the camera)
+        // Ignore the mouse if the cursor is over a HUD element, unless a drag or scroll goes on
         if (HUDHelper.IsMouseOverHUD && mode == Mode.STATIC && !bMouseWheel)
             return;
 

@@ -524,9 +524,8 @@ public class Main : MonoBehaviour, IGameInterface
 		{
 			mainUI.DrawGameUI(drawFullUI, this);
 
-			// The saved banner shows for five seconds after a save (OnGUI runs several times a frame,
-			// the time counts once). Its content and size are built once per save, because Save
-			// resets contentSaveGame to null.
+			// The saved banner shows for five seconds after a save. Its content and size are built
+			// once per save, because Save resets contentSaveGame to null.
 			if (showSaveGameName > 0.0f)
 			{
 				if (Event.current.type == EventType.Repaint)

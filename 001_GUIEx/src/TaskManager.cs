@@ -164,7 +164,6 @@ public class TaskManager : MonoBehaviour
 			}
 		}
 
-		// The day's offers take the ids after the custom contracts'.
 		OnDayBegin(taskId, day, storageList);
 	}
 

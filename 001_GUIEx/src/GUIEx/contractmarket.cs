@@ -200,8 +200,7 @@ public class ContractMarket : BaseWindow
 				}
 			}
 		}
-		// The working set is cleared either way, so that accepted contracts are scheduled once, as
-		// active ones, and the offers left are checked again.
+		// Reset non scheduled contracts.
 		gameInterface.UpdateSchedule ( null, false );
 		base.OnClose ();
 	}

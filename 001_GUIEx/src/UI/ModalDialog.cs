@@ -163,8 +163,8 @@ namespace UI
 				{
 					UISound.Play("Click");
 
-					// The dialog is closed before its callback, so that the callback can show the
-					// next dialog; the return stops drawing the remaining buttons.
+					// The dialog is closed inside the window callback; the return stops drawing
+					// the remaining buttons.
 					OnClose();
 
 					if(null != callback)
