@@ -8,11 +8,7 @@ using UnityEngine;
 public class Location : MonoBehaviour
 {
     /// <summary>
-    /// Centre of the area in local coordinates.
-    /// </summary>
-    public Vector3 areaCenter = Vector3.zero;
-    /// <summary>
-    /// Size of the area along the local axes.
+    /// Size of the area along the local axes, centred on this transform.
     /// </summary>
     public Vector3 areaSize = new Vector3(100f, 50f, 100f);
 
@@ -61,7 +57,7 @@ public class Location : MonoBehaviour
 
     public bool IsInsideArea(Vector3 position)
     {
-        Vector3 local = transform.InverseTransformPoint(position) - areaCenter;
+        Vector3 local = transform.InverseTransformPoint(position);
         return Mathf.Abs(local.x) <= 0.5f * areaSize.x &&
                Mathf.Abs(local.y) <= 0.5f * areaSize.y &&
                Mathf.Abs(local.z) <= 0.5f * areaSize.z;

@@ -3,27 +3,11 @@ using UnityEngine;
 /// <summary>
 /// The player at the wheel. SetVehicle takes control of a vehicle and releases the one before; while
 /// driving, the input axes and buttons are fed to the vehicle every frame, the main camera rides on
-/// the vehicle's camera marker (turned to the view target list's focus), and DrawGUI draws the driving HUD with the scene's VehicleUIs and
-/// the vehicle's VehicleHelp.
+/// the vehicle's camera marker (turned to the view target list's focus), and DrawGUI draws the
+/// driving HUD with the scene's VehicleUIs and the vehicle's VehicleHelp.
 /// </summary>
 public class PlayerController : MonoBehaviour
 {
-	/// <summary>
-	/// Input names: axes -1..1 and buttons of the input settings.
-	/// </summary>
-	public string axisSteering = "Horizontal";
-	public string axisAcceleration = "Vertical";
-	public string axisUpDown = "UpDown";
-	public string axisLeftRight = "LeftRight";
-	public string axisFwdBack = "FwdBack";
-	public string buttonBrake = "Brake";
-	public string buttonModify = "Modify";
-	public string buttonConnect = "Connect";
-	/// <summary>
-	/// Switches the camera between the vehicle's third person and first person markers.
-	/// </summary>
-	public string buttonView = "View";
-
 	private VehicleControl vehicle;
 	private VehicleHelp help;
 	private VehicleUI[] vehicleUIs;
@@ -103,7 +87,8 @@ public class PlayerController : MonoBehaviour
 			return;
 
 		FeedInput(vehicle, true);
-		if (Input.GetButtonUp(buttonView))
+		// Switches the camera between the vehicle's third person and first person markers.
+		if (Input.GetButtonUp("View"))
 			firstPerson = !firstPerson;
 	}
 
@@ -131,15 +116,15 @@ public class PlayerController : MonoBehaviour
 	/// </summary>
 	private void FeedInput(VehicleControl target, bool useInput)
 	{
-		target.SetSteering(useInput ? Input.GetAxis(axisSteering) : 0f);
-		target.SetAcceleration(useInput ? Input.GetAxis(axisAcceleration) : 0f);
-		target.SetBrake(useInput && Input.GetButton(buttonBrake));
-		target.SetUpDown(useInput ? Input.GetAxis(axisUpDown) : 0f);
-		target.SetLeftRight(useInput ? Input.GetAxis(axisLeftRight) : 0f);
-		target.SetFwdBack(useInput ? Input.GetAxis(axisFwdBack) : 0f);
-		target.SetModify(useInput && Input.GetButton(buttonModify));
+		target.SetSteering(useInput ? Input.GetAxis("Horizontal") : 0f);
+		target.SetAcceleration(useInput ? Input.GetAxis("Vertical") : 0f);
+		target.SetBrake(useInput && Input.GetButton("Brake"));
+		target.SetUpDown(useInput ? Input.GetAxis("UpDown") : 0f);
+		target.SetLeftRight(useInput ? Input.GetAxis("LeftRight") : 0f);
+		target.SetFwdBack(useInput ? Input.GetAxis("FwdBack") : 0f);
+		target.SetModify(useInput && Input.GetButton("Modify"));
 		// The vehicle consumes a connect when it reads it, so only a release sets one.
-		if (!useInput || Input.GetButtonUp(buttonConnect))
+		if (!useInput || Input.GetButtonUp("Connect"))
 			target.SetConnect(useInput);
 	}
 

@@ -19,14 +19,6 @@ public class Tutorial : MonoBehaviour
 		/// The report that ends this step.
 		/// </summary>
 		public TutorialTrigger trigger;
-		/// <summary>
-		/// When set, only a report about this object ends the step.
-		/// </summary>
-		public Object reference;
-
-		public Step()
-		{
-		}
 
 		public Step(string locaId, TutorialTrigger trigger)
 		{
@@ -37,6 +29,10 @@ public class Tutorial : MonoBehaviour
 
 	const string HINT_IMPACT = "VehicleImpact";
 	const string HINT_LEFT_STREET = "LeftStreet";
+	/// <summary>
+	/// Seconds the mentor talks for each text.
+	/// </summary>
+	const float TALK_DURATION = 3f;
 
 	public Step[] steps =
 	{
@@ -53,10 +49,6 @@ public class Tutorial : MonoBehaviour
 	/// Optional portrait drawn while the tutorial runs.
 	/// </summary>
 	public Mentor mentor;
-	/// <summary>
-	/// Seconds the mentor talks for each text.
-	/// </summary>
-	public float talkDuration = 3f;
 
 	static Tutorial instance;
 
@@ -80,8 +72,7 @@ public class Tutorial : MonoBehaviour
 		if (instance == null || !instance.IsRunning)
 			return;
 
-		Step current = instance.steps[instance.step];
-		if (current.trigger == trigger && (current.reference == null || current.reference == reference))
+		if (instance.steps[instance.step].trigger == trigger)
 		{
 			++instance.step;
 			instance.showStep = true;
@@ -188,6 +179,6 @@ public class Tutorial : MonoBehaviour
 	{
 		Notifications.Tutor.Create(locaId);
 		if (mentor != null)
-			mentor.Talk(talkDuration);
+			mentor.Talk(TALK_DURATION);
 	}
 }

@@ -25,10 +25,6 @@ namespace GUIEx
 		private string overrideTooltip;
 		private Rect rect;
 
-		public UIButton()
-		{
-		}
-
 		public UIButton(string locaId)
 		{
 			this.locaId = locaId;
