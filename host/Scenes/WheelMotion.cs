@@ -1,12 +1,13 @@
+// Stand-in for the wheel physics of a town car (not Unity's code; the engine stand-in has no forces):
+// written from Car's calls. It moves the car and does nothing else.
 using UnityEngine;
 
 namespace Host
 {
     /// <summary>
-    /// Stands in for the wheel physics of a town car (the engine stand-in has no forces): each fixed
-    /// step the torques that the Car wrote on its wheel colliders speed it up (motor) or slow it down
-    /// (brakes) along its heading, the rigidbody's drag limits its speed, the steering wheels' angle
-    /// turns it like a bicycle, and the rigidbody's velocity tells the car's code how fast it goes.
+    /// Each fixed step the torques that the Car wrote on its wheel colliders speed it up (motor) or slow
+    /// it down (brakes) along its heading, the rigidbody's drag limits its speed, the steering wheels'
+    /// angle turns it like a bicycle, and the rigidbody's velocity tells the car's code how fast it goes.
     /// </summary>
     public sealed class WheelMotion : MonoBehaviour
     {
