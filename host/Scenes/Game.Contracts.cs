@@ -17,7 +17,7 @@ namespace Host
             dry20 = ContainerKind("Dry20", new Vector3(2.5f, 2.6f, 6f));
             dry40 = ContainerKind("Dry40", new Vector3(2.5f, 2.6f, 12f));
 
-            TaskManager taskManager = Make.Object("TaskManager").AddComponent<TaskManager>();
+            taskManager = Make.Object("TaskManager").AddComponent<TaskManager>();
             taskManager.containerPrefabs = new[] { dry20, dry40 };
             GameObject generatorObject = Make.Object("ContractGenerator", taskManager.transform);
             ContractGenerator generator = generatorObject.AddComponent<ContractGenerator>();
@@ -27,7 +27,6 @@ namespace Host
                 new Company { name = "Inland Cargo", logo = Make.Texture("logo_inland", 64, 64), color = Color.green },
             };
             generator.useDebugSettings = false;
-            generator.debugSettings = new ContractSettings();
             // The game starts at the first entry: three offers a day for the storages owned, each
             // arriving the next day with one or two containers and leaving a day or two later; every
             // task is timed, so a cancelled or failed offer is fined.
@@ -49,11 +48,8 @@ namespace Host
         private static Container ContainerKind(string name, Vector3 size)
         {
             GameObject visual = Make.Object(name + "_visual");
-            visual.layer = LayerMask.NameToLayer("Container");
-            BoxCollider box = visual.AddComponent<BoxCollider>();
-            box.size = size;
-            box.center = new Vector3(0f, 0.5f * size.y, 0f);
-            visual.AddComponent<Rigidbody>().mass = 2000f;
+            Make.Box(visual, size, "Container").center = new Vector3(0f, 0.5f * size.y, 0f);
+            visual.AddComponent<Rigidbody>();
             Make.Prefab(visual);
 
             Container kind = new Container { name = name, size = size, visual = new[] { visual } };

@@ -10,7 +10,7 @@ namespace Host
         private void BuildExtras()
         {
             GameObject area = Make.Object("Driveway", noParking, new Vector3(900f, 0f, -8f));
-            Box(area, new Vector3(16f, 4f, 8f), "Default").isTrigger = true;
+            Make.Box(area, new Vector3(16f, 4f, 8f)).isTrigger = true;
             area.AddComponent<NonParkingArea>();
 
             Make.Object("SteamAchievements").AddComponent<SteamAchievements>();

@@ -27,19 +27,18 @@ namespace Host
 
             GameObject sky = Make.Object("Skydome");
             Skydome skydome = sky.AddComponent<Skydome>();
-            skydome.autoSunrise = false;
-            Make.Object("Dome", sky.transform).AddComponent<Renderer>().sharedMaterial = Make.Material("uniServer/Skydome");
+            Make.Renderer(Make.Object("Dome", sky.transform), "uniServer/Skydome");
             GameObject clouds = Make.Object("Clouds", sky.transform);
-            clouds.AddComponent<Renderer>().sharedMaterial = Make.Material("uniServer/Clouds");
+            Make.Renderer(clouds, "uniServer/Clouds");
             clouds.AddComponent<Clouds>().octaveSpeed = new[] { new Vector2(1f, 0.5f), new Vector2(2f, 1f), new Vector2(-1f, 3f), new Vector2(4f, -2f) };
             sky.AddComponent<AudioSource>();
             skydome.lightningSounds = new[] { Make.Clip("thunder_1", 4f), Make.Clip("thunder_2", 5f) };
 
-            GameObject sun = Make.Object("Sun", Make.Object("SunPivot").transform);
-            sun.tag = "MainLight";
-            sun.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
-            skydome.sunLight = sun.AddComponent<Light>();
-            skydome.sunLight.shadows = LightShadows.Soft;
+            GameObject sunObject = Make.Object("Sun", Make.Object("SunPivot").transform);
+            sunObject.tag = "MainLight";
+            sunObject.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
+            sun = skydome.sunLight = sunObject.AddComponent<Light>();
+            sun.shadows = LightShadows.Soft;
             skydome.lightningBoltLight = Make.Object("Lightning", sky.transform).AddComponent<Light>();
             skydome.lightningBoltLight.intensity = 2f;
 
@@ -47,7 +46,7 @@ namespace Host
             WeatherControl weather = Make.Object("Weather").AddComponent<WeatherControl>();
             weather.settings = WeatherPresets();
             weather.cameraControl = cameraControl;
-            weather.sunLight = skydome.sunLight;
+            weather.sunLight = sun;
             weather.skyDome = skydome;
             weather.rain = rain;
 
@@ -57,11 +56,11 @@ namespace Host
             Light lampLight = Make.Object("LampLight", lamp.transform, new Vector3(880f, 8f, 30f)).AddComponent<Light>();
             lampLight.intensity = 1.5f;
             lampLight.shadows = LightShadows.Hard;
-            Make.Object("LampBulb", lamp.transform).AddComponent<Renderer>().sharedMaterial = Make.Material("Custom/LightObject");
+            Make.Renderer(Make.Object("LampBulb", lamp.transform), "Custom/LightObject");
 
             GameObject water = Make.Object("Water", null, new Vector3(1000f, -1f, 150f));
-            water.AddComponent<WaterFX>().mainLight = skydome.sunLight;
-            Make.Object("WaterSurface", water.transform).AddComponent<Renderer>().sharedMaterial = Make.Material("Custom/Water");
+            water.AddComponent<WaterFX>().mainLight = sun;
+            Make.Renderer(Make.Object("WaterSurface", water.transform), "Custom/Water");
         }
 
         /// <summary>The rain: its looping sound (playing from the start, silent while dry), the depth map camera
@@ -71,10 +70,7 @@ namespace Host
             GameObject root = Make.Object("Rain");
             RainFX rain = root.AddComponent<RainFX>();
             rain.mainCamera = mainCamera;
-            AudioSource sound = root.AddComponent<AudioSource>();
-            sound.clip = Make.Clip("rain_loop", 10f);
-            sound.loop = true;
-            sound.Play();
+            Make.Loop(root, "rain_loop", 10f).Play();
 
             GameObject depth = Make.Object("RainDepthMap", root.transform);
             depth.AddComponent<Camera>().targetTexture = new RenderTexture(128, 128, 24);
@@ -93,7 +89,7 @@ namespace Host
 
             GameObject streaks = Make.Object("RainStreaks", root.transform);
             streaks.tag = "Rain";
-            streaks.AddComponent<Renderer>().sharedMaterial = Make.Material("Custom/Rain");
+            Make.Renderer(streaks, "Custom/Rain");
             streaks.AddComponent<RainScreenFX>();
             return rain;
         }

@@ -3,11 +3,9 @@ using UnityEngine;
 
 namespace Host
 {
-    /// <summary>The storages of Main.storageList, one of each type, each with its working area
-    /// (Location); the truck stop and the warehouse are owned at the start, the others for sale. The
-    /// truck stop and the train depot stack containers and have a transport whose queue holder
-    /// brings and fetches them (Game.Transports.cs); the warehouse and the rail terminal (under its
-    /// crane, Game.Vehicles.cs) only stack.</summary>
+    /// <summary>The storages of Main.storageList, one of each type with its working area (Location); the
+    /// truck stop and the warehouse are owned at the start. The truck stop and the train depot also have a
+    /// transport (Game.Transports.cs).</summary>
     public sealed partial class GameScene
     {
         private void BuildStorages()

@@ -8,7 +8,7 @@ namespace Host
     /// switched by the Skydome's sun.</summary>
     public sealed partial class GameScene
     {
-        partial void BuildTraffic()
+        private void BuildTraffic()
         {
             GameObject streets = Make.Object("StreetNetwork");
             streets.AddComponent<StreetNetwork>();
@@ -47,11 +47,11 @@ namespace Host
             AddWalker("Walker2", new Vector3(950f, 0f, -35f));
 
             StreetLight lights = Make.Object("StreetLights").AddComponent<StreetLight>();
-            lights.sunLight = ((Skydome)Object.FindObjectOfType(typeof(Skydome))).sunLight;
+            lights.sunLight = sun;
             for (int i = 0; i < 3; i++)
             {
                 GameObject lamp = Make.Object("Lamp" + i, lights.transform, new Vector3(800f + 40f * i, 6f, -34f));
-                lamp.AddComponent<Renderer>().sharedMaterial = Make.Material("Custom/LightObject");
+                Make.Renderer(lamp, "Custom/LightObject");
                 Make.Object("LampLight" + i, lamp.transform, lamp.transform.position).AddComponent<Light>().color = Color.yellow;
             }
         }
@@ -70,9 +70,7 @@ namespace Host
             Rigidbody body = go.AddComponent<Rigidbody>();
             body.mass = 10f;
             body.drag = 0.2f;
-            BoxCollider box = go.AddComponent<BoxCollider>();
-            box.center = new Vector3(0f, 0.8f, 0f);
-            box.size = new Vector3(2f, 1.5f, 4.5f);
+            Make.Box(go, new Vector3(2f, 1.5f, 4.5f)).center = new Vector3(0f, 0.8f, 0f);
             Car car = go.AddComponent<Car>();
             car.steeringWheels = new[] { Wheel(go, "WheelFL", -0.8f, 1.4f), Wheel(go, "WheelFR", 0.8f, 1.4f) };
             car.motorWheels = new[] { Wheel(go, "WheelRL", -0.8f, -1.4f), Wheel(go, "WheelRR", 0.8f, -1.4f) };

@@ -18,7 +18,7 @@ namespace Host
             hookUI.targetMarker = Make.Texture("target_marker", 240, 48);
 
             // The yard (Street) a little above the terrain (Ground): the wheels ray down onto them.
-            Box(Make.Object("Yard", null, new Vector3(900f, -0.4f, 40f)), new Vector3(200f, 1f, 140f), "Street");
+            Make.Box(Make.Object("Yard", null, new Vector3(900f, -0.4f, 40f)), new Vector3(200f, 1f, 140f), "Street");
 
             GameObject depot = Make.Object("VehicleList", null, new Vector3(900f, 0f, -20f));
             VehicleList vehicleList = depot.AddComponent<VehicleList>();
@@ -28,7 +28,7 @@ namespace Host
             for (int i = 0; i < 2; i++)
             {
                 GameObject lot = Make.Object("Lot" + i, depot.transform, depot.transform.position + new Vector3(8f * i - 4f, 0f, 0f));
-                Box(lot, new Vector3(5f, 4f, 8f), "Default").isTrigger = true;
+                Make.Box(lot, new Vector3(5f, 4f, 8f)).isTrigger = true;
                 lot.AddComponent<SpawnTrigger>();
             }
 
@@ -48,8 +48,9 @@ namespace Host
             // its 3 x 2 x 2 slots, deep enough that the fork leaves a container before it leaves the rack.
             Transform stack = storages.Find(s => s.type == Storage.Type.Warehouse).transform.FindChild("Stack1");
             GameObject rack = Make.Object("Rack", stack, stack.position);
-            Box(rack, new Vector3(9f, 5.6f, 17f), "Rack").isTrigger = true;
-            rack.GetComponent<BoxCollider>().center = new Vector3(3f, 2.7f, 3.5f);
+            BoxCollider rackBox = Make.Box(rack, new Vector3(9f, 5.6f, 17f), "Rack");
+            rackBox.center = new Vector3(3f, 2.7f, 3.5f);
+            rackBox.isTrigger = true;
             rack.AddComponent<RackTrigger>().stackHolder = stack.GetComponent<StackHolder>();
         }
 
@@ -126,7 +127,7 @@ namespace Host
             forklift.forkLift = Part("MastStage", tilt.transform, new Vector3(0f, 1f, 2f), tilt, 1, 1.5f, out stage1);
             forklift.forkLift2 = Part("Carriage", stage1.transform, new Vector3(0f, 0.2f, 2.5f), stage1, 1, 1.5f, out stage2);
             GameObject fork = Make.Object("Fork", stage2.transform, new Vector3(0f, 0.2f, 3.5f));
-            Box(fork, new Vector3(1.5f, 0.2f, 2f), "Default").isTrigger = true;
+            Make.Box(fork, new Vector3(1.5f, 0.2f, 2f)).isTrigger = true;
             fork.AddComponent<Rigidbody>().isKinematic = true;
             fork.AddComponent<ContainerFork>().stillageHighlight = Highlight(root);
             return forklift;
@@ -138,7 +139,7 @@ namespace Host
         {
             GameObject root = Make.Prefab(Make.Object(name));
             root.AddComponent<Rigidbody>().isKinematic = kinematic;
-            Box(root, boxSize, "Vehicle").center = boxCenter;
+            Make.Box(root, boxSize, "Vehicle").center = boxCenter;
             Make.Object("FPS_Camera", root.transform, boxCenter + new Vector3(0f, 1f, 0f));
             Make.Object("TPS_Camera", root.transform, boxCenter + new Vector3(0f, 6f, -12f)).transform.LookAt(boxCenter, Vector3.up);
             Make.Object("FPS_Target", root.transform, boxCenter + new Vector3(0f, 0f, 6f));
@@ -223,17 +224,9 @@ namespace Host
         private static GameObject Highlight(GameObject root)
         {
             GameObject highlight = Make.Object(root.name + "Highlight", root.transform);
-            highlight.AddComponent<Renderer>().sharedMaterial = Make.Material("Particles/Additive");
+            Make.Renderer(highlight, "Particles/Additive");
             highlight.SetActive(false);
             return highlight;
-        }
-
-        private static BoxCollider Box(GameObject go, Vector3 size, string layer)
-        {
-            go.layer = LayerMask.NameToLayer(layer);
-            BoxCollider box = go.AddComponent<BoxCollider>();
-            box.size = size;
-            return box;
         }
     }
 }

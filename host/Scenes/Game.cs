@@ -13,6 +13,9 @@ namespace Host
     public sealed partial class GameScene
     {
         private Main main;
+        private TaskManager taskManager;
+        /// <summary>The Skydome's sun, which the weather, the water and the street lights follow.</summary>
+        private Light sun;
         /// <summary>Main.storageList, filled by the storages part.</summary>
         private readonly List<Storage> storages = new List<Storage>();
         /// <summary>Main.nonParkingAreaFolder: parents of the NonParkingArea triggers.</summary>
@@ -30,7 +33,6 @@ namespace Host
             welcome.titleId = "Text.Welcome";
             welcome.locaId = "Text.WelcomeText";
             welcome.image = Make.Texture("welcome", 512, 384);
-            welcome.imageScale = 0.5f;
 
             BuildConfig();
             BuildHUD();
@@ -46,8 +48,6 @@ namespace Host
             main.storageList = storages.ToArray();
         }
 
-        partial void BuildTraffic();
-
         private static void BuildConfig()
         {
             GameConfig config = Make.Object("GameConfig").AddComponent<GameConfig>();
@@ -58,7 +58,7 @@ namespace Host
             config.difficultySettings = new[]
             {
                 new GameConfig.DifficultySettings { name = "Easy", moneyScale = 1.2f },
-                new GameConfig.DifficultySettings { name = "Normal", moneyScale = 1f },
+                new GameConfig.DifficultySettings { name = "Normal" },
                 new GameConfig.DifficultySettings { name = "Hard", moneyScale = 0.8f },
             };
         }
@@ -74,8 +74,8 @@ namespace Host
             ui.buttonNextDay = new UIButton("HUD.NextDay") { tooltipId = "Tooltip.NextDay" };
             ui.buttonContracts = new UIButton("HUD.Contracts") { tooltipId = "Tooltip.Contracts" };
             ui.buttonMenu = new UIButton("HUD.Menu") { tooltipId = "Tooltip.Menu" };
-            ui.rolloutVehicles = new RolloutMenu { locaId = "HUD.Vehicles", maxScreenHeight = 0.5f, direction = RolloutMenu.Direction.Up };
-            ui.rolloutBuildings = new RolloutMenu { locaId = "HUD.Buildings", maxScreenHeight = 0.5f, direction = RolloutMenu.Direction.Up };
+            ui.rolloutVehicles = new RolloutMenu { locaId = "HUD.Vehicles", maxScreenHeight = 0.5f };
+            ui.rolloutBuildings = new RolloutMenu { locaId = "HUD.Buildings", maxScreenHeight = 0.5f };
 
             Notifier notifier = hud.AddComponent<Notifier>();
             notifier.styleNotifications = new GUIStyle { padding = Skins.Offset(6, 6, 4, 4), imagePosition = ImagePosition.ImageLeft };
@@ -94,9 +94,9 @@ namespace Host
 
         /// <summary>The tutorial on its own object (a loaded game without it destroys that), with the mentor's
         /// portrait, and its first contract on the TaskManager: two containers by truck today, leaving tomorrow.</summary>
-        private static void BuildTutorial()
+        private void BuildTutorial()
         {
-            CustomContract first = ((TaskManager)Object.FindObjectOfType(typeof(TaskManager))).gameObject.AddComponent<CustomContract>();
+            CustomContract first = taskManager.gameObject.AddComponent<CustomContract>();
             first.storageType = Storage.Type.TruckStop;
             first.numContainer = 2;
             first.departureAtDay = 1;

@@ -3,8 +3,8 @@ using UnityEngine;
 namespace Host
 {
     /// <summary>
-    /// Scene pieces: objects, blank named art (the dump prints a texture's name), sounds and prefabs
-    /// (inactive templates that Instantiate copies).
+    /// Scene pieces: objects, blank named art (the dump prints a texture's name), sounds, colliders and
+    /// prefabs (inactive templates that Instantiate copies).
     /// </summary>
     public static class Make
     {
@@ -30,9 +30,31 @@ namespace Host
             return clip;
         }
 
-        public static Material Material(string shader)
+        /// <summary>A looping sound on go.</summary>
+        public static AudioSource Loop(GameObject go, string clip, float seconds)
         {
-            return new Material(Shader.Find(shader));
+            AudioSource source = go.AddComponent<AudioSource>();
+            source.clip = Clip(clip, seconds);
+            source.loop = true;
+            return source;
+        }
+
+        /// <summary>A renderer on go with a material of that shader.</summary>
+        public static void Renderer(GameObject go, string shader)
+        {
+            go.AddComponent<Renderer>().sharedMaterial = new Material(Shader.Find(shader));
+        }
+
+        /// <summary>A box collider on go, which is put on the layer if one is named.</summary>
+        public static BoxCollider Box(GameObject go, Vector3 size, string layer = null)
+        {
+            if (layer != null)
+            {
+                go.layer = LayerMask.NameToLayer(layer);
+            }
+            BoxCollider box = go.AddComponent<BoxCollider>();
+            box.size = size;
+            return box;
         }
 
         /// <summary>Marks root as a template: inactive, found by nobody, copied by Instantiate.</summary>

@@ -13,9 +13,7 @@ namespace Host
             GameObject root = Make.Object("MainMenu");
             MainMenu menu = root.AddComponent<MainMenu>();
             root.AddComponent<AudioSource>();
-            AudioSource music = Make.Object("Music", root.transform).AddComponent<AudioSource>();
-            music.clip = Make.Clip("menu_music", 180f);
-            music.loop = true;
+            Make.Loop(Make.Object("Music", root.transform), "menu_music", 180f);
 
             menu.sceneIngame = Scenes.Game;
             menu.guiSkin = Skins.Menu();
@@ -41,9 +39,7 @@ namespace Host
                 Toggle("Menu.Weather", "Weather", MainMenu.ToggleType.undef),
             };
 
-            GameObject sun = Make.Object("Sun");
-            sun.transform.rotation = Quaternion.Euler(50f, -30f, 0f);
-            sun.AddComponent<Light>().shadows = LightShadows.Soft;
+            Make.Object("Sun").AddComponent<Light>().shadows = LightShadows.Soft;
         }
 
         private static MainMenu.ButtonInfo Button(string label, MainMenu.State state)
