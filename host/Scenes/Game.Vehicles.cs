@@ -14,7 +14,7 @@ namespace Host
             Make.Object("PlayerController").AddComponent<PlayerController>();
             Make.Object("ViewTargetList").AddComponent<ViewTargetList>();
             HookUI hookUI = Make.Object("HookUI").AddComponent<HookUI>();
-            hookUI.targetScreen = new GUIStyle { fixedWidth = 256f, fixedHeight = 64f, padding = Skins.Offset(8, 8, 8, 8) };
+            hookUI.targetScreen = new GUIStyle { fixedWidth = 256f, fixedHeight = 64f, padding = new RectOffset(8, 8, 8, 8) };
             hookUI.targetMarker = Make.Texture("target_marker", 240, 48);
 
             // The yard (Street) a little above the terrain (Ground): the wheels ray down onto them.

@@ -78,7 +78,7 @@ namespace Host
             ui.rolloutBuildings = new RolloutMenu { locaId = "HUD.Buildings", maxScreenHeight = 0.5f };
 
             Notifier notifier = hud.AddComponent<Notifier>();
-            notifier.styleNotifications = new GUIStyle { padding = Skins.Offset(6, 6, 4, 4), imagePosition = ImagePosition.ImageLeft };
+            notifier.styleNotifications = new GUIStyle { padding = new RectOffset(6, 6, 4, 4), imagePosition = ImagePosition.ImageLeft };
             notifier.DefaultIcon = Make.Texture("icon_message", 32, 32);
             notifier.OkIcon = Make.Texture("icon_ok", 32, 32);
             notifier.WarningIcon = Make.Texture("icon_warning", 32, 32);
@@ -87,7 +87,7 @@ namespace Host
             notifier.notifySound = Make.Clip("notify", 0.5f);
 
             QuestLog quests = hud.AddComponent<QuestLog>();
-            quests.styleTask = new GUIStyle { padding = Skins.Offset(4, 4, 2, 2) };
+            quests.styleTask = new GUIStyle { padding = new RectOffset(4, 4, 2, 2) };
 
             Make.Object("ContainerUI").AddComponent<ContainerUI>();
         }
@@ -113,7 +113,7 @@ namespace Host
 
         private static GUIStyle Box(float width, float height)
         {
-            return new GUIStyle { fixedWidth = width, fixedHeight = height, alignment = TextAnchor.MiddleCenter, padding = Skins.Offset(4, 4, 4, 4) };
+            return new GUIStyle { fixedWidth = width, fixedHeight = height, alignment = TextAnchor.MiddleCenter, padding = new RectOffset(4, 4, 4, 4) };
         }
     }
 }
