@@ -12,7 +12,6 @@ namespace Host
     /// </summary>
     public sealed partial class GameScene
     {
-        private Main main;
         private TaskManager taskManager;
         /// <summary>The Skydome's sun, which the weather, the water and the street lights follow.</summary>
         private Light sun;
@@ -24,7 +23,7 @@ namespace Host
         public void Build()
         {
             GameObject root = Make.Object("Main");
-            main = root.AddComponent<Main>();
+            Main main = root.AddComponent<Main>();
             main.skin = Skins.Game();
             noParking = Make.Object("NoParking").transform;
             main.nonParkingAreaFolder = noParking;
