@@ -12,7 +12,9 @@ namespace Host
     /// </summary>
     public sealed partial class GameScene
     {
-        private Main main;
+        private TaskManager taskManager;
+        /// <summary>The Skydome's sun, which the weather, the water and the street lights follow.</summary>
+        private Light sun;
         /// <summary>Main.storageList, filled by the storages part.</summary>
         private readonly List<Storage> storages = new List<Storage>();
         /// <summary>Main.nonParkingAreaFolder: parents of the NonParkingArea triggers.</summary>
@@ -21,7 +23,7 @@ namespace Host
         public void Build()
         {
             GameObject root = Make.Object("Main");
-            main = root.AddComponent<Main>();
+            Main main = root.AddComponent<Main>();
             main.skin = Skins.Game();
             noParking = Make.Object("NoParking").transform;
             main.nonParkingAreaFolder = noParking;
@@ -30,7 +32,6 @@ namespace Host
             welcome.titleId = "Text.Welcome";
             welcome.locaId = "Text.WelcomeText";
             welcome.image = Make.Texture("welcome", 512, 384);
-            welcome.imageScale = 0.5f;
 
             BuildConfig();
             BuildHUD();
@@ -46,8 +47,6 @@ namespace Host
             main.storageList = storages.ToArray();
         }
 
-        partial void BuildTraffic();
-
         private static void BuildConfig()
         {
             GameConfig config = Make.Object("GameConfig").AddComponent<GameConfig>();
@@ -58,7 +57,7 @@ namespace Host
             config.difficultySettings = new[]
             {
                 new GameConfig.DifficultySettings { name = "Easy", moneyScale = 1.2f },
-                new GameConfig.DifficultySettings { name = "Normal", moneyScale = 1f },
+                new GameConfig.DifficultySettings { name = "Normal" },
                 new GameConfig.DifficultySettings { name = "Hard", moneyScale = 0.8f },
             };
         }
@@ -74,11 +73,11 @@ namespace Host
             ui.buttonNextDay = new UIButton("HUD.NextDay") { tooltipId = "Tooltip.NextDay" };
             ui.buttonContracts = new UIButton("HUD.Contracts") { tooltipId = "Tooltip.Contracts" };
             ui.buttonMenu = new UIButton("HUD.Menu") { tooltipId = "Tooltip.Menu" };
-            ui.rolloutVehicles = new RolloutMenu { locaId = "HUD.Vehicles", maxScreenHeight = 0.5f, direction = RolloutMenu.Direction.Up };
-            ui.rolloutBuildings = new RolloutMenu { locaId = "HUD.Buildings", maxScreenHeight = 0.5f, direction = RolloutMenu.Direction.Up };
+            ui.rolloutVehicles = new RolloutMenu { locaId = "HUD.Vehicles", maxScreenHeight = 0.5f };
+            ui.rolloutBuildings = new RolloutMenu { locaId = "HUD.Buildings", maxScreenHeight = 0.5f };
 
             Notifier notifier = hud.AddComponent<Notifier>();
-            notifier.styleNotifications = new GUIStyle { padding = Skins.Offset(6, 6, 4, 4), imagePosition = ImagePosition.ImageLeft };
+            notifier.styleNotifications = new GUIStyle { padding = new RectOffset(6, 6, 4, 4), imagePosition = ImagePosition.ImageLeft };
             notifier.DefaultIcon = Make.Texture("icon_message", 32, 32);
             notifier.OkIcon = Make.Texture("icon_ok", 32, 32);
             notifier.WarningIcon = Make.Texture("icon_warning", 32, 32);
@@ -87,16 +86,16 @@ namespace Host
             notifier.notifySound = Make.Clip("notify", 0.5f);
 
             QuestLog quests = hud.AddComponent<QuestLog>();
-            quests.styleTask = new GUIStyle { padding = Skins.Offset(4, 4, 2, 2) };
+            quests.styleTask = new GUIStyle { padding = new RectOffset(4, 4, 2, 2) };
 
             Make.Object("ContainerUI").AddComponent<ContainerUI>();
         }
 
         /// <summary>The tutorial on its own object (a loaded game without it destroys that), with the mentor's
         /// portrait, and its first contract on the TaskManager: two containers by truck today, leaving tomorrow.</summary>
-        private static void BuildTutorial()
+        private void BuildTutorial()
         {
-            CustomContract first = ((TaskManager)Object.FindObjectOfType(typeof(TaskManager))).gameObject.AddComponent<CustomContract>();
+            CustomContract first = taskManager.gameObject.AddComponent<CustomContract>();
             first.storageType = Storage.Type.TruckStop;
             first.numContainer = 2;
             first.departureAtDay = 1;
@@ -113,7 +112,7 @@ namespace Host
 
         private static GUIStyle Box(float width, float height)
         {
-            return new GUIStyle { fixedWidth = width, fixedHeight = height, alignment = TextAnchor.MiddleCenter, padding = Skins.Offset(4, 4, 4, 4) };
+            return new GUIStyle { fixedWidth = width, fixedHeight = height, alignment = TextAnchor.MiddleCenter, padding = new RectOffset(4, 4, 4, 4) };
         }
     }
 }
