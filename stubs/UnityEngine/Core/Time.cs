@@ -18,12 +18,6 @@ namespace UnityEngine
             get { return fixedDeltaTime * timeScale; }
         }
 
-        /// <summary>Stand-in API: game time at the start of this frame.</summary>
-        public static float time
-        {
-            get { return (float)now; }
-        }
-
         /// <summary>Unscaled: frames so far times the step.</summary>
         public static float realtimeSinceStartup
         {

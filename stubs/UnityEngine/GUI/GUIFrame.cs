@@ -112,7 +112,6 @@ namespace UnityEngine
             DragWindow = -1;
             defaultSkin = null;
             BeginCall();
-            Screen.showCursor = true;
             GUIRecorder.ResetState();
         }
 

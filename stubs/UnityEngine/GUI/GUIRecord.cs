@@ -5,7 +5,7 @@ namespace UnityEngine
     /// A control as GUIRecorder saw it: Kind (Button, Toggle, Label, Box, Texture, Window, Group, Slider), its
     /// visible Rect in screen pixels (origin top left), Text, Image (texture name; for a control without text or
     /// image, its style's background), Tooltip, State ("on"/"off" for toggles, the value for sliders), whether
-    /// GUI.enabled was set, the colours, and the dump Line.
+    /// GUI.enabled was set, GUI.color, and the dump Line.
     /// </summary>
     public sealed class GUIRecord
     {
@@ -17,8 +17,7 @@ namespace UnityEngine
         public string State;
         public bool Enabled;
         public Color Color;
-        public Color ContentColor;
-        public string Line;
+        internal string Line;
 
         /// <summary>The centre of Rect: where a test moves the mouse to click the control.</summary>
         public Vector2 Center

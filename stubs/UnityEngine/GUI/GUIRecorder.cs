@@ -12,7 +12,6 @@ namespace UnityEngine
     public static class GUIRecorder
     {
         public static bool DumpNextFrame;
-        public static Action<string> Output = Console.WriteLine;
         public static IReadOnlyList<GUIRecord> Controls { get; private set; } = new GUIRecord[0];
 
         private static List<GUIRecord> drawing = new List<GUIRecord>();
@@ -44,8 +43,7 @@ namespace UnityEngine
                 Tooltip = content.tooltip ?? string.Empty,
                 State = state,
                 Enabled = GUI.enabled,
-                Color = GUI.color,
-                ContentColor = GUI.contentColor
+                Color = GUI.color
             };
             Rect r = record.Rect;
             string line = string.Format(CultureInfo.InvariantCulture, "{0} ({1},{2},{3},{4})", kind,
@@ -85,10 +83,10 @@ namespace UnityEngine
             if (DumpNextFrame)
             {
                 DumpNextFrame = false;
-                Output("GUI: " + drawing.Count + " controls");
+                Console.WriteLine("GUI: " + drawing.Count + " controls");
                 foreach (GUIRecord record in drawing)
                 {
-                    Output("  " + record.Line);
+                    Console.WriteLine("  " + record.Line);
                 }
             }
         }

@@ -52,12 +52,5 @@ namespace UnityEngine
         {
             Play(animation);
         }
-
-        /// <summary>Stand-in API (Unity's name): whether the clip of that name is enabled.</summary>
-        public bool IsPlaying(string name)
-        {
-            AnimationState state = this[name];
-            return state != null && state.enabled;
-        }
     }
 }
