@@ -5,7 +5,6 @@ namespace UnityEngine
     [System.Flags]
     public enum RigidbodyConstraints
     {
-        None = 0,
         FreezeRotationX = 16,
         FreezeRotationZ = 64,
         FreezeAll = 126

@@ -4,8 +4,6 @@ namespace UnityEngine
 {
     public enum FogMode
     {
-        Linear = 1,
-        Exponential,
         ExponentialSquared
     }
 }
