@@ -5,16 +5,13 @@ namespace UnityEngine
 {
     public struct Plane
     {
-        private Vector3 m_Normal;
-        private float m_Distance;
-
-        public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
-        public float distance { get { return m_Distance; } set { m_Distance = value; } }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
 
         /// <summary>Signed: positive on the side the normal points to.</summary>
         public float GetDistanceToPoint(Vector3 inPt)
         {
-            return Vector3.Dot(m_Normal, inPt) + m_Distance;
+            return Vector3.Dot(normal, inPt) + distance;
         }
 
         /// <summary>True when the point is strictly on the positive side.</summary>
@@ -25,8 +22,8 @@ namespace UnityEngine
 
         public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint)
         {
-            m_Normal = inNormal.normalized;
-            m_Distance = -Vector3.Dot(m_Normal, inPoint);
+            normal = inNormal.normalized;
+            distance = -Vector3.Dot(normal, inPoint);
         }
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.Quaternion (not Unity's code): written from the project's calls.
 // Left-handed, Y up, degrees; Euler applies Z, then X, then Y (q = qY * qX * qZ).
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -165,11 +164,6 @@ namespace UnityEngine
         public override int GetHashCode()
         {
             return HashCode.Combine(x, y, z, w);
-        }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
         }
     }
 }

@@ -4,22 +4,16 @@ namespace UnityEngine
 {
     public struct Ray
     {
-        private Vector3 m_Origin;
-        private Vector3 m_Direction;
+        private Vector3 unitDirection;
 
         /// <summary>The direction is normalized.</summary>
         public Ray(Vector3 origin, Vector3 direction)
         {
-            m_Origin = origin;
-            m_Direction = direction.normalized;
+            this.origin = origin;
+            unitDirection = direction.normalized;
         }
 
-        public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
-        public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
-
-        public override string ToString()
-        {
-            return "Origin: " + m_Origin + ", Dir: " + m_Direction;
-        }
+        public Vector3 origin { get; set; }
+        public Vector3 direction { get { return unitDirection; } set { unitDirection = value.normalized; } }
     }
 }

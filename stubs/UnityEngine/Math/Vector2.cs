@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Vector2 (not Unity's code): written from the project's calls.
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -27,11 +26,6 @@ namespace UnityEngine
         public static Vector2 operator *(Vector2 a, float d)
         {
             return new Vector2(a.x * d, a.y * d);
-        }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
         }
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Vector4 (not Unity's code): written from the project's calls.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -56,11 +55,6 @@ namespace UnityEngine
         public static implicit operator Vector3(Vector4 v)
         {
             return new Vector3(v.x, v.y, v.z);
-        }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
         }
     }
 }
