@@ -4,11 +4,11 @@ namespace Steamworks
 {
     public struct AppId_t
     {
-        public uint m_AppId;
+        internal readonly uint value;
 
-        public AppId_t(uint value)
+        internal AppId_t(uint value)
         {
-            m_AppId = value;
+            this.value = value;
         }
     }
 }

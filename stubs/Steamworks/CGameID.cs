@@ -9,7 +9,7 @@ namespace Steamworks
 
         public CGameID(AppId_t nAppID)
         {
-            id = nAppID.m_AppId;
+            id = nAppID.value;
         }
 
         public static explicit operator ulong(CGameID that)

@@ -85,9 +85,8 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        /// <summary>Stand-in API: with worldPositionStays the world position, rotation and scale are kept,
-        /// else the local ones.</summary>
-        public void SetParent(Transform newParent, bool worldPositionStays)
+        /// <summary>With worldPositionStays the world position, rotation and scale are kept, else the local ones.</summary>
+        internal void SetParent(Transform newParent, bool worldPositionStays)
         {
             if (ReferenceEquals(newParent, parentTransform))
             {

@@ -33,8 +33,8 @@ namespace UnityEngine
             contentOffset = other.contentOffset;
         }
 
-        /// <summary>Stand-in API: the name GUISkin.GetStyle/FindStyle look it up by.</summary>
-        public string name { get; set; } = string.Empty;
+        /// <summary>The name GUISkin.GetStyle/FindStyle look it up by.</summary>
+        internal string name { get; set; } = string.Empty;
         public float fixedWidth { get; set; }
         public float fixedHeight { get; set; }
         public RectOffset padding { get; set; } = new RectOffset();

@@ -4,7 +4,7 @@ namespace UnityEngine
     [System.Serializable]
     public class RectOffset
     {
-        public RectOffset()
+        internal RectOffset()
         {
         }
 

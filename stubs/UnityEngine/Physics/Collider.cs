@@ -13,14 +13,14 @@ namespace UnityEngine
         public Vector3 center;
         public Vector3 size;
 
-        /// <summary>Stand-in API: the world axis-aligned box of center/size.</summary>
-        public Bounds bounds
+        /// <summary>The world axis-aligned box of center/size.</summary>
+        internal Bounds bounds
         {
             get { return Physics.WorldBox(transform, center, size); }
         }
 
-        /// <summary>Stand-in API: the rigidbody on this object or on the nearest parent that has one.</summary>
-        public Rigidbody attachedRigidbody
+        /// <summary>The rigidbody on this object or on the nearest parent that has one.</summary>
+        internal Rigidbody attachedRigidbody
         {
             get
             {

@@ -15,7 +15,7 @@ namespace UnityEngine
         }
 
         /// <summary>A copy of source: name, shader, properties and keywords.</summary>
-        public Material(Material source)
+        internal Material(Material source)
         {
             name = source.name;
             shader = source.shader;
