@@ -6,12 +6,13 @@ namespace UnityEngine
 {
     /// <summary>
     /// A set of styles. Stand-in API: <c>new GUISkin()</c> gives the built-in styles (box, button, label, toggle,
-    /// window, verticalScrollbar) with plain sizes; the host adds the project's own styles with AddStyle or
-    /// customStyles, and GetStyle/FindStyle find both kinds by name.
+    /// window, verticalScrollbar) with plain sizes; the host adds the project's own styles with AddStyle, and
+    /// GetStyle/FindStyle find both kinds by name.
     /// </summary>
     public sealed class GUISkin : ScriptableObject
     {
-        private static readonly string[] BuiltInNames = { "box", "button", "label", "toggle", "window", "verticalScrollbar" };
+        /// <summary>The built-in styles, then the added ones.</summary>
+        private readonly List<GUIStyle> styles = new List<GUIStyle>();
 
         public GUISkin()
         {
@@ -27,42 +28,24 @@ namespace UnityEngine
             verticalScrollbar.fixedWidth = 16f;
         }
 
-        public GUIStyle box { get; set; }
-        public GUIStyle button { get; set; }
-        public GUIStyle label { get; set; }
-        public GUIStyle toggle { get; set; }
-        public GUIStyle window { get; set; }
-        public GUIStyle verticalScrollbar { get; set; }
-        public GUIStyle[] customStyles { get; set; } = new GUIStyle[0];
+        public GUIStyle box { get; }
+        public GUIStyle button { get; }
+        public GUIStyle label { get; }
+        public GUIStyle toggle { get; }
+        public GUIStyle window { get; }
+        public GUIStyle verticalScrollbar { get; }
 
-        /// <summary>Stand-in API: names the style and adds it to customStyles.</summary>
+        /// <summary>Stand-in API: names the style and adds it.</summary>
         public void AddStyle(string name, GUIStyle style)
         {
             style.name = name;
-            List<GUIStyle> styles = new List<GUIStyle>(customStyles);
             styles.Add(style);
-            customStyles = styles.ToArray();
         }
 
-        /// <summary>The style of that name (a built-in one by its property name), or null.</summary>
+        /// <summary>The style of that name, or null.</summary>
         public GUIStyle FindStyle(string styleName)
         {
-            GUIStyle[] builtIn = { box, button, label, toggle, window, verticalScrollbar };
-            for (int i = 0; i < builtIn.Length; i++)
-            {
-                if (string.Equals(BuiltInNames[i], styleName, StringComparison.OrdinalIgnoreCase))
-                {
-                    return builtIn[i];
-                }
-            }
-            foreach (GUIStyle style in customStyles)
-            {
-                if (style != null && string.Equals(style.name, styleName, StringComparison.OrdinalIgnoreCase))
-                {
-                    return style;
-                }
-            }
-            return null;
+            return styles.Find(style => string.Equals(style.name, styleName, StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>The style of that name; an unknown name logs a warning and gives a plain style.</summary>
@@ -77,9 +60,11 @@ namespace UnityEngine
             return style;
         }
 
-        private static GUIStyle Make(string name, RectOffset padding, TextAnchor alignment)
+        private GUIStyle Make(string name, RectOffset padding, TextAnchor alignment)
         {
-            return new GUIStyle { name = name, padding = padding, margin = new RectOffset(4, 4, 4, 4), alignment = alignment };
+            GUIStyle style = new GUIStyle { padding = padding, margin = new RectOffset(4, 4, 4, 4), alignment = alignment };
+            AddStyle(name, style);
+            return style;
         }
     }
 }
