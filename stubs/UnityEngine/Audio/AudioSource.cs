@@ -7,8 +7,8 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop;
-        public float maxDistance = 500f;
-        public float minDistance = 1f;
+        public float maxDistance;
+        public float minDistance;
         public float pitch = 1f;
         public float volume = 1f;
         private bool playing;

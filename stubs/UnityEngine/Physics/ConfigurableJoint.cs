@@ -24,7 +24,7 @@ namespace UnityEngine
         public JointDrive angularYZDrive;
         public Vector3 targetPosition;
         public Vector3 targetVelocity;
-        public Quaternion targetRotation = Quaternion.identity;
+        public Quaternion targetRotation;
         public Vector3 targetAngularVelocity;
     }
 }

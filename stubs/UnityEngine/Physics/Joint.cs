@@ -9,7 +9,7 @@ namespace UnityEngine
         public Vector3 anchor;
         public Vector3 axis = Vector3.right;
         public Vector3 connectedAnchor;
-        public float breakForce = float.PositiveInfinity;
-        public float breakTorque = float.PositiveInfinity;
+        public float breakForce;
+        public float breakTorque;
     }
 }

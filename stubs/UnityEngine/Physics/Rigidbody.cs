@@ -13,7 +13,7 @@ namespace UnityEngine
         public Vector3 centerOfMass;
         public RigidbodyConstraints constraints;
         public bool isKinematic;
-        public bool useGravity = true;
+        public bool useGravity;
 
         public void MovePosition(Vector3 position)
         {

@@ -6,8 +6,8 @@ namespace UnityEngine
     public sealed class RenderSettings : Object
     {
         public static bool fog { get; set; }
-        public static Color fogColor { get; set; } = Color.grey;
+        public static Color fogColor { get; set; }
         public static float fogDensity { get; set; } = 0.01f;
-        public static FogMode fogMode { get; set; } = FogMode.ExponentialSquared;
+        public static FogMode fogMode { get; set; }
     }
 }
