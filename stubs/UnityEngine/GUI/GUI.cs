@@ -24,7 +24,8 @@ namespace UnityEngine
         }
 
         public static Color color { get; set; } = Color.white;
-        public static Color contentColor { get; set; } = Color.white;
+        /// <summary>Only kept: nothing is drawn.</summary>
+        public static Color contentColor { get; set; }
         public static bool enabled { get; set; } = true;
         public static string tooltip { get; set; } = string.Empty;
 
@@ -207,7 +208,7 @@ namespace UnityEngine
 
         /// <summary>
         /// Calls func at once inside the window's group (coordinates from the window's top left, clipped to it);
-        /// GUI.enabled and the colours it sets end with it. While dragged (DragWindow) the window follows the mouse.
+        /// GUI.enabled and GUI.color set in it end with it. While dragged (DragWindow) the window follows the mouse.
         /// </summary>
         public static Rect Window(int id, Rect clientRect, WindowFunction func, GUIContent content)
         {
@@ -226,7 +227,7 @@ namespace UnityEngine
             }
             GUIFrame.AddWindow(id, clientRect);
             bool wasEnabled = enabled;
-            Color oldColor = color, oldContentColor = contentColor;
+            Color oldColor = color;
             GUIFrame.PushGroup(clientRect, 0f, 0f, true);
             GUIFrame.Window = id;
             try
@@ -239,7 +240,6 @@ namespace UnityEngine
                 GUIFrame.PopGroup();
                 enabled = wasEnabled;
                 color = oldColor;
-                contentColor = oldContentColor;
             }
             return clientRect;
         }

@@ -141,7 +141,6 @@ namespace UnityEngine
             Window = -1;
             GUI.skin_ = DefaultSkin;
             GUI.color = Color.white;
-            GUI.contentColor = Color.white;
             GUI.enabled = true;
             GUI.tooltip = string.Empty;
             GUILayout.Reset();
