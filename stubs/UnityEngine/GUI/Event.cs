@@ -38,7 +38,6 @@ namespace UnityEngine
         public Vector2 mousePosition
         {
             get { return GUIFrame.ToLocal(screenPosition); }
-            set { screenPosition = GUIFrame.ToScreen(value); }
         }
 
         public void Use()

@@ -50,10 +50,6 @@ namespace UnityEngine
                 }
                 return new Vector3(Wrap(ax), Wrap(ay), Wrap(az));
             }
-            set
-            {
-                this = Euler(value);
-            }
         }
 
         private static float Wrap(double radians)

@@ -4,16 +4,14 @@ namespace UnityEngine
 {
     public struct Ray
     {
-        private Vector3 unitDirection;
-
         /// <summary>The direction is normalized.</summary>
         public Ray(Vector3 origin, Vector3 direction)
         {
             this.origin = origin;
-            unitDirection = direction.normalized;
+            this.direction = direction.normalized;
         }
 
-        public Vector3 origin { get; set; }
-        public Vector3 direction { get { return unitDirection; } set { unitDirection = value.normalized; } }
+        public Vector3 origin { get; }
+        public Vector3 direction { get; }
     }
 }

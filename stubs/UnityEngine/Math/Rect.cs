@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Rect (not Unity's code): written from the project's calls.
-// x/y is the top-left corner in GUI space; the min/max setters keep the opposite edge.
+// x/y is the top-left corner in GUI space; the xMin/yMin setters keep the opposite edge.
 
 namespace UnityEngine
 {
@@ -33,13 +33,11 @@ namespace UnityEngine
         public float xMax
         {
             get { return x + width; }
-            set { width = value - x; }
         }
 
         public float yMax
         {
             get { return y + height; }
-            set { height = value - y; }
         }
 
         /// <summary>Min edges inside, max edges outside.</summary>

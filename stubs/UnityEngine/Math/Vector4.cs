@@ -31,17 +31,6 @@ namespace UnityEngine
                     default: throw new IndexOutOfRangeException("Vector4 index " + index);
                 }
             }
-            set
-            {
-                switch (index)
-                {
-                    case 0: x = value; break;
-                    case 1: y = value; break;
-                    case 2: z = value; break;
-                    case 3: w = value; break;
-                    default: throw new IndexOutOfRangeException("Vector4 index " + index);
-                }
-            }
         }
 
         public static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }

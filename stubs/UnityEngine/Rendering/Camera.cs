@@ -14,9 +14,7 @@ namespace UnityEngine
         public bool hdr;
         public RenderTexture targetTexture;
 
-        private float? customAspect;
         private Matrix4x4? customProjection;
-        private Matrix4x4? customWorldToCamera;
 
         /// <summary>The first enabled camera on an active object tagged "MainCamera".</summary>
         public static Camera main
@@ -34,11 +32,10 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Screen width / height until set.</summary>
+        /// <summary>Screen width / height.</summary>
         public float aspect
         {
-            get { return customAspect ?? (float)Screen.width / Screen.height; }
-            set { customAspect = value; }
+            get { return (float)Screen.width / Screen.height; }
         }
 
         /// <summary>Perspective from fieldOfView, aspect and the clip planes until set.</summary>
@@ -48,15 +45,11 @@ namespace UnityEngine
             set { customProjection = value; }
         }
 
-        /// <summary>Until set: the inverse of the transform's position and rotation, with z flipped (the camera looks down -z).</summary>
+        /// <summary>The inverse of the transform's position and rotation, with z flipped (the camera looks down -z).</summary>
         public Matrix4x4 worldToCameraMatrix
         {
             get
             {
-                if (customWorldToCamera.HasValue)
-                {
-                    return customWorldToCamera.Value;
-                }
                 Matrix4x4 m = Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse;
                 m.m20 = -m.m20;
                 m.m21 = -m.m21;
@@ -64,7 +57,6 @@ namespace UnityEngine
                 m.m23 = -m.m23;
                 return m;
             }
-            set { customWorldToCamera = value; }
         }
 
         public Ray ScreenPointToRay(Vector3 position)

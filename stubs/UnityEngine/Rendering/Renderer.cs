@@ -33,7 +33,6 @@ namespace UnityEngine
                 MakeOwnCopies();
                 return sharedMaterial;
             }
-            set { sharedMaterial = value; }
         }
 
         public Material[] materials
@@ -42,11 +41,6 @@ namespace UnityEngine
             {
                 MakeOwnCopies();
                 return (Material[])sharedMaterials.Clone();
-            }
-            set
-            {
-                sharedMaterials = (Material[])value.Clone();
-                ownCopies = true;
             }
         }
 
