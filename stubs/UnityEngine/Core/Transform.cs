@@ -69,13 +69,11 @@ namespace UnityEngine
         public Vector3 right
         {
             get { return rotation * Vector3.right; }
-            set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
         }
 
         public Vector3 up
         {
             get { return rotation * Vector3.up; }
-            set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
         }
 
         /// <summary>Setting it keeps the world pose (see SetParent).</summary>
@@ -85,9 +83,8 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        /// <summary>Stand-in API: with worldPositionStays the world position, rotation and scale are kept,
-        /// else the local ones.</summary>
-        public void SetParent(Transform newParent, bool worldPositionStays)
+        /// <summary>With worldPositionStays the world position, rotation and scale are kept, else the local ones.</summary>
+        internal void SetParent(Transform newParent, bool worldPositionStays)
         {
             if (ReferenceEquals(newParent, parentTransform))
             {

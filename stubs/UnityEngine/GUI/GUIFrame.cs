@@ -112,7 +112,6 @@ namespace UnityEngine
             DragWindow = -1;
             defaultSkin = null;
             BeginCall();
-            Screen.showCursor = true;
             GUIRecorder.ResetState();
         }
 
@@ -142,7 +141,6 @@ namespace UnityEngine
             Window = -1;
             GUI.skin_ = DefaultSkin;
             GUI.color = Color.white;
-            GUI.contentColor = Color.white;
             GUI.enabled = true;
             GUI.tooltip = string.Empty;
             GUILayout.Reset();

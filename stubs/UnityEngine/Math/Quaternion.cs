@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.Quaternion (not Unity's code): written from the project's calls.
 // Left-handed, Y up, degrees; Euler applies Z, then X, then Y (q = qY * qX * qZ).
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -50,10 +49,6 @@ namespace UnityEngine
                     az = 0.0;
                 }
                 return new Vector3(Wrap(ax), Wrap(ay), Wrap(az));
-            }
-            set
-            {
-                this = Euler(value);
             }
         }
 
@@ -165,11 +160,6 @@ namespace UnityEngine
         public override int GetHashCode()
         {
             return HashCode.Combine(x, y, z, w);
-        }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
         }
     }
 }

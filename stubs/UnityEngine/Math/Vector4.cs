@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Vector4 (not Unity's code): written from the project's calls.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -32,17 +31,6 @@ namespace UnityEngine
                     default: throw new IndexOutOfRangeException("Vector4 index " + index);
                 }
             }
-            set
-            {
-                switch (index)
-                {
-                    case 0: x = value; break;
-                    case 1: y = value; break;
-                    case 2: z = value; break;
-                    case 3: w = value; break;
-                    default: throw new IndexOutOfRangeException("Vector4 index " + index);
-                }
-            }
         }
 
         public static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }
@@ -56,11 +44,6 @@ namespace UnityEngine
         public static implicit operator Vector3(Vector4 v)
         {
             return new Vector3(v.x, v.y, v.z);
-        }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
         }
     }
 }
