@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using GUIEx;
-using Host;
 using Logic;
 using Contract = Logic.Contract;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 /// <summary>
 /// Contracts and the day through the host's in-game scene, as the player plays them: the freight
@@ -17,24 +16,10 @@ using Xunit;
 /// </summary>
 [Collection("Loca")]
 public class ContractsTests : IDisposable {
-    readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-    readonly List<string> failures = new List<string>();
     IGameInterface game;
 
-    public ContractsTests() {
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", folder);
-        // Other tests of the collection load their own tables into the shared manager.
-        GarvoMex.ILocaManager.Instance().Load(Path.Combine(AppContext.BaseDirectory, "Resources", "loca", "texts_en.xml"));
-        EngineLoop.Reset();
-        EngineLoop.Log += (condition, stackTrace, type) => {
-            if (type == LogType.Exception || type == LogType.Error) failures.Add(condition);
-        };
-        Scenes.Register();
-    }
-
     public void Dispose() {
-        EngineLoop.Reset();
-        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+        End();
     }
 
     // ---- jobs ----
@@ -45,8 +30,8 @@ public class ContractsTests : IDisposable {
         OpenMarket();
         Assert.Equal(3, Offers().Count());
         Assert.False(Button("Accept").Enabled);
-        Tick();
-        Tick();
+        TickOffer();
+        TickOffer();
         // Two offers of two fill the truck's four places on their day: the third can't be ticked.
         Assert.False(Offers().Single(c => c.State == "off").Enabled);
         Click(Button("Accept"));
@@ -57,19 +42,19 @@ public class ContractsTests : IDisposable {
         Assert.Contains(GUIRecorder.Controls, c => c.Kind == "Window" && c.Text == "Active contracts");
         foreach (Contract contract in game.ActiveContracts)
             Assert.Contains(GUIRecorder.Controls, c => c.Text == contract.ID.ToString());
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     [Fact]
     public void Market_AfterAccept_OffersLeftAreCheckedAgainstTheActiveContractOnce() {
         NewGame();
         OpenMarket();
-        Tick();
+        TickOffer();
         Click(Button("Accept"));
         // Again, from the buildings rollout.
-        Click(GUIRecorder.Controls.First(c => c.Kind == "Toggle" && c.Text == "Buildings"));
+        Click(Toggle("Buildings"));
         EngineLoop.Run(20);    // the rollout slides open in 0.4 s
-        Click(GUIRecorder.Controls.First(c => c.Image == "icon_administration" && c.Text != "Administration"));
+        Click(c => c.Image == "icon_administration" && c.Text != "Administration");
         Assert.True(Drawn(c => c.Kind == "Window" && c.Text == "Freight market"));
         GUIRecord offer = Offers().First();
         Click(offer);
@@ -78,7 +63,7 @@ public class ContractsTests : IDisposable {
         // Two of the truck's four places are taken: both offers left still fit.
         Assert.All(game.AvailableContracts, o => Assert.True(o.CanAccept));
         Assert.All(Offers(), o => Assert.True(o.Enabled));
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     [Fact]
@@ -100,7 +85,7 @@ public class ContractsTests : IDisposable {
         GUIRecord nextDay = Button("Next day");
         Assert.False(nextDay.Enabled);
         Assert.Equal("Some of today's tasks are not finished.", nextDay.Tooltip);
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     [Fact]
@@ -129,7 +114,7 @@ public class ContractsTests : IDisposable {
         // Three day ends, each taking the vehicles' daily costs.
         Assert.Equal(Money(500000 + contract.Money + bonus - 3 * game.VehicleCosts), game.Cash.text);
         Assert.Empty(game.ActiveContracts);
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     [Fact]
@@ -142,7 +127,7 @@ public class ContractsTests : IDisposable {
         Contract[] accepted = game.ActiveContracts.ToArray();
 
         Click(Button("Contracts"));
-        Click(GUIRecorder.Controls.First(c => c.Image == "btn_remove"));
+        Click(c => c.Image == "btn_remove");
         Assert.True(Drawn(c => c.Text == "Cancel this contract? You will have to pay a fine."));
         int costs = game.VehicleCosts;
         Assert.Equal(Money(500000 - costs), game.Cash.text);
@@ -163,7 +148,7 @@ public class ContractsTests : IDisposable {
         Assert.Equal(Money(-other.GetFine()), After(finance, other.FinanceText));
         Assert.Equal(Money(500000 - 2 * costs - cancelled.GetFine() - other.GetFine()), game.Cash.text);
         Assert.False(truck.IsActive);
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     [Fact]
@@ -182,7 +167,7 @@ public class ContractsTests : IDisposable {
         Assert.Equal(0, queue.Count);
         Assert.False(Drawn(c => c.Kind == "Label" && c.Text.StartsWith("Unload")));
         Assert.Equal(Money(-contract.GetFine()), After(NextDay(), contract.FinanceText));
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     [Fact]
@@ -200,7 +185,7 @@ public class ContractsTests : IDisposable {
         Click(Button("Yes"));
         RunUntil(() => Find<MainMenu>() != null);
         Assert.Null(Find<Main>());
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     // ---- rules ----
@@ -228,7 +213,7 @@ public class ContractsTests : IDisposable {
         Assert.False(Button("Next day").Enabled);
         Release(boxes[1], stack);
         Assert.Equal(Main.DayState.Ok, StateAfterStep());
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     [Fact]
@@ -319,62 +304,29 @@ public class ContractsTests : IDisposable {
 
     // ---- the player's steps ----
 
-    /// <summary>New Game from the menu; setup changes the scene before its Start; the welcome
-    /// window is closed.</summary>
+    /// <summary>New Game from the menu, each offer two containers for a day, 20 s a container at the
+    /// truck stop; setup changes the scene before its Start.</summary>
     void NewGame(Action setup = null) {
-        EngineLoop.LoadScene(Scenes.Menu);
-        EngineLoop.Run(30);
-        Click(Button("New game"));
-        RunUntil(() => Find<Main>() != null);
-        SaveGameManager.Instance.DisableTutorial = true;    // as No to the tutorial: its contract closes the market
-        ContractSettings easy = Find<ContractGenerator>().settings[0];
-        easy.minContainer = easy.maxContainer = 2;
-        easy.minStorageDays = easy.maxStorageDays = 1;
-        Find<GameConfig>().countdownSettings = new[] {
-            new GameConfig.CountdownSettings { storageType = Storage.Type.TruckStop, secondsPerContainer = 20f }
-        };
-        setup?.Invoke();
-        RunUntil(() => Drawn(c => c.Kind == "Window" && c.Text == "Welcome"));
-        Click(GUIRecorder.Controls.First(c => c.Image == "btn_close"));
-        game = Find<Main>();
-    }
-
-    void OpenMarket() {
-        Click(Button("Administration"));
-        Assert.True(Drawn(c => c.Kind == "Window" && c.Text == "Freight market"));
-    }
-
-    /// <summary>The accept toggles of the market's rows, top down.</summary>
-    static IEnumerable<GUIRecord> Offers() {
-        return GUIRecorder.Controls.Where(c => c.Kind == "Toggle" && c.Text == "" && c.Rect.height == 32f).OrderBy(c => c.Rect.y);
-    }
-
-    static void Tick() {
-        Click(Offers().First(c => c.State == "off" && c.Enabled));
+        Start();
+        game = Play.NewGame(() => {
+            ContractSettings easy = Find<ContractGenerator>().settings[0];
+            easy.minContainer = easy.maxContainer = 2;
+            easy.minStorageDays = easy.maxStorageDays = 1;
+            Find<GameConfig>().countdownSettings = new[] {
+                new GameConfig.CountdownSettings { storageType = Storage.Type.TruckStop, secondsPerContainer = 20f }
+            };
+            setup?.Invoke();
+        });
     }
 
     void Accept(int offers) {
-        OpenMarket();
-        for (int i = 0; i < offers; i++) Tick();
-        Click(Button("Accept"));
+        AcceptOffers(offers);
         Assert.Equal(offers, game.ActiveContracts.Count);
-    }
-
-    /// <summary>Next day: returns the finance window's labels, closes it and runs the sky to sunrise.</summary>
-    List<string> NextDay() {
-        uint day = game.Day;
-        Click(Button("Next day"));
-        RunUntil(() => Drawn(c => c.Kind == "Window" && c.Text == "Finance"));
-        List<string> labels = GUIRecorder.Controls.Where(c => c.Kind == "Label").Select(c => c.Text).ToList();
-        Click(GUIRecorder.Controls.First(c => c.Image == "btn_close"));
-        RunUntil(() => game.Day == day + 1);
-        EngineLoop.Step();
-        return labels;
     }
 
     void CancelFirst() {
         Click(Button("Contracts"));
-        Click(GUIRecorder.Controls.First(c => c.Image == "btn_remove"));
+        Click(c => c.Image == "btn_remove");
         Click(Button("Yes"));
     }
 
@@ -418,11 +370,9 @@ public class ContractsTests : IDisposable {
 
     // ---- rules' pieces ----
 
-    /// <summary>The in-game scene without the menu, after its first frame: its task manager.</summary>
+    /// <summary>The in-game scene without the menu: its task manager.</summary>
     static TaskManager GameScene() {
-        EngineLoop.LoadScene(Scenes.Game);
-        Find<CustomContract>().enabled = false;    // without the tutorial's contract
-        EngineLoop.Step();
+        StartInGame();
         return Find<TaskManager>();
     }
 
@@ -461,33 +411,5 @@ public class ContractsTests : IDisposable {
 
     static List<Contract> Finished(int count) {
         return new List<Contract>(new Contract[count]);
-    }
-
-    // ---- GUI ----
-
-    static T Find<T>() where T : UnityEngine.Object {
-        return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
-    }
-
-    static bool Drawn(Func<GUIRecord, bool> match) {
-        return GUIRecorder.Controls.Any(match);
-    }
-
-    static GUIRecord Button(string text) {
-        return GUIRecorder.Controls.First(c => c.Kind == "Button" && c.Text == text);
-    }
-
-    static void Click(GUIRecord control) {
-        Input.SetMousePosition(control.Center.x, control.Center.y);
-        Input.SetMouseButton(0, true);
-        EngineLoop.Step();
-        Input.SetMouseButton(0, false);
-        EngineLoop.Step();
-        EngineLoop.Step();
-    }
-
-    static void RunUntil(Func<bool> done, int frames = 3000) {
-        for (int i = 0; i < frames && !done(); i++) EngineLoop.Step();
-        Assert.True(done(), "still waiting after " + frames + " frames");
     }
 }

@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using Host;
 using Steamworks;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 /// <summary>
 /// Through the host's in-game scene: the components nothing in the game enables (Steam
@@ -14,23 +13,20 @@ using Xunit;
 /// </summary>
 [Collection("Loca")]
 public class ExtrasTests : IDisposable {
-    readonly List<string> log = new List<string>();
-    readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-
     public void Dispose() {
-        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+        End();
     }
 
     [Fact]
     public void Achievements_OnceEnabled_TakeTheStatsAndUnlockOnce() {
-        Play();
+        StartGame();
         SteamAchievements.EAchievement achievement = default(SteamAchievements.EAchievement);
         SteamAchievements.Unlock(achievement);
         Assert.Equal(0, SteamUserStats.SetAchievementCalls);
 
         Find<SteamAchievements>().enabled = true;
         EngineLoop.Run(3);
-        Assert.Contains("Log: Received stats and achievements from Steam\n", log);
+        Assert.Contains("Log: Received stats and achievements from Steam\n", Log);
 
         SteamAchievements.Unlock(achievement);
         SteamAchievements.Unlock(achievement);
@@ -40,23 +36,23 @@ public class ExtrasTests : IDisposable {
 
     [Fact]
     public void CrashReport_ExceptionDuringPlay_CancelPlaysOnYesReportsAndQuits() {
-        Play();
+        StartGame();
         Fault("first");
         Assert.Contains(GUIRecorder.Controls, c => c.Kind == "Label" && c.Text.StartsWith("Exception\nInvalidOperationException: first\n"));
-        Click(c => c.Kind == "Button" && c.Text == "Cancel");
+        Click(Button("Cancel"));
         EngineLoop.Run(2);
         Assert.False(EngineLoop.QuitRequested);
         Assert.DoesNotContain(GUIRecorder.Controls, c => c.Kind == "Label" && c.Text.StartsWith("Exception"));
 
         Fault("second");
-        string printed = Printed(() => Click(c => c.Kind == "Button" && c.Text == "Yes"));
+        string printed = Printed(() => Click(Button("Yes")));
         Assert.StartsWith("OpenURL: http://bugs.example/mantisbt/bug_report_page.php?project_id=41&summary=1.0.1678:Exception&severity=70&description='InvalidOperationException%3A+second", printed);
         Assert.True(EngineLoop.QuitRequested);
     }
 
     [Fact]
     public void CrashReport_NoQuitsWithoutReport_OtherLinesOpenNothing() {
-        Play();
+        StartGame();
         Debug.LogError("an error");
         Debug.LogWarning("a warning");
         Emitter.Throw = "Trying to reload asset from disk";
@@ -64,13 +60,13 @@ public class ExtrasTests : IDisposable {
         Assert.DoesNotContain(GUIRecorder.Controls, c => c.Kind == "Button" && c.Text == "No");
 
         Fault("third");
-        Assert.Empty(Printed(() => Click(c => c.Kind == "Button" && c.Text == "No")));
+        Assert.Empty(Printed(() => Click(Button("No"))));
         Assert.True(EngineLoop.QuitRequested);
     }
 
     [Fact]
     public void FpsDisplay_OnceEnabled_ShowsTheRateColouredByThresholds() {
-        Play();
+        StartGame();
         Find<HUDFPS>().enabled = true;
         foreach ((float step, string text, Color color) in new[] {
             (0.02f, "50.0 fps", Color.green), (0.05f, "20.0 fps", Color.yellow), (0.1f, "10.0 fps", Color.red) }) {
@@ -84,7 +80,7 @@ public class ExtrasTests : IDisposable {
 
     [Fact]
     public void DataTracker_OnceEnabled_PlotsTheMotionIntoItsTexture() {
-        Play();
+        StartGame();
         DataTracker tracker = Find<DataTracker>();
         Assert.DoesNotContain(GUIRecorder.Controls, c => c.Kind == "Texture" && c.Rect.width == 512f);
         tracker.enabled = true;
@@ -101,48 +97,48 @@ public class ExtrasTests : IDisposable {
 
     [Fact]
     public void NoParking_VehicleOnTheDriveway_GreysNextDayWithTheReason() {
-        Play();
-        Transform forklift = InputScript.Find("Forklifter").transform;
+        StartGame();
+        Transform forklift = Find("Forklifter").transform;
         Vector3 home = forklift.position;
-        forklift.position = InputScript.Find("Driveway").transform.position;
+        forklift.position = Find("Driveway").transform.position;
         EngineLoop.Run(2);
-        Assert.False(NextDay().Enabled);
-        Assert.Equal("A vehicle is parked in a no-parking zone.", NextDay().Tooltip);
+        Assert.False(NextDayButton().Enabled);
+        Assert.Equal("A vehicle is parked in a no-parking zone.", NextDayButton().Tooltip);
 
         forklift.position = home;
         EngineLoop.Run(2);
-        Assert.True(NextDay().Enabled);
+        Assert.True(NextDayButton().Enabled);
     }
 
     [Fact]
     public void SpawnLots_TakenByVehicles_BlockBuying_OneMovedOffFreesALot() {
-        Play();
-        Transform carrier = InputScript.Find("SaddleCarrier").transform;
+        StartGame();
+        Transform carrier = Find("SaddleCarrier").transform;
         Vector3 home = carrier.position;
-        InputScript.Find("Reacher").transform.position = InputScript.Find("Lot0").transform.position;
-        carrier.position = InputScript.Find("Lot1").transform.position;
+        Find("Reacher").transform.position = Find("Lot0").transform.position;
+        carrier.position = Find("Lot1").transform.position;
         EngineLoop.Run(2);
-        Click(c => c.Kind == "Button" && c.Text == "Vehicles");
+        Click(Button("Vehicles"));
         Assert.Equal(3, GUIRecorder.Controls.Count(c => c.Kind == "Label" && c.Text == "The vehicle lot is blocked."));
         Assert.All(Prices(), c => Assert.False(c.Enabled));
 
         Click(c => c.Image == "btn_close");
         carrier.position = home;
         EngineLoop.Run(2);
-        Click(c => c.Kind == "Button" && c.Text == "Vehicles");
+        Click(Button("Vehicles"));
         Assert.Equal(3, Prices().Count(c => c.Enabled));
     }
 
     [Fact]
     public void Triggers_NoParkingCountsVehicleColliders_SpawnLotCountsAnyBody() {
-        Play();
-        StackHolder rack = InputScript.Find("Rack").GetComponent<RackTrigger>().stackHolder;
+        StartGame();
+        StackHolder rack = Find("Rack").GetComponent<RackTrigger>().stackHolder;
         Logic.ContainerInstance container = new Logic.ContainerInstance(rack.container, 7, 1, null);
         rack.Put(container, 0, 0, 0);
         ((ContainerObject)container.ViewTarget).Connect(null);
         Transform box = container.ViewTarget.Transform;
-        NonParkingArea driveway = InputScript.Find("Driveway").GetComponent<NonParkingArea>();
-        SpawnTrigger lot = InputScript.Find("Lot0").GetComponent<SpawnTrigger>();
+        NonParkingArea driveway = Find("Driveway").GetComponent<NonParkingArea>();
+        SpawnTrigger lot = Find("Lot0").GetComponent<SpawnTrigger>();
 
         box.position = driveway.transform.position;
         EngineLoop.Run(2);
@@ -155,7 +151,7 @@ public class ExtrasTests : IDisposable {
         Assert.True(lot.IsFree);
     }
 
-    static GUIRecord NextDay() {
+    static GUIRecord NextDayButton() {
         return GUIRecorder.Controls.Single(c => c.Kind == "Button" && c.Text == "Next day");
     }
 
@@ -163,53 +159,16 @@ public class ExtrasTests : IDisposable {
         return GUIRecorder.Controls.Where(c => c.Kind == "Button" && c.Text.StartsWith("$"));
     }
 
-    /// <summary>The in-game scene of a new game, welcome window closed.</summary>
-    void Play() {
-        // Other tests of the collection load their own tables into the shared manager.
-        GarvoMex.ILocaManager.Instance().Load(Path.Combine(AppContext.BaseDirectory, "Resources", "loca", "texts_en.xml"));
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", folder);
-        EngineLoop.Reset();
-        EngineLoop.Log += (condition, stackTrace, type) => log.Add(type + ": " + condition);
-        Scenes.Register();
-        SaveGameManager saves = new GameObject("SaveGameManager").AddComponent<SaveGameManager>();
-        UnityEngine.Object.DontDestroyOnLoad(saves.gameObject);
-        saves.DisableTutorial = true;    // as No to the tutorial: its contract closes the market
-        EngineLoop.LoadScene(Scenes.Game);
+    /// <summary>The in-game scene of a new game with a component that throws on demand, welcome window closed.</summary>
+    static void StartGame() {
         Emitter.Throw = null;
-        new GameObject("Emitter").AddComponent<Emitter>();
-        EngineLoop.Run(2);
-        Click(c => c.Image == "btn_close");
+        StartInGame(() => new GameObject("Emitter").AddComponent<Emitter>());
     }
 
     /// <summary>A component that throws once in its Update: an exception during play.</summary>
     static void Fault(string message) {
         Emitter.Throw = message;
         EngineLoop.Run(2);
-    }
-
-    static T Find<T>() where T : UnityEngine.Object {
-        return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
-    }
-
-    static string Printed(Action action) {
-        TextWriter console = Console.Out;
-        StringWriter printed = new StringWriter();
-        Console.SetOut(printed);
-        try {
-            action();
-        } finally {
-            Console.SetOut(console);
-        }
-        return printed.ToString();
-    }
-
-    static void Click(Func<GUIRecord, bool> match) {
-        Vector2 center = GUIRecorder.Controls.First(match).Center;
-        Input.SetMousePosition(center.x, center.y);
-        Input.SetMouseButton(0, true);
-        EngineLoop.Step();
-        Input.SetMouseButton(0, false);
-        EngineLoop.Step();
     }
 
     class Emitter : MonoBehaviour {

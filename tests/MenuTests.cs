@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using GUIEx;
-using Host;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 /// <summary>
 /// The main menu and what it hands on, through the host's scenes: saving from the options window,
@@ -15,40 +15,31 @@ using Xunit;
 /// </summary>
 [Collection("Loca")]
 public class MenuTests : IDisposable {
-    readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-    readonly List<string> failures = new List<string>();
-
-    public MenuTests() {
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", folder);
-    }
-
     public void Dispose() {
-        EngineLoop.Reset();
-        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+        End();
     }
 
     [Fact]
     public void Save_FromOptionsWindow_WritesFileAndShowsItsNameForFiveSeconds() {
-        StartMenu();
-        NewGame();
-        Click("Menu");
-        Click("Save game");
+        Start();
+        NewGame(tutorial: true);
+        SaveGame();
 
-        Assert.Single(Directory.GetFiles(folder, "savegame_*.xml"));
+        Assert.Single(Directory.GetFiles(Folder, "savegame_*.xml"));
         string name = SaveGameManager.Instance.GetSaveGameName(0);
         Assert.True(Has("Box", "Saved:" + name));
         EngineLoop.Run(240);
         Assert.True(Has("Box", "Saved:" + name));
         EngineLoop.Run(20);
         Assert.False(Has("Box", "Saved:" + name));
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     [Fact]
     public void Load_FromMenu_RestoresDayCashCameraStorageAndContractWithoutWelcome() {
-        StartMenu(true);
+        Start(("GameWasStarted", 1));
         NewGame();
-        AcceptFirstOffer();
+        AcceptOffers();
         BuyRailTerminal();
         NextDay();
         Rect buildings = Controls("Toggle").First(c => c.Text == "Buildings").Rect;
@@ -56,8 +47,7 @@ public class MenuTests : IDisposable {
         EngineLoop.Run(30);
         float row = Controls("Label").First(c => c.Text == "Truck stop").Rect.y;
         Click(c => c.Image == "btn_focus" && Math.Abs(c.Rect.y - row) < 20f);
-        Click("Menu");
-        Click("Save game");
+        SaveGame();
         string date = Game.Date, cash = Game.Cash.text;
         uint contract = Game.ActiveContracts.Single().ID;
         List<string> quests = QuestTexts();
@@ -74,41 +64,39 @@ public class MenuTests : IDisposable {
         Assert.NotEmpty(quests);
         Assert.Equal(quests, QuestTexts());
         Assert.Equal(cameraPosition, Camera.main.transform.position);
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     [Fact]
     public void Delete_FromLoadMenu_AsksAndRemovesTheSave() {
-        StartMenu();
-        NewGame();
-        Click("Menu");
-        Click("Save game");
+        Start();
+        NewGame(tutorial: true);
+        SaveGame();
         Leave();
-        Click("Load game");
+        Click(Button("Load game"));
         EngineLoop.Run(60);
         string name = SaveGameManager.Instance.GetSaveGameName(0);
-        Click(name);
-        Click("Delete");
+        Click(Button(name));
+        Click(Button("Delete"));
         EngineLoop.Run(60);
         Assert.True(Has("Label", "Are you sure?"));
-        Click("OK");
+        Click(Button("OK"));
         EngineLoop.Run(60);
 
-        Assert.Empty(Directory.GetFiles(folder, "savegame_*.xml"));
+        Assert.Empty(Directory.GetFiles(Folder, "savegame_*.xml"));
         Assert.DoesNotContain(GUIRecorder.Controls, c => c.Text == name);
-        Click("Back");
+        Click(Button("Back"));
         EngineLoop.Run(60);
         Assert.True(Has("Label", "Load game"));
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     [Fact]
     public void LeaveLoadedGame_ThenNewGame_StartsFresh() {
-        StartMenu();
-        NewGame();
+        Start();
+        NewGame(tutorial: true);
         BuyRailTerminal();
-        Click("Menu");
-        Click("Save game");
+        SaveGame();
         Leave();
         LoadFirstSave();
         Assert.True(Has("Box", "$490,000"));
@@ -119,61 +107,61 @@ public class MenuTests : IDisposable {
         Assert.False(RailTerminal.enabled);
         Assert.Empty(Game.ActiveContracts);
         Assert.Equal(1u, Game.Day);
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     [Fact]
     public void Options_ApplyKeepsThemForTheGameAndTheNextRun_BackRestores() {
-        StartMenu();
-        Click("Options");
+        Start();
+        Click(Button("Options"));
         EngineLoop.Run(60);
-        Click("Toggle", "Shadows");
+        Click(Toggle("Shadows"));
         ClickAt(Controls("Slider")[2].Rect.x + 60f, Controls("Slider")[2].Center.y);
-        Click("Apply");
-        Click("Toggle", "Changing weather");
-        Click("Back");
+        Click(Button("Apply"));
+        Click(Toggle("Changing weather"));
+        Click(Button("Back"));
 
         Assert.Equal(0, PlayerPrefs.GetInt("Shadows", 1));
         Assert.Equal(1, PlayerPrefs.GetInt("Weather", 0));
         float music = PlayerPrefs.GetFloat("VolumeMusic", 1f);
         Assert.InRange(music, 0.1f, 0.4f);
-        Assert.Equal(LightShadows.None, ((Light)UnityEngine.Object.FindObjectOfType(typeof(Light))).shadows);
-        MainMenu menu = (MainMenu)UnityEngine.Object.FindObjectOfType(typeof(MainMenu));
+        Assert.Equal(LightShadows.None, Find<Light>().shadows);
+        MainMenu menu = Find<MainMenu>();
         Assert.Equal(music, menu.transform.GetChild(0).GetComponent<AudioSource>().volume);
 
         EngineLoop.Run(60);
-        NewGame();
-        Assert.Equal(LightShadows.None, ((Skydome)UnityEngine.Object.FindObjectOfType(typeof(Skydome))).sunLight.shadows);
+        NewGame(tutorial: true);
+        Assert.Equal(LightShadows.None, Find<Skydome>().sunLight.shadows);
 
-        StartMenu();
-        Click("Options");
+        Restart();
+        Click(Button("Options"));
         EngineLoop.Run(60);
         Assert.Equal("off", Controls("Toggle").First(c => c.Text == "Shadows").State);
         Assert.Equal("on", Controls("Toggle").First(c => c.Text == "Changing weather").State);
         Assert.True(Has("Label", Mathf.RoundToInt(music * 100f) + "%"));
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     [Fact]
     public void Credits_ScrollUpWithSectionTitlesStripped() {
-        StartMenu();
-        Click("Credits");
+        Start();
+        Click(Button("Credits"));
         EngineLoop.Run(1500);
         GUIRecord title = Controls("Label").First(c => c.Text == "Game design");
         Assert.DoesNotContain(GUIRecorder.Controls, c => c.Text.StartsWith("%%"));
         Assert.True(Has("Label", "The game team"));
         EngineLoop.Run(50);
         Assert.True(Controls("Label").First(c => c.Text == "Game design").Rect.y < title.Rect.y);
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     [Fact]
     public void NewGame_AsksForTheTutorial_YesShowsItsFirstMessageAndMentor() {
-        StartMenu(true);
-        Click("New game");
+        Start(("GameWasStarted", 1));
+        Click(Button("New game"));
         EngineLoop.Run(60);
         Assert.True(Has("Label", "Do you want to play the tutorial?"));
-        Click("Yes");
+        Click(Button("Yes"));
         EngineLoop.Run(60);
         CloseWelcome();
 
@@ -182,60 +170,58 @@ public class MenuTests : IDisposable {
         Logic.Contract first = Game.ActiveContracts.Single();
         Assert.True(first.IsCustomContract);
         Assert.DoesNotContain(Game.AvailableContracts, offer => offer.ID == first.ID);
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     [Fact]
     public void NewGame_WithoutTutorial_ShowsNoneOfIt() {
-        StartMenu(true);
-        Click("New game");
+        Start(("GameWasStarted", 1));
+        Click(Button("New game"));
         EngineLoop.Run(60);
-        Click("No");
+        Click(Button("No"));
         EngineLoop.Run(60);
         CloseWelcome();
 
         Assert.DoesNotContain(GUIRecorder.Controls, c => c.Image == "icon_tutor" || c.Image == "mentor");
-        Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(Tutorial)));
+        Assert.Null(Find<Tutorial>());
         Assert.Empty(Game.ActiveContracts);
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     [Fact]
     public void SaveLoad_RoundTrip_KeepsEveryPart() {
-        StartMenu();
-        NewGame();
-        Click("Contracts");    // the tutorial's first step ends
-        Click("Contracts");
-        Transport truck = Find<Transport>("Truck");
-        for (int i = 0; i < 3000 && !truck.HasArrived; i++) EngineLoop.Step();
-        Assert.True(truck.HasArrived);
+        Start();
+        NewGame(tutorial: true);
+        Click(Button("Contracts"));    // the tutorial's first step ends
+        Click(Button("Contracts"));
+        Transport truck = Named<Transport>("Truck");
+        RunUntil(() => truck.HasArrived);
         // One container set down on the truck stop's stack, as a vehicle would.
-        ContainerObject moved = Find<ContainerObject>(null);
-        StackHolder stack = Find<StackHolder>("Stack1", "TruckStop");
+        ContainerObject moved = Named<ContainerObject>(null);
+        StackHolder stack = Named<StackHolder>("Stack1", "TruckStop");
         Holder(moved).Remove(moved.ContainerInstance);
         Assert.True(stack.Put(moved.ContainerInstance, 1, 0, 0));
         // The reach stacker driven off its lot with its boom raised, as physics would.
-        VehicleControl reacher = Find<VehicleControl>("Reacher");
+        VehicleControl reacher = Named<VehicleControl>("Reacher");
         reacher.transform.position = new Vector3(850f, 0f, 36f);
         reacher.transform.rotation = Quaternion.Euler(0f, 30f, 0f);
         reacher.GetComponentsInChildren<ConfigurableJoint>()[0].transform.localPosition += new Vector3(0f, 1.5f, 0f);
         EngineLoop.Run(2);
         List<string> before = State();
 
-        Click("Menu");
-        Click("Save game");
+        SaveGame();
         Leave();
         LoadFirstSave();
 
         Assert.Equal(before, State());
         Assert.Equal(new[] { LocaMgr.GetLocaText("Tutorial.Pickup") }, TutorTexts());
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     [Fact]
     public void Tutorial_StepsEndOnlyOnTheirOwnTriggerInOrder() {
-        StartMenu();
-        NewGame();
+        Start();
+        NewGame(tutorial: true);
         string[] texts = { "Welcome", "Pickup", "Drop", "FinishTasks", "NextDay", "FreightMarket", "AcceptContract", "Purchase" };
         TutorialTrigger[] triggers = { TutorialTrigger.ActiveContracts, TutorialTrigger.ContainerPickup, TutorialTrigger.ContainerDrop,
             TutorialTrigger.CanFinishDay, TutorialTrigger.NextDay, TutorialTrigger.FreightMarket, TutorialTrigger.AcceptContract,
@@ -250,82 +236,31 @@ public class MenuTests : IDisposable {
         }
         Assert.Empty(TutorTexts());
         Assert.DoesNotContain(GUIRecorder.Controls, c => c.Image == "mentor");
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     // The steps to the scenes, as the player takes them.
 
     static IGameInterface Game {
-        get { return (IGameInterface)UnityEngine.Object.FindObjectOfType(typeof(Main)); }
+        get { return Find<Main>(); }
     }
 
     static Storage RailTerminal {
         get { return ((Storage[])UnityEngine.Object.FindObjectsOfType(typeof(Storage))).First(s => s.name == "Transshipment"); }
     }
 
-    /// <summary>Starts the program over in the same data folder; afterStart: a game was started before.</summary>
-    void StartMenu(bool afterStart = false) {
-        GarvoMex.ILocaManager.Instance().Load(Path.Combine(AppContext.BaseDirectory, "Resources", "loca", "texts_en.xml"));
-        EngineLoop.Reset();
-        EngineLoop.Log += (condition, stackTrace, type) => {
-            if (type != LogType.Log) failures.Add(type + ": " + condition);
-        };
-        if (afterStart) PlayerPrefs.SetInt("GameWasStarted", 1);
-        Scenes.Register();
-        EngineLoop.LoadScene(Scenes.Menu);
-        EngineLoop.Run(30);
-    }
-
-    /// <summary>New Game, without the tutorial when asked.</summary>
-    static void NewGame() {
-        Click("New game");
-        EngineLoop.Run(60);
-        if (Has("Button", "No")) {
-            Click("No");
-            EngineLoop.Run(60);
-        }
-        CloseWelcome();
-    }
-
-    static void CloseWelcome() {
-        if (Has("Window", "Welcome")) Click(c => c.Image == "btn_close");
-        EngineLoop.Run(2);
-    }
-
-    static void AcceptFirstOffer() {
-        Click("Administration");
-        Click(c => c.Kind == "Toggle" && c.Text == "" && c.Rect.height == 32f && c.Enabled);
-        Click("Accept");
-    }
-
     static void BuyRailTerminal() {
-        Click("Rail terminal");
-        Click("Buy");
-        Click("Yes");
+        Click(Button("Rail terminal"));
+        Click(Button("Buy"));
+        Click(Button("Yes"));
         Click(c => c.Image == "btn_close");
-    }
-
-    static void NextDay() {
-        uint day = Game.Day;
-        Click("Next day");
-        Click(c => c.Image == "btn_close");
-        for (int i = 0; i < 1000 && Game.Day == day; i++) EngineLoop.Step();
-        EngineLoop.Run(2);
-        Assert.Equal(day + 1, Game.Day);
-    }
-
-    static void Leave() {
-        Click("Menu");
-        Click("Back to main menu");
-        Click("Yes");
-        EngineLoop.Run(40);
     }
 
     static void LoadFirstSave() {
-        Click("Load game");
+        Click(Button("Load game"));
         EngineLoop.Run(60);
-        Click(SaveGameManager.Instance.GetSaveGameName(0));
-        Click("Load game");
+        Click(Button(SaveGameManager.Instance.GetSaveGameName(0)));
+        Click(Button("Load game"));
         EngineLoop.Run(60);
     }
 
@@ -366,7 +301,7 @@ public class MenuTests : IDisposable {
     }
 
     /// <summary>The first of its kind with this name (any with null) under a parent of that name (any with null).</summary>
-    static T Find<T>(string name, string parent = null) where T : Component {
+    static T Named<T>(string name, string parent = null) where T : Component {
         return All<T>().First(c => (name == null || c.name == name) && (parent == null || c.transform.parent.name == parent));
     }
 
@@ -385,28 +320,5 @@ public class MenuTests : IDisposable {
 
     static List<GUIRecord> Controls(string kind) {
         return GUIRecorder.Controls.Where(c => c.Kind == kind).ToList();
-    }
-
-    static void Click(string text) {
-        Click("Button", text);
-    }
-
-    static void Click(string kind, string text) {
-        Click(c => c.Kind == kind && c.Text == text);
-    }
-
-    static void Click(Func<GUIRecord, bool> match) {
-        Vector2 center = GUIRecorder.Controls.First(match).Center;
-        ClickAt(center.x, center.y);
-    }
-
-    static void ClickAt(float x, float y) {
-        Input.SetMousePosition(x, y);
-        EngineLoop.Step();
-        Input.SetMouseButton(0, true);
-        EngineLoop.Step();
-        Input.SetMouseButton(0, false);
-        EngineLoop.Step();
-        EngineLoop.Step();
     }
 }

@@ -1,12 +1,11 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text;
 using GarvoMex;
 using GUIEx;
-using Host;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 /// <summary>
 /// Camera, sky, weather and screen effects through the host's in-game scene (New Game from the menu):
@@ -19,14 +18,13 @@ public class SkyTests : IDisposable {
     const View.CameraControlEvent Active = View.CameraControlEvent.ACTIVE;
     const View.CameraControlEvent End = View.CameraControlEvent.END;
 
-    readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
     IGameInterface game;
     CameraControl control;
     Camera cam;
     Skydome sky;
 
     public void Dispose() {
-        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+        End();
     }
 
     // 1. Keys, mouse and wheel move, turn and zoom the overview camera.
@@ -64,12 +62,10 @@ public class SkyTests : IDisposable {
     [Fact]
     public void Focus_NotificationButtonOrDriving_BringsTheViewToTheTarget() {
         StartGame();
-        Click(c => c.Kind == "Button" && c.Text == "Administration");
-        Click(c => c.Kind == "Toggle" && c.Text == "" && c.Rect.height == 32f);
-        Click(c => c.Kind == "Button" && c.Text == "Accept");
-        NextDay(0);
+        AcceptOffers();
+        NextDay();
         const string arrived = "Truck has arrived at the truck stop.";
-        for (int i = 0; i < 1500 && !GUIRecorder.Controls.Any(c => c.Text == arrived); i++) EngineLoop.Step();
+        RunUntil(() => Drawn(c => c.Text == arrived), 1500);
         Click(c => c.Text == arrived);
         EngineLoop.Step();
         AssertGround(Find("Truck").transform.position, Orbit());
@@ -102,7 +98,7 @@ public class SkyTests : IDisposable {
     public void NextDay_RunsTheSkyToSunriseAndBeginsTheNextDay() {
         StartGame();
         Transform pivot = sky.sunLight.transform.parent;
-        Click(c => c.Kind == "Button" && c.Text == "Next day");
+        Click(Button("Next day"));
         EngineLoop.Run(100);
         Assert.Equal(1u, game.Day);
         Assert.InRange(pivot.eulerAngles.z, 90f, 280f);
@@ -116,11 +112,15 @@ public class SkyTests : IDisposable {
     [Fact]
     public void Weather_ChangesWithTheDays_AndRainSounds() {
         StartGame();
-        AudioSource rain = Get<RainFX>().audio;
+        AudioSource rain = Find<RainFX>().audio;
         Assert.Equal(0f, rain.volume);
         Assert.True(rain.isPlaying);
+        ShortChanges();
         int day = 0;
-        while (rain.volume < 1f && day++ < 10) NextDay(700);
+        while (rain.volume < 1f && day++ < 10) {
+            NextDay();
+            EngineLoop.Run(5);
+        }
         Assert.Equal(1f, rain.volume);
         Assert.True(sky.sunIntensity < 0.5f);
         Assert.NotEqual(0.001f * 0.75f, RenderSettings.fogDensity);
@@ -139,7 +139,7 @@ public class SkyTests : IDisposable {
         Assert.True(cam.hdr && cam.GetComponent<Bloom>().enabled);
         Assert.Equal(LightShadows.Soft, sky.sunLight.shadows);
 
-        Click(c => c.Kind == "Button" && c.Text == "Next day");
+        Click(Button("Next day"));
         EngineLoop.Run(100);
         Assert.True(lamp.enabled);
         Assert.Equal(1.5f, lamp.intensity);
@@ -195,11 +195,11 @@ public class SkyTests : IDisposable {
         Hold(KeyCode.X, 20);
         Vector3 position = cam.transform.position;
         Vector3 angles = cam.transform.eulerAngles;
-        Click(c => c.Kind == "Button" && c.Text == "Menu");
-        Click(c => c.Kind == "Button" && c.Text == "Save game");
-        Click(c => c.Kind == "Button" && c.Text == "Menu");
-        Click(c => c.Kind == "Button" && c.Text == "Back to main menu");
-        Click(c => c.Kind == "Button" && c.Text == "Yes");
+        Click(Button("Menu"));
+        Click(Button("Save game"));
+        Click(Button("Menu"));
+        Click(Button("Back to main menu"));
+        Click(Button("Yes"));
         EngineLoop.Run(5);
         Assert.True(SaveGameManager.Instance.Load(0));
         EngineLoop.Run(5);
@@ -257,11 +257,12 @@ public class SkyTests : IDisposable {
     // Rules: with the French table the keys follow AZERTY (Z forward, Q left, A turns left).
     [Fact]
     public void Keys_FrenchLocale_FollowAzerty() {
-        LocaMgr.GetLocaText("Menu.OK");
+        Start();
         string english = ((TextAsset)Resources.Load("loca/texts_en")).text;
         ILocaManager.Instance().LoadFromText(Encoding.UTF8.GetBytes(english.Replace("<language id=\"en\">", "<language id=\"fr\">")));
         try {
-            StartGame();
+            NewGame();
+            Bind();
             Vector3 start = Orbit();
             Hold(KeyCode.W, 30);
             Assert.Equal(start, Orbit());
@@ -271,8 +272,7 @@ public class SkyTests : IDisposable {
             Assert.True(Orbit().x < start.x - 10f);
             Hold(KeyCode.A, 30);
             Assert.True(Mathf.DeltaAngle(0f, cam.transform.eulerAngles.y) < -10f);
-        }
-        finally {
+        } finally {
             ILocaManager.Instance().LoadFromText(Encoding.UTF8.GetBytes(english));
         }
     }
@@ -330,27 +330,21 @@ public class SkyTests : IDisposable {
         StartGame();
         Light bolt = sky.lightningBoltLight;
         Material clouds = Find("Clouds").GetComponent<Renderer>().sharedMaterial;
-        TextWriter console = Console.Out;
-        StringWriter heard = new StringWriter();
-        Console.SetOut(heard);
-        try {
+        float brightest = 0f, seen = 0f;
+        string heard = Printed(() => {
             sky.lightningFactor = 1f;
-            for (int i = 0; i < 600 && !bolt.enabled; i++) EngineLoop.Step();
-            float brightest = 0f, seen = 0f;
+            RunUntil(() => bolt.enabled, 600);
             for (int i = 0; i < 80; i++) {
                 EngineLoop.Step();
                 brightest = Mathf.Max(brightest, bolt.intensity);
                 seen = Mathf.Max(seen, clouds.GetVector("_Lightning").w);
             }
-            Assert.InRange(brightest, 1f, 2f);
-            Assert.True(seen > 0f);
-            Assert.False(bolt.enabled);
-            Assert.Equal(2f, bolt.intensity);
-        }
-        finally {
-            Console.SetOut(console);
-        }
-        Assert.Contains("PlayClipAtPoint: thunder_", heard.ToString());
+        });
+        Assert.InRange(brightest, 1f, 2f);
+        Assert.True(seen > 0f);
+        Assert.False(bolt.enabled);
+        Assert.Equal(2f, bolt.intensity);
+        Assert.Contains("PlayClipAtPoint: thunder_", heard);
     }
 
     // Rules: a blend is linear but for the rain (t squared either way); the fog thins with the camera's
@@ -382,9 +376,11 @@ public class SkyTests : IDisposable {
     [Fact]
     public void WeatherOff_KeepsItDry() {
         StartGame(("Weather", 0));
-        AudioSource rain = Get<RainFX>().audio;
+        AudioSource rain = Find<RainFX>().audio;
+        ShortChanges();
         for (int day = 0; day < 6; day++) {
-            NextDay(300);
+            NextDay();
+            EngineLoop.Run(5);
             Assert.Equal(0f, rain.volume);
             Assert.Equal(0.85f, sky.sunIntensity);
         }
@@ -408,15 +404,15 @@ public class SkyTests : IDisposable {
     [Fact]
     public void Rain_SplashesLandOnTheDepthMap() {
         StartGame();
-        DepthMapGenerator depth = Get<DepthMapGenerator>();
+        DepthMapGenerator depth = Find<DepthMapGenerator>();
         RenderTexture map = depth.camera.targetTexture;
         Transform t = depth.transform;
         float d = (t.position.y - depth.camera.nearClipPlane) / (depth.camera.farClipPlane - depth.camera.nearClipPlane);
         map.pixels = Enumerable.Repeat(new Color(d, 0f, 0f, 1f), map.width * map.height).ToArray();
-        Get<RainFX>().Intensity = 0.5f;
+        Find<RainFX>().Intensity = 0.5f;
         EngineLoop.Run(10);
 
-        ParticleSystem system = Get<RainParticleFX>().rainParticleSystem;
+        ParticleSystem system = Find<RainParticleFX>().rainParticleSystem;
         var splashes = new ParticleSystem.Particle[system.maxParticles];
         int count = system.GetParticles(splashes);
         var live = splashes.Take(count).Where(p => p.lifetime > 0f).ToList();
@@ -427,7 +423,7 @@ public class SkyTests : IDisposable {
             Assert.InRange(Flat(p.position, depth.Origin), 0f, 20f);
         });
 
-        Material streaks = Get<RainScreenFX>().renderer.sharedMaterial;
+        Material streaks = Find<RainScreenFX>().renderer.sharedMaterial;
         Assert.Equal(0.5f, streaks.GetFloat("_Alpha"));
         Assert.Equal(new Vector4(0f, 2f, 7f, 17f), streaks.GetVector("_RainDepthStart"));
 
@@ -504,24 +500,16 @@ public class SkyTests : IDisposable {
     }
 
     void StartGame(params (string key, int value)[] prefs) {
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", folder);
-        EngineLoop.Reset();
-        foreach (var pref in prefs) PlayerPrefs.SetInt(pref.key, pref.value);
-        Scenes.Register();
-        EngineLoop.LoadScene(Scenes.Menu);
-        EngineLoop.Run(30);
-        SaveGameManager.Instance.DisableTutorial = true;    // as No to the tutorial: its contract closes the market
-        Click(c => c.Kind == "Button" && c.Text == "New game");
-        EngineLoop.Run(60);
-        Click(c => c.Image == "btn_close");
+        Start(prefs);
+        NewGame();
         Bind();
     }
 
     void Bind() {
-        game = (IGameInterface)UnityEngine.Object.FindObjectOfType(typeof(Main));
-        control = Get<CameraControl>();
+        game = Find<Main>();
+        control = Find<CameraControl>();
         cam = control.camera;
-        sky = Get<Skydome>();
+        sky = Find<Skydome>();
     }
 
     /// <summary>The ground point the overview camera orbits.</summary>
@@ -574,31 +562,15 @@ public class SkyTests : IDisposable {
         EngineLoop.Run(60);
     }
 
-    void NextDay(int frames) {
-        Click(c => c.Kind == "Button" && c.Text == "Next day");
-        EngineLoop.Run(frames);
-    }
-
-    static T Get<T>() where T : UnityEngine.Object {
-        return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
-    }
-
-    static GameObject Find(string name) {
-        return InputScript.Find(name);
+    /// <summary>A change of weather blends in over 0.1 s, not 2 to 10.</summary>
+    static void ShortChanges() {
+        WeatherControl weather = Find<WeatherControl>();
+        weather.minChange = weather.maxChange = 0.1f;
     }
 
     /// <summary>Clicks the first control with that image drawn after the one matched.</summary>
     static void ClickAfter(Func<GUIRecord, bool> match, string image) {
         GUIRecord after = GUIRecorder.Controls.SkipWhile(c => !match(c)).First(c => c.Image == image);
         Click(c => c == after);
-    }
-
-    static void Click(Func<GUIRecord, bool> match) {
-        Vector2 center = GUIRecorder.Controls.First(match).Center;
-        Input.SetMousePosition(center.x, center.y);
-        Input.SetMouseButton(0, true);
-        EngineLoop.Step();
-        Input.SetMouseButton(0, false);
-        EngineLoop.Step();
     }
 }

@@ -1,66 +1,23 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using Host;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 /// <summary>
 /// Traffic: the town cars, walkers and street lights of the host's in-game scene, then the rules of
 /// tracks, the street graph and the transports' stops, on small scenes of their own.
 /// </summary>
 [Collection("Loca")]
-public class TrafficTests : IDisposable
-{
-    readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-    readonly List<string> failures = new List<string>();
-
-    public void Dispose()
-    {
-        if (Directory.Exists(folder))
-        {
-            Directory.Delete(folder, true);
-        }
+public class TrafficTests : IDisposable {
+    public void Dispose() {
+        End();
     }
-
-    void LoadGame()
-    {
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", folder);
-        EngineLoop.Reset();
-        EngineLoop.Log += (condition, stackTrace, type) => { if (type != LogType.Log) failures.Add(type + ": " + condition); };
-        Scenes.Register();
-        EngineLoop.LoadScene(Scenes.Game);
-        // Without the tutorial's contract, whose truck would already be on its way.
-        ((CustomContract)UnityEngine.Object.FindObjectOfType(typeof(CustomContract))).enabled = false;
-        EngineLoop.Run(2);
-        Click(GUIRecorder.Controls.First(c => c.Image == "btn_close"));
-    }
-
-    static void Click(GUIRecord control)
-    {
-        Input.SetMousePosition(control.Center.x, control.Center.y);
-        Input.SetMouseButton(0, true);
-        EngineLoop.Step();
-        Input.SetMouseButton(0, false);
-        EngineLoop.Step();
-    }
-
-    void Load(Action build)
-    {
-        EngineLoop.Reset();
-        EngineLoop.Log += (condition, stackTrace, type) => { if (type != LogType.Log) failures.Add(type + ": " + condition); };
-        EngineLoop.RegisterScene("Traffic", build);
-        EngineLoop.LoadScene("Traffic");
-    }
-
-    static GameObject Find(string name) => InputScript.Find(name);
 
     static void Near(Vector3 expected, Vector3 actual, float tolerance = 1e-3f) =>
         Assert.True((expected - actual).magnitude < tolerance, expected + " != " + actual);
 
-    static T Piece<T>(Transform parent, Vector3 position, float heading, float length, float angle = 0f, float speed = 1f) where T : Segment
-    {
+    static T Piece<T>(Transform parent, Vector3 position, float heading, float length, float angle = 0f, float speed = 1f) where T : Segment {
         GameObject go = new GameObject("Piece");
         go.transform.parent = parent;
         go.transform.position = position;
@@ -76,24 +33,22 @@ public class TrafficTests : IDisposable
     /// the start of the third piece (130 along), reports Arrived, and once released drives to the end
     /// of the path and is put away.</summary>
     [Fact]
-    public void Truck_ArrivesAtTheTruckStopAndLeaves()
-    {
-        LoadGame();
+    public void Truck_ArrivesAtTheTruckStopAndLeaves() {
+        StartInGame();
         Transport truck = Find("Truck").GetComponent<Transport>();
         QueueHolder queue = truck.GetComponentInChildren<QueueHolder>();
         Arrive(truck, queue);
         Near(new Vector3(830f, 0f, 40f), truck.transform.position, 0.02f);
         Leave(truck, queue);
         Assert.True(truck.transform.position.x > 990f, "left at " + truck.transform.position);
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     /// <summary>The train depot's train: its waggon runs on its axles to the waiting distance (the front
     /// axle 330 along the rails), then leaves to the rails' end, where the axles are put away.</summary>
     [Fact]
-    public void Train_ArrivesAtTheTrainDepotAndLeaves()
-    {
-        LoadGame();
+    public void Train_ArrivesAtTheTrainDepotAndLeaves() {
+        StartInGame();
         Transport train = Find("Train").GetComponent<Transport>();
         QueueHolder queue = train.GetComponentInChildren<QueueHolder>();
         Transform front = Find("FrontAxle").transform;
@@ -103,40 +58,29 @@ public class TrafficTests : IDisposable
         Leave(train, queue);
         Assert.True(train.transform.position.x > 1180f, "left at " + train.transform.position);
         Assert.False(front.gameObject.activeSelf);
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
-    static void Arrive(Transport transport, QueueHolder queue)
-    {
+    static void Arrive(Transport transport, QueueHolder queue) {
         Vector3 start = transport.transform.position;
         queue.PrepareForArrival(0f);
         EngineLoop.Run(60);
         Assert.True(transport.transform.position.x > start.x + 10f, "still at " + transport.transform.position);
-        for (int frame = 0; frame < 2000 && !transport.HasArrived; frame++)
-        {
-            EngineLoop.Step();
-        }
-        Assert.True(transport.HasArrived);
+        RunUntil(() => transport.HasArrived, 2000);
         Assert.True(queue.HasTransporterArrived);
         Assert.Contains(GUIRecorder.Controls, c => c.Text == transport.LocalizedName + " has arrived at the " + (transport is TrainTransport ? "train depot." : "truck stop."));
     }
 
-    static void Leave(Transport transport, QueueHolder queue)
-    {
+    static void Leave(Transport transport, QueueHolder queue) {
         queue.DisableTransports(0f, false, false);
-        for (int frame = 0; frame < 2000 && transport.IsActive; frame++)
-        {
-            EngineLoop.Step();
-        }
-        Assert.False(transport.IsActive);
+        RunUntil(() => !transport.IsActive, 2000);
     }
 
     /// <summary>A game saved while the truck drives in, and one saved while it waits, put it back where
     /// it was; the first drives on to its stop.</summary>
     [Fact]
-    public void Truck_SavedAndLoaded_IsPutBackWhereItWas()
-    {
-        LoadGame();
+    public void Truck_SavedAndLoaded_IsPutBackWhereItWas() {
+        StartInGame();
         Transport truck = Find("Truck").GetComponent<Transport>();
         truck.GetComponentInChildren<QueueHolder>().PrepareForArrival(0f);
         EngineLoop.Run(100);
@@ -147,8 +91,9 @@ public class TrafficTests : IDisposable
         Assert.True(truck.HasArrived);
         SaveGameData.STransport waiting = new SaveGameData.STransport();
         truck.OnGameSave(ref waiting);
+        Assert.Empty(Failures);
 
-        LoadGame();
+        StartInGame();
         truck = Find("Truck").GetComponent<Transport>();
         truck.OnGameLoaded(ref driving);
         EngineLoop.Step();
@@ -156,42 +101,37 @@ public class TrafficTests : IDisposable
         EngineLoop.Run(1000);
         Assert.True(truck.HasArrived);
         Near(new Vector3(830f, 0f, 40f), truck.transform.position, 0.02f);
+        Assert.Empty(Failures);
 
-        LoadGame();
+        StartInGame();
         truck = Find("Truck").GetComponent<Transport>();
         truck.OnGameLoaded(ref waiting);
         EngineLoop.Run(2);
         Assert.True(truck.HasArrived);
         Near(new Vector3(830f, 0f, 40f), truck.transform.position, 0.02f);
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     [Fact]
-    public void TownCars_DriveTheirRoutesOnTheRightHandLane()
-    {
-        LoadGame();
+    public void TownCars_DriveTheirRoutesOnTheRightHandLane() {
+        StartInGame();
         Node[] nodes = (Node[])UnityEngine.Object.FindObjectsOfType(typeof(Node));
         int onLane = 0;
-        foreach (string name in new[] { "TownCar1", "TownCar2" })
-        {
+        foreach (string name in new[] { "TownCar1", "TownCar2" }) {
             Transform car = Find(name).transform;
             float driven = 0f;
-            for (int frame = 0; frame < 3000; frame++)
-            {
+            for (int frame = 0; frame < 3000; frame++) {
                 Vector3 before = car.position;
                 EngineLoop.Step();
                 float step = (car.position - before).magnitude;
                 driven += step;
                 // Mid-street, away from corners and end points: a quarter of the width (2) right of the centre line.
-                foreach (Node node in nodes)
-                {
-                    foreach (Node other in node.connections)
-                    {
+                foreach (Node node in nodes) {
+                    foreach (Node other in node.connections) {
                         Vector3 along = (other.Position - node.Position).normalized;
                         float t = Vector3.Dot(car.position - node.Position, along);
                         Vector3 offset = car.position - node.Position - along * t;
-                        if (step > 0.05f && t > 25f && t < Vector3.Distance(node.Position, other.Position) - 25f && offset.magnitude < 5f)
-                        {
+                        if (step > 0.05f && t > 25f && t < Vector3.Distance(node.Position, other.Position) - 25f && offset.magnitude < 5f) {
                             Assert.True(offset.magnitude > 1f && offset.magnitude < 3f, name + " " + frame + " " + car.position + " " + node.name + "-" + other.name);
                             Assert.True(Vector3.Dot(offset, car.right) > 0f, name + " left of the centre at " + car.position);
                             onLane++;
@@ -202,58 +142,50 @@ public class TrafficTests : IDisposable
             Assert.True(driven > 200f, name + " drove " + driven);
         }
         Assert.True(onLane > 100, "frames on a lane: " + onLane);
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     [Fact]
-    public void Walkers_WalkChatAndWalkOn()
-    {
-        LoadGame();
+    public void Walkers_WalkChatAndWalkOn() {
+        StartInGame();
         Transform walker = Find("Walker1").transform;
         Animation animation = walker.GetComponent<Animation>();
         Vector3? talkedAt = null;
         float afterTalk = 0f;
-        for (int frame = 0; frame < 20000 && afterTalk < 10f; frame++)
-        {
+        for (int frame = 0; frame < 20000 && afterTalk < 10f; frame++) {
             EngineLoop.Step();
-            if (animation["idle_speak"].weight > 0f)
-            {
+            if (animation["idle_speak"].weight > 0f) {
                 talkedAt = walker.position;
-            }
-            else if (talkedAt.HasValue)
-            {
+            } else if (talkedAt.HasValue) {
                 afterTalk = Vector3.Distance(talkedAt.Value, walker.position);
             }
         }
         Assert.True(talkedAt.HasValue, "no talk");
         Assert.True(afterTalk >= 10f, "stood after the talk");
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     [Fact]
-    public void StreetLights_SwitchOnAtNightAndOffByDay()
-    {
-        LoadGame();
+    public void StreetLights_SwitchOnAtNightAndOffByDay() {
+        StartInGame();
         Light lamp = Find("LampLight0").light;
         EngineLoop.Run(10);
         Assert.False(lamp.enabled);
         EngineLoop.Run(4500);
         Assert.True(lamp.enabled);
-        ((Skydome)UnityEngine.Object.FindObjectOfType(typeof(Skydome))).FastForward(Skydome.DayTime.Sunrise, null);
+        Find<Skydome>().FastForward(Skydome.DayTime.Sunrise, null);
         EngineLoop.Run(500);
         Assert.False(lamp.enabled);
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     /// <summary>A line of 10 along z, then a right turn of 90 degrees (radius 20, half speed); read
     /// from its start, and the curve alone read from its end.</summary>
     [Fact]
-    public void SegmentTrack_InterpolatesLinesAndCurvesInBothDirections()
-    {
+    public void SegmentTrack_InterpolatesLinesAndCurvesInBothDirections() {
         SegmentTrack track = null, backwards = null;
         Segment curve = null;
-        Load(() =>
-        {
+        StartScene(() => {
             GameObject root = new GameObject("Track");
             Piece<StreetSegment>(root.transform, Vector3.zero, 0f, 10f);
             curve = Piece<StreetSegment>(root.transform, new Vector3(0f, 0f, 10f), 0f, 10f * Mathf.PI, 90f, 0.5f);
@@ -295,11 +227,9 @@ public class TrafficTests : IDisposable
 
     /// <summary>Two half circles make a closed loop: a distance past its length wraps once.</summary>
     [Fact]
-    public void SegmentTrack_WrapsOnlyWhenItsEndsMeet()
-    {
+    public void SegmentTrack_WrapsOnlyWhenItsEndsMeet() {
         SegmentTrack loop = null;
-        Load(() =>
-        {
+        StartScene(() => {
             GameObject root = new GameObject("Loop");
             Piece<RailSegment>(root.transform, Vector3.zero, 0f, 10f * Mathf.PI, 180f);
             Piece<RailSegment>(root.transform, new Vector3(20f, 0f, 0f), 180f, 10f * Mathf.PI, 180f);
@@ -315,22 +245,20 @@ public class TrafficTests : IDisposable
     /// <summary>A to C: the short way by B (right-hand lane, width 8) rather than by D; a network whose
     /// end points are not linked gives back the car's position.</summary>
     [Fact]
-    public void StreetNetwork_FindsTheShortestRouteWithAStar()
-    {
+    public void StreetNetwork_FindsTheShortestRouteWithAStar() {
         StreetNetwork network = null, broken = null;
-        Load(() =>
-        {
+        StartScene(() => {
             network = new GameObject("Streets").AddComponent<StreetNetwork>();
             Node a = Street(network, new Vector3(0f, 0f, 0f)), b = Street(network, new Vector3(0f, 0f, 10f));
             Node c = Street(network, new Vector3(10f, 0f, 10f)), d = Street(network, new Vector3(-50f, 0f, 50f));
             a.connections = new[] { b, d };
             b.connections = new[] { c };
             c.connections = new[] { d };
-            End(network, new Vector3(0f, 0f, -10f), a);
-            End(network, new Vector3(20f, 0f, 10f), c);
+            StreetEnd(network, new Vector3(0f, 0f, -10f), a);
+            StreetEnd(network, new Vector3(20f, 0f, 10f), c);
             broken = new GameObject("Broken").AddComponent<StreetNetwork>();
-            End(broken, new Vector3(100f, 0f, 0f), Street(broken, new Vector3(100f, 0f, 10f)));
-            End(broken, new Vector3(200f, 0f, 0f), Street(broken, new Vector3(200f, 0f, 10f)));
+            StreetEnd(broken, new Vector3(100f, 0f, 0f), Street(broken, new Vector3(100f, 0f, 10f)));
+            StreetEnd(broken, new Vector3(200f, 0f, 0f), Street(broken, new Vector3(200f, 0f, 10f)));
         });
         Vector3[] route = network.FindRandomPath(new Vector3(0f, 0f, -9f));
         Assert.Equal(5, route.Length);
@@ -344,16 +272,14 @@ public class TrafficTests : IDisposable
         Assert.Equal(new[] { here }, broken.FindRandomPath(here));
     }
 
-    static Node Street(StreetNetwork network, Vector3 position)
-    {
+    static Node Street(StreetNetwork network, Vector3 position) {
         GameObject go = new GameObject("Node");
         go.transform.parent = network.transform;
         go.transform.position = position;
         return go.AddComponent<Node>();
     }
 
-    static void End(StreetNetwork network, Vector3 position, Node node)
-    {
+    static void StreetEnd(StreetNetwork network, Vector3 position, Node node) {
         GameObject go = new GameObject("End");
         go.transform.parent = network.transform;
         go.transform.position = position;
@@ -363,12 +289,10 @@ public class TrafficTests : IDisposable
     /// <summary>A truck at speed 50 stopping at the start of the second piece (400): it slows inside
     /// the brake window, never below the 1 % creep, stops exactly there and can be set back.</summary>
     [Fact]
-    public void StreetTransport_BrakesToItsWaitingSegment()
-    {
+    public void StreetTransport_BrakesToItsWaitingSegment() {
         StreetTransport truck = null;
         TruckEngine engine = null;
-        Load(() =>
-        {
+        StartScene(() => {
             GameObject road = new GameObject("Road");
             Piece<StreetSegment>(road.transform, Vector3.zero, 0f, 400f);
             Piece<StreetSegment>(road.transform, new Vector3(0f, 0f, 400f), 0f, 100f);
@@ -382,11 +306,9 @@ public class TrafficTests : IDisposable
         bool arrived = false;
         truck.SetActive(true, true, 0f, (t, active) => arrived = active);
         float last = float.MaxValue;
-        for (int frame = 0; frame < 2000 && !arrived; frame++)
-        {
+        for (int frame = 0; frame < 2000 && !arrived; frame++) {
             EngineLoop.Step();
-            if (!arrived)
-            {
+            if (!arrived) {
                 Assert.True(engine.Speed <= last + 1e-4f && engine.Speed >= 0.5f, "speed " + engine.Speed + " after " + last);
                 last = engine.Speed;
             }
@@ -398,20 +320,18 @@ public class TrafficTests : IDisposable
         Near(new Vector3(0f, 0f, 400f), truck.transform.position, 0.02f);
         engine.SetToDistance(390f);
         Assert.Equal(390f, engine.Distance, 4);
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     /// <summary>A waggon whose axles stand 10 apart on a straight piece runs through a curve to its
     /// waiting distance on the next straight: both axles move alike, the body sits between them facing
     /// the front one, the wheels turn with the distance.</summary>
     [Fact]
-    public void TrainTransport_StopsAtItsWaitingDistanceWithTheWaggonOnItsAxles()
-    {
+    public void TrainTransport_StopsAtItsWaitingDistanceWithTheWaggonOnItsAxles() {
         TrainTransport train = null;
         RailWaggon waggon = null;
         Transform wheel = null;
-        Load(() =>
-        {
+        StartScene(() => {
             GameObject rails = new GameObject("Rails");
             Piece<RailSegment>(rails.transform, Vector3.zero, 0f, 100f);
             Segment curve = Piece<RailSegment>(rails.transform, new Vector3(0f, 0f, 100f), 0f, 25f * Mathf.PI, 90f);
@@ -432,11 +352,7 @@ public class TrafficTests : IDisposable
         });
         bool arrived = false;
         train.SetActive(true, true, 0f, (t, active) => arrived = active);
-        for (int frame = 0; frame < 3000 && !arrived; frame++)
-        {
-            EngineLoop.Step();
-        }
-        Assert.True(arrived);
+        RunUntil(() => arrived);
         Assert.InRange(waggon.Distance, 250f, 250.5f);
         Assert.Equal(waggon.Distance - 10f, waggon.rear.TrackDistance, 3);
         Near((waggon.front.Position + waggon.rear.Position) * 0.5f, train.transform.position);
@@ -445,11 +361,10 @@ public class TrafficTests : IDisposable
         EngineLoop.Step();
         Near(waggon.front.Position, waggon.front.transform.position);
         Near(Quaternion.Euler((waggon.Distance - 12f) * 180f / (Mathf.PI * 0.5f), 0f, 0f) * Vector3.up, wheel.localRotation * Vector3.up, 1e-2f);
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
-    static RailMover Axle(Transform waggon, float z)
-    {
+    static RailMover Axle(Transform waggon, float z) {
         GameObject go = new GameObject("Axle");
         go.transform.parent = waggon;
         go.transform.position = new Vector3(0f, 0f, z);

@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using GUIEx;
-using Host;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 /// <summary>
 /// The vehicles through the host's in-game scene: a new game is started from the menu, then the player
@@ -15,31 +14,17 @@ using Xunit;
 /// </summary>
 [Collection("Loca")]
 public class VehiclesTests : IDisposable {
-    readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-    readonly List<string> failures = new List<string>();
     readonly IGameInterface game;
 
     public VehiclesTests() {
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", folder);
-        EngineLoop.Reset();
-        EngineLoop.Log += (condition, stackTrace, type) => {
-            if (type == LogType.Exception || type == LogType.Error) failures.Add(condition + stackTrace);
-        };
-        Scenes.Register();
-        EngineLoop.LoadScene(Scenes.Menu);
-        EngineLoop.Run(30);
-        Click(c => c.Text == "New game");
-        while (UnityEngine.Object.FindObjectOfType(typeof(Main)) == null) EngineLoop.Step();
+        Start();
         // The tutorial runs (its hints are heard), without its contract, which would close the market.
-        ((CustomContract)UnityEngine.Object.FindObjectOfType(typeof(CustomContract))).enabled = false;
-        EngineLoop.Run(40);
-        Click(c => c.Image == "btn_close");
-        game = (IGameInterface)UnityEngine.Object.FindObjectOfType(typeof(Main));
+        game = NewGame(() => Find<CustomContract>().enabled = false, tutorial: true);
     }
 
     public void Dispose() {
-        Assert.Empty(failures);
-        Directory.Delete(folder, true);
+        Assert.Empty(Failures);
+        End();
     }
 
     [Fact]
@@ -63,7 +48,7 @@ public class VehiclesTests : IDisposable {
         Press("Back");
         Assert.False(reacher.IsControlled);
         Assert.DoesNotContain(GUIRecorder.Controls, c => c.Image == "portrait_Reacher");
-        Click(c => c.Kind == "Toggle" && c.Text == "Vehicles");
+        Click(Toggle("Vehicles"));
         EngineLoop.Run(25);
         Click(c => c.Image == "icon_Forklifter");
         Assert.True(Vehicle("Forklifter").IsControlled);
@@ -136,7 +121,7 @@ public class VehiclesTests : IDisposable {
     [Fact]
     public void Forklift_ForkTakesEnteringContainer_AndSetsItDownInRackSlot() {
         ForklifterControl forklift = (ForklifterControl)Vehicle("Forklifter");
-        StackHolder rack = InputScript.Find("Rack").GetComponent<RackTrigger>().stackHolder;
+        StackHolder rack = Find("Rack").GetComponent<RackTrigger>().stackHolder;
         Logic.ContainerInstance container = new Logic.ContainerInstance(rack.container, 7, 1, null);
         rack.Put(container, 0, 0, 0);
         Transform box = container.ViewTarget.Transform;
@@ -164,17 +149,12 @@ public class VehiclesTests : IDisposable {
         EngineLoop.Run(2);
         Press("Connect");
 
-        // The stand-in prints the sounds played at a point.
-        StringWriter heard = new StringWriter();
-        TextWriter console = Console.Out;
-        Console.SetOut(heard);
-        Collide(crane, container, new Vector3(3f, 1f, 2f));
+        string heard = Printed(() => Collide(crane, container, new Vector3(3f, 1f, 2f)));
         Assert.Equal(1f, container.Condition);
         Assert.DoesNotContain(GUIRecorder.Controls, c => c.Text.StartsWith("Careful!"));
-        Assert.Equal("", heard.ToString());
-        Collide(crane, container, new Vector3(9f, 0f, 12f));
-        Console.SetOut(console);
-        Assert.Contains("PlayClipAtPoint: crash at (900.0, 0.0, 70.0)", heard.ToString());
+        Assert.Equal("", heard);
+        heard = Printed(() => Collide(crane, container, new Vector3(9f, 0f, 12f)));
+        Assert.Contains("PlayClipAtPoint: crash at (900.0, 0.0, 70.0)", heard);
         Assert.Equal(0.9f, container.Condition, 4);
         Assert.Contains(GUIRecorder.Controls, c => c.Text == "A container was damaged. Condition: 90%");
         Assert.Contains(GUIRecorder.Controls, c => c.Text.StartsWith("Careful!"));
@@ -317,26 +297,13 @@ public class VehiclesTests : IDisposable {
 
     /// <summary>The first offer accepted and the next day begun, until its truck has brought its containers.</summary>
     Logic.Contract ArrivedContract(out QueueHolder queue) {
-        Click(c => c.Kind == "Button" && c.Text == "Administration");
-        Click(c => c.Kind == "Toggle" && c.Text == "" && c.Rect.height == 32f);
-        Click(c => c.Text == "Accept");
+        AcceptOffers();
         Logic.Contract contract = game.ActiveContracts[0];
         NextDay();
         queue = ((Transport)UnityEngine.Object.FindObjectOfType(typeof(StreetTransport))).GetComponentInChildren<QueueHolder>();
         QueueHolder arriving = queue;
         RunUntil(() => arriving.HasTransporterArrived);
         return contract;
-    }
-
-    /// <summary>Next day: the finance window's labels; then the window closed and the sky run to sunrise.</summary>
-    List<string> NextDay() {
-        uint day = game.Day;
-        Click(c => c.Text == "Next day");
-        RunUntil(() => GUIRecorder.Controls.Any(c => c.Kind == "Window" && c.Text == "Finance"));
-        List<string> labels = GUIRecorder.Controls.Where(c => c.Kind == "Label").Select(c => c.Text).ToList();
-        Click(c => c.Image == "btn_close");
-        RunUntil(() => game.Day == day + 1);
-        return labels;
     }
 
     /// <summary>With the vehicle, from where the container is to the holder's slot.</summary>
@@ -371,17 +338,12 @@ public class VehiclesTests : IDisposable {
         return (ContainerObject)contract.GetContainerList()[index].ViewTarget;
     }
 
-    static void RunUntil(Func<bool> done) {
-        for (int i = 0; i < 20000 && !done(); i++) EngineLoop.Step();
-        Assert.True(done());
-    }
-
     /// <summary>The rail terminal bought (its crane comes with it), a container in its stack's first slot,
     /// the player in the crane.</summary>
     CraneControl CraneWithContainer(out StackHolder stack, out Logic.ContainerInstance container) {
-        Click(c => c.Text == "Rail terminal");
-        Click(c => c.Text == "Buy");
-        Click(c => c.Text == "Yes");
+        Click(Button("Rail terminal"));
+        Click(Button("Buy"));
+        Click(Button("Yes"));
         EngineLoop.Run(2);
         CraneControl crane = (CraneControl)Vehicle("Crane");
         stack = crane.Location.StackHolder[0];
@@ -410,7 +372,7 @@ public class VehiclesTests : IDisposable {
     }
 
     static VehicleControl Vehicle(string name) {
-        return InputScript.Find(name).GetComponent<VehicleControl>();
+        return Find(name).GetComponent<VehicleControl>();
     }
 
     static void Press(string button) {
@@ -425,114 +387,5 @@ public class VehiclesTests : IDisposable {
         EngineLoop.Step();
         Input.SetKey(key, false);
         EngineLoop.Run(2);
-    }
-
-    static void Click(Func<GUIRecord, bool> match) {
-        Vector2 center = GUIRecorder.Controls.First(match).Center;
-        Input.SetMousePosition(center.x, center.y);
-        Input.SetMouseButton(0, true);
-        EngineLoop.Step();
-        Input.SetMouseButton(0, false);
-        EngineLoop.Step();
-    }
-}
-
-/// <summary>
-/// The rules under the vehicle jobs on objects made here: outside a scene a component's Awake runs when
-/// its object is first active, so the settings are made on an inactive object first.
-/// </summary>
-[Collection("Loca")]
-public class VehicleRulesTests {
-    public VehicleRulesTests() {
-        EngineLoop.Reset();
-        new GameObject("GameConfig").AddComponent<GameConfig>();
-    }
-
-    [Fact]
-    public void ComponentControl_RampsAndClampsTheTargetVelocity_ZeroesItAndHoldsTheJoint_TurboDoublesTheRamp() {
-        Rigidbody carrier = new GameObject("Carrier").AddComponent<Rigidbody>();
-        GameObject part = new GameObject("Part");
-        part.AddComponent<Rigidbody>();
-        ConfigurableJoint joint = part.AddComponent<ConfigurableJoint>();
-        joint.connectedBody = carrier;
-        joint.yMotion = ConfigurableJointMotion.Limited;
-        joint.linearLimit.limit = 2f;
-        Vehicle.ComponentControl control = new Vehicle.ComponentControl { joint = joint, acceleration = 50f, velocity = 0.1f };
-        float[] expected = { 0.02f, 0.06f, 0.1f };
-        foreach (float velocity in expected) {
-            control.Update(1f, 0.02f);
-            control.FixedUpdate(0.02f);
-            Assert.Equal(velocity, joint.targetVelocity.y, 4);
-        }
-        Assert.Equal(JointDriveMode.Velocity, joint.yDrive.mode);
-
-        carrier.transform.position = new Vector3(0f, 1f, 0f);
-        int steps = 0;
-        while (joint.yDrive.mode == JointDriveMode.Velocity && steps++ < 100) {
-            control.Update(0f, 0.02f);
-            control.FixedUpdate(0.02f);
-        }
-        // change = -v / 0.7 a step until below 0.1: v is below 0.07 after 13 steps, held in the 14th.
-        Assert.Equal(14, steps);
-        Assert.Equal(Vector3.zero, joint.targetVelocity);
-        Assert.Equal(1f, joint.targetPosition.y);
-        Assert.Equal((1f + 1.98f) / 3.96f, control.JointValue, 4);
-
-        // From the hold, Turbo doubles the ramp: change 2 at once, not 1.
-        Input.SetButton("Turbo", true);
-        control.Update(1f, 0.02f);
-        control.FixedUpdate(0.02f);
-        Assert.Equal(0.04f, joint.targetVelocity.y, 4);
-        Assert.Equal(JointDriveMode.Velocity, joint.yDrive.mode);
-    }
-
-    [Fact]
-    public void StackHolder_SlotPositions_FillOrder_PutRefusals_AndRemovalCompactsTheColumn() {
-        StackHolder holder = Holder(2, 3, 2);
-        Assert.True((new Vector3(3f, 2.9f, 7f) - holder.GetLocalPosition(1, 1, 1)).magnitude < 1e-5f);
-        Logic.ContainerInstance[] c = new Logic.ContainerInstance[4];
-        int[][] order = { new[] { 0, 0, 0 }, new[] { 1, 0, 0 }, new[] { 0, 0, 1 }, new[] { 1, 0, 1 } };
-        for (int i = 0; i < 4; i++) {
-            c[i] = new Logic.ContainerInstance(holder.container, 9, i, null);
-            Assert.True(holder.FindEmpty(out int x, out int y, out int z));
-            Assert.Equal(order[i], new[] { x, y, z });
-            Assert.True(holder.Put(c[i], x, y, z));
-        }
-        Assert.False(holder.Put(c[0], 0, 1, 0));
-        Assert.False(holder.Put(new Logic.ContainerInstance(holder.container, 9, 9, null), 0, 0, 0));
-        Assert.True(holder.FindEmpty(out int ex, out int ey, out int ez));
-        Assert.Equal(new[] { 0, 1, 0 }, new[] { ex, ey, ez });
-
-        // Column (1,*,0): [B, D, -] after moving D on top of B; removing B lets D down.
-        Assert.True(holder.Remove(c[3]));
-        Assert.True(holder.Put(c[3], 1, 1, 0));
-        Assert.True(holder.GetFreeStackPosition(holder.transform.TransformPoint(new Vector3(3.4f, 0f, 0.2f)), out int fx, out int fy, out int fz));
-        Assert.Equal(new[] { 1, 2, 0 }, new[] { fx, fy, fz });
-        Assert.True(holder.Remove(c[1]));
-        Assert.Same(c[3], holder.GetAt(1, 0, 0));
-        Assert.Null(holder.GetAt(1, 1, 0));
-        Assert.Equal(holder.GetLocalPosition(1, 0, 0), c[3].ViewTarget.Transform.localPosition);
-        Assert.Equal(3, holder.Count);
-        Assert.False(holder.Remove(c[1]));
-    }
-
-    /// <summary>A holder of 20 ft containers at (10, 0, 20): pitch 3 x 2.7 x 7 above a 0.2 offset.</summary>
-    static StackHolder Holder(int width, int height, int length) {
-        GameObject visual = new GameObject("Dry20");
-        visual.AddComponent<Rigidbody>();
-        EngineLoop.MakePrefab(visual);
-        GameObject go = new GameObject("Stack");
-        go.SetActive(false);
-        go.transform.position = new Vector3(10f, 0f, 20f);
-        StackHolder holder = go.AddComponent<StackHolder>();
-        holder.width = width;
-        holder.height = height;
-        holder.length = length;
-        holder.spacing = new Vector2(0.5f, 1f);
-        holder.heightOffset = 0.2f;
-        holder.heightSpacing = 0.1f;
-        holder.container = new Container { name = "Dry20", size = new Vector3(2.5f, 2.6f, 6f), visual = new[] { visual } };
-        go.SetActive(true);
-        return holder;
     }
 }

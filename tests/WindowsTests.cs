@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using GUIEx;
-using Host;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 /// <summary>
 /// The HUD's windows and the purchases through the host's in-game scene, as the player uses them:
@@ -14,30 +13,21 @@ using Xunit;
 /// </summary>
 [Collection("Loca")]
 public class WindowsTests : IDisposable {
-    readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-    readonly List<string> failures = new List<string>();
     IGameInterface game;
 
     public WindowsTests() {
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", folder);
-        GarvoMex.ILocaManager.Instance().Load(Path.Combine(AppContext.BaseDirectory, "Resources", "loca", "texts_en.xml"));
-        EngineLoop.Reset();
-        EngineLoop.Log += (condition, stackTrace, type) => {
-            if (type == LogType.Exception || type == LogType.Error) failures.Add(condition);
-        };
-        Scenes.Register();
+        Start();
     }
 
     public void Dispose() {
-        EngineLoop.Reset();
-        if (Directory.Exists(folder)) Directory.Delete(folder, true);
+        End();
     }
 
     // ---- jobs ----
 
     [Fact]
     public void Storage_StackLaneAndStorageBought_AfterAskingFirst() {
-        NewGame();
+        game = NewGame();
         Click(Toggle("Buildings"));
         EngineLoop.Run(20);    // the rollout slides open
         Assert.False(Drawn(c => c.Kind == "Label" && c.Text == "Train depot"));
@@ -52,7 +42,7 @@ public class WindowsTests : IDisposable {
         Assert.Equal("$498,000", game.Cash.text);
         Assert.True(Drawn(c => c.Kind == "Label" && c.Text == "All stacks bought"));
         Assert.Equal(new[] { "on", "on" }, Holders("expansion_storage"));
-        Click(GUIRecorder.Controls.First(c => c.Image == "btn_close"));
+        Click(c => c.Image == "btn_close");
 
         Click(Button("Train depot"));
         Assert.True(Drawn(c => c.Kind == "Label" && c.Text == "$10,000"));
@@ -66,12 +56,12 @@ public class WindowsTests : IDisposable {
         Assert.Equal("$486,500", game.Cash.text);
         Assert.True(Drawn(c => c.Kind == "Label" && c.Text == "All lanes bought"));
         Assert.Equal(new[] { "on", "on" }, Holders("expansion_parking"));
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     [Fact]
     public void Options_CancelCloses_SaveWrites_LeaveAsksThenGoesToTheMenu() {
-        NewGame();
+        game = NewGame();
         Click(Button("Menu"));
         Assert.True(Drawn(c => c.Kind == "Window" && c.Text == "Options"));
         Assert.False(Drawn(c => c.Text == "Next day"));
@@ -95,12 +85,12 @@ public class WindowsTests : IDisposable {
         Click(Button("Yes"));
         RunUntil(() => Find<MainMenu>() != null);
         Assert.Null(Find<Main>());
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     [Fact]
     public void Hud_ShowsTooltipAtTheMouse_AndKeepsClicksFromTheWorldBehind() {
-        NewGame();
+        game = NewGame();
         Input.SetMousePosition(30f, 20f);
         EngineLoop.Step();
         GUIRecord tip = GUIRecorder.Controls.Single(c => c.Kind == "Box" && c.Text == "Save or leave the game");
@@ -116,12 +106,12 @@ public class WindowsTests : IDisposable {
         Assert.False(Button("Administration").Enabled);
         Click(Button("Administration"));
         Assert.False(Drawn(c => c.Kind == "Window" && c.Text == "Freight market"));
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     [Fact]
     public void Vehicle_BoughtAtAFreeLot_AfterAsking_ItsDailyCostTakenAtTheDayChange() {
-        NewGame();
+        game = NewGame();
         Click(Button("Vehicles"));
         Assert.True(Drawn(c => c.Kind == "Window" && c.Text == "Vehicles"));
         Assert.Equal(new[] { "Reach stacker", "Straddle carrier", "Forklift" },
@@ -135,7 +125,7 @@ public class WindowsTests : IDisposable {
         VehicleControl bought = VehicleControl.List.Last();
         Assert.Equal("Reacher", bought.name);
         Assert.Equal(Lot(0), bought.transform.position);
-        Click(GUIRecorder.Controls.First(c => c.Image == "btn_close"));
+        Click(c => c.Image == "btn_close");
         Click(Toggle("Vehicles"));
         EngineLoop.Run(20);
         Assert.Equal(2, GUIRecorder.Controls.Count(c => c.Kind == "Label" && c.Text == "Reach stacker"));
@@ -145,12 +135,12 @@ public class WindowsTests : IDisposable {
         List<string> finance = NextDay();
         Assert.Equal("$-580", finance[finance.IndexOf("Vehicle costs") + 1]);
         Assert.Equal("$469,420", game.Cash.text);
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     [Fact]
     public void VehicleRollout_FocusMovesTheCamera_ResetAsksThenPutsTheVehicleAtAFreeLot() {
-        NewGame();
+        game = NewGame();
         Click(Toggle("Vehicles"));
         EngineLoop.Run(20);
         Click(InRow("Forklift", "btn_focus"));
@@ -165,14 +155,14 @@ public class WindowsTests : IDisposable {
         Assert.Equal(Lot(0), reacher.transform.position);
         EngineLoop.Run(60);
         Assert.Equal(Lot(0).x, Camera.main.transform.position.x, 1);
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     // ---- rules ----
 
     [Fact]
     public void Afford_CashEqualToTheCostBuys_AboveItNothingIsAskedOrTaken() {
-        NewGame(() => Find<Main>().startCash = 10000);
+        game = NewGame(() => Find<Main>().startCash = 10000);
         Assert.False(Drawn(c => c.Text == "Port"));    // too dear at the day's begin: no button
         Click(Button("Rail terminal"));
         Click(Button("Buy"));
@@ -183,7 +173,7 @@ public class WindowsTests : IDisposable {
         Click(Button("Yes"));
         Assert.Equal("$0", game.Cash.text);
         Assert.True(Storage(global::Storage.Type.Transshipment).enabled);
-        Click(GUIRecorder.Controls.First(c => c.Image == "btn_close"));
+        Click(c => c.Image == "btn_close");
 
         Click(Button("Warehouse"));
         Assert.False(Button("Buy").Enabled);
@@ -194,19 +184,17 @@ public class WindowsTests : IDisposable {
         Assert.False(stack.enabled);
         Assert.Equal("$0", game.Cash.text);
 
-        Click(GUIRecorder.Controls.First(c => c.Image == "btn_close"));
+        Click(c => c.Image == "btn_close");
         Click(Button("Vehicles"));
         Assert.Equal(3, GUIRecorder.Controls.Count(c => c.Kind == "Label" && c.Text == "You can't afford this."));
         Assert.False(Button("$15,000").Enabled);
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     [Fact]
     public void Save_RefusedWhileAContainerIsOffItsPlace() {
-        NewGame();
-        Click(Button("Administration"));
-        Click(GUIRecorder.Controls.First(c => c.Kind == "Toggle" && c.Text == "" && c.Rect.height == 32f && c.Enabled));
-        Click(Button("Accept"));
+        game = NewGame();
+        AcceptOffers();
         NextDay();
         StreetTransport truck = Find<StreetTransport>();
         RunUntil(() => truck.HasArrived);
@@ -222,12 +210,12 @@ public class WindowsTests : IDisposable {
         EngineLoop.Step();
         Click(Button("Menu"));
         Assert.True(Button("Save game").Enabled);
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     [Fact]
     public void SpawnLots_EachPurchaseTakesTheFirstFree_NoneFreeBlocksBuyingAndReset() {
-        NewGame();
+        game = NewGame();
         Click(Button("Vehicles"));
         Click(Button("$15,000"));
         Click(Button("Yes"));
@@ -247,17 +235,17 @@ public class WindowsTests : IDisposable {
         Assert.Equal(5, VehicleControl.List.Length);
         Assert.Equal(new Vector3(850f, 0f, 30f), stuck.transform.position);
         Assert.Equal("$445,000", game.Cash.text);
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     [Fact]
     public void DebtLimit_FollowsTheWealthOfStoragesHoldersAndVehicles() {
-        NewGame(() => Find<Main>().startCash = 30000);
+        game = NewGame(() => Find<Main>().startCash = 30000);
         Click(Button("Vehicles"));
         Click(Button("$30,000"));
         Click(Button("Yes"));
         Assert.Equal("$0", game.Cash.text);
-        Click(GUIRecorder.Controls.First(c => c.Image == "btn_close"));
+        Click(c => c.Image == "btn_close");
         Click(Button("Next day"));
 
         // Truck stop 10,000 + its stack 2,000 + the truck's lane 1,500, warehouse 10,000 + its first
@@ -266,35 +254,10 @@ public class WindowsTests : IDisposable {
         Assert.Equal("Debt limit: $-126,000", game.Cash.tooltip);
         Assert.Equal("$-580", game.Cash.text);
         Click(Button("Yes"));    // the dialog is the game's one: a next one waits for it
-        Assert.Empty(failures);
+        Assert.Empty(Failures);
     }
 
     // ---- the player's steps ----
-
-    /// <summary>New Game from the menu; setup changes the scene before its Start; the welcome
-    /// window is closed.</summary>
-    void NewGame(Action setup = null) {
-        EngineLoop.LoadScene(Scenes.Menu);
-        EngineLoop.Run(30);
-        Click(Button("New game"));
-        RunUntil(() => Find<Main>() != null);
-        SaveGameManager.Instance.DisableTutorial = true;    // as No to the tutorial: its contract closes the market
-        setup?.Invoke();
-        RunUntil(() => Drawn(c => c.Kind == "Window" && c.Text == "Welcome"));
-        Click(GUIRecorder.Controls.First(c => c.Image == "btn_close"));
-        game = Find<Main>();
-    }
-
-    /// <summary>Next day: returns the finance window's labels, closes it and runs the sky to sunrise.</summary>
-    List<string> NextDay() {
-        uint day = game.Day;
-        Click(Button("Next day"));
-        RunUntil(() => Drawn(c => c.Kind == "Window" && c.Text == "Finance"));
-        List<string> labels = GUIRecorder.Controls.Where(c => c.Kind == "Label").Select(c => c.Text).ToList();
-        Click(GUIRecorder.Controls.First(c => c.Image == "btn_close"));
-        RunUntil(() => game.Day == day + 1);
-        return labels;
-    }
 
     /// <summary>The vehicle depot's spawn lot.</summary>
     static Vector3 Lot(int i) {
@@ -318,38 +281,8 @@ public class WindowsTests : IDisposable {
 
     // ---- GUI ----
 
-    static T Find<T>() where T : UnityEngine.Object {
-        return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
-    }
-
-    static bool Drawn(Func<GUIRecord, bool> match) {
-        return GUIRecorder.Controls.Any(match);
-    }
-
-    static GUIRecord Button(string text) {
-        return GUIRecorder.Controls.First(c => c.Kind == "Button" && c.Text == text);
-    }
-
-    static GUIRecord Toggle(string text) {
-        return GUIRecorder.Controls.First(c => c.Kind == "Toggle" && c.Text == text);
-    }
-
     /// <summary>A building's icon in the rollout (its world button carries its name too).</summary>
     static GUIRecord RolloutIcon(string image) {
         return GUIRecorder.Controls.First(c => c.Kind == "Button" && c.Image == image && c.Text == "");
-    }
-
-    static void Click(GUIRecord control) {
-        Input.SetMousePosition(control.Center.x, control.Center.y);
-        Input.SetMouseButton(0, true);
-        EngineLoop.Step();
-        Input.SetMouseButton(0, false);
-        EngineLoop.Step();
-        EngineLoop.Step();
-    }
-
-    static void RunUntil(Func<bool> done, int frames = 3000) {
-        for (int i = 0; i < frames && !done(); i++) EngineLoop.Step();
-        Assert.True(done(), "still waiting after " + frames + " frames");
     }
 }
