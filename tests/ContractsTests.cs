@@ -119,7 +119,8 @@ public class ContractsTests : IDisposable {
 
     [Fact]
     public void Cancel_AsksThenFines_AndAnExpiredCountdownFailsTheOther() {
-        NewGame();
+        // 8 s a container: the other's 16 s run out some 9 s after its truck has come.
+        NewGame(() => Find<GameConfig>().countdownSettings[0].secondsPerContainer = 8f);
         Accept(2);
         NextDay();
         StreetTransport truck = Find<StreetTransport>();

@@ -87,8 +87,7 @@ public class TrafficTests : IDisposable {
         SaveGameData.STransport driving = new SaveGameData.STransport();
         truck.OnGameSave(ref driving);
         Vector3 drivingAt = truck.transform.position;
-        EngineLoop.Run(1000);
-        Assert.True(truck.HasArrived);
+        RunUntil(() => truck.HasArrived, 1000);
         SaveGameData.STransport waiting = new SaveGameData.STransport();
         truck.OnGameSave(ref waiting);
         Assert.Empty(Failures);
@@ -98,8 +97,7 @@ public class TrafficTests : IDisposable {
         truck.OnGameLoaded(ref driving);
         EngineLoop.Step();
         Assert.True(Vector3.Distance(drivingAt, truck.transform.position) < 1.5f, drivingAt + " != " + truck.transform.position);
-        EngineLoop.Run(1000);
-        Assert.True(truck.HasArrived);
+        RunUntil(() => truck.HasArrived, 1000);
         Near(new Vector3(830f, 0f, 40f), truck.transform.position, 0.02f);
         Assert.Empty(Failures);
 
@@ -116,15 +114,17 @@ public class TrafficTests : IDisposable {
     public void TownCars_DriveTheirRoutesOnTheRightHandLane() {
         StartInGame();
         Node[] nodes = (Node[])UnityEngine.Object.FindObjectsOfType(typeof(Node));
+        string[] names = { "TownCar1", "TownCar2" };
+        Transform[] cars = names.Select(name => Find(name).transform).ToArray();
+        float[] driven = new float[cars.Length];
         int onLane = 0;
-        foreach (string name in new[] { "TownCar1", "TownCar2" }) {
-            Transform car = Find(name).transform;
-            float driven = 0f;
-            for (int frame = 0; frame < 3000; frame++) {
-                Vector3 before = car.position;
-                EngineLoop.Step();
-                float step = (car.position - before).magnitude;
-                driven += step;
+        for (int frame = 0; frame < 3000; frame++) {
+            Vector3[] before = cars.Select(car => car.position).ToArray();
+            EngineLoop.Step();
+            for (int i = 0; i < cars.Length; i++) {
+                Transform car = cars[i];
+                float step = (car.position - before[i]).magnitude;
+                driven[i] += step;
                 // Mid-street, away from corners and end points: a quarter of the width (2) right of the centre line.
                 foreach (Node node in nodes) {
                     foreach (Node other in node.connections) {
@@ -132,15 +132,15 @@ public class TrafficTests : IDisposable {
                         float t = Vector3.Dot(car.position - node.Position, along);
                         Vector3 offset = car.position - node.Position - along * t;
                         if (step > 0.05f && t > 25f && t < Vector3.Distance(node.Position, other.Position) - 25f && offset.magnitude < 5f) {
-                            Assert.True(offset.magnitude > 1f && offset.magnitude < 3f, name + " " + frame + " " + car.position + " " + node.name + "-" + other.name);
-                            Assert.True(Vector3.Dot(offset, car.right) > 0f, name + " left of the centre at " + car.position);
+                            Assert.True(offset.magnitude > 1f && offset.magnitude < 3f, names[i] + " " + frame + " " + car.position + " " + node.name + "-" + other.name);
+                            Assert.True(Vector3.Dot(offset, car.right) > 0f, names[i] + " left of the centre at " + car.position);
                             onLane++;
                         }
                     }
                 }
             }
-            Assert.True(driven > 200f, name + " drove " + driven);
         }
+        for (int i = 0; i < cars.Length; i++) Assert.True(driven[i] > 200f, names[i] + " drove " + driven[i]);
         Assert.True(onLane > 100, "frames on a lane: " + onLane);
         Assert.Empty(Failures);
     }
@@ -169,13 +169,13 @@ public class TrafficTests : IDisposable {
     public void StreetLights_SwitchOnAtNightAndOffByDay() {
         StartInGame();
         Light lamp = Find("LampLight0").light;
+        Skydome sky = Find<Skydome>();
         EngineLoop.Run(10);
         Assert.False(lamp.enabled);
-        EngineLoop.Run(4500);
-        Assert.True(lamp.enabled);
-        Find<Skydome>().FastForward(Skydome.DayTime.Sunrise, null);
-        EngineLoop.Run(500);
-        Assert.False(lamp.enabled);
+        sky.FastForward(Skydome.DayTime.Midnight, null);
+        RunUntil(() => lamp.enabled, 4500);
+        sky.FastForward(Skydome.DayTime.Sunrise, null);
+        RunUntil(() => !lamp.enabled, 500);
         Assert.Empty(Failures);
     }
 
