@@ -8,10 +8,10 @@ using Xunit;
 using static Play;
 
 /// <summary>
-/// The main menu and what it hands on, through the host's scenes: saving from the options window,
-/// loading and deleting from the menu, leaving and starting afresh, the options kept in
-/// PlayerPrefs, the credits and the tutorial question; then the save round trip and the
-/// tutorial's order of steps.
+/// The main menu and what it hands on, through the host's scenes: loading and deleting saves from
+/// the menu, leaving and starting afresh, the options kept in PlayerPrefs, the credits and the
+/// tutorial question; then the save round trip and the tutorial's order of steps. Saving itself,
+/// from the options window, is in WindowsTests.
 /// </summary>
 [Collection("Loca")]
 public class MenuTests : IDisposable {
@@ -20,29 +20,14 @@ public class MenuTests : IDisposable {
     }
 
     [Fact]
-    public void Save_FromOptionsWindow_WritesFileAndShowsItsNameForFiveSeconds() {
-        Start();
-        NewGame(tutorial: true);
-        SaveGame();
-
-        Assert.Single(Directory.GetFiles(Folder, "savegame_*.xml"));
-        string name = SaveGameManager.Instance.GetSaveGameName(0);
-        Assert.True(Has("Box", "Saved:" + name));
-        EngineLoop.Run(240);
-        Assert.True(Has("Box", "Saved:" + name));
-        EngineLoop.Run(20);
-        Assert.False(Has("Box", "Saved:" + name));
-        Assert.Empty(Failures);
-    }
-
-    [Fact]
     public void Load_FromMenu_RestoresDayCashCameraStorageAndContractWithoutWelcome() {
         Start(("GameWasStarted", 1));
         NewGame();
         AcceptOffers();
-        BuyRailTerminal();
+        Buy("Rail terminal");
+        Click(c => c.Image == "btn_close");
         NextDay();
-        Rect buildings = Controls("Toggle").First(c => c.Text == "Buildings").Rect;
+        Rect buildings = Toggle("Buildings").Rect;
         ClickAt(buildings.xMax - 20f, buildings.y + 14f);
         EngineLoop.Run(30);
         float row = Controls("Label").First(c => c.Text == "Truck stop").Rect.y;
@@ -95,7 +80,8 @@ public class MenuTests : IDisposable {
     public void LeaveLoadedGame_ThenNewGame_StartsFresh() {
         Start();
         NewGame(tutorial: true);
-        BuyRailTerminal();
+        Buy("Rail terminal");
+        Click(c => c.Image == "btn_close");
         SaveGame();
         Leave();
         LoadFirstSave();
@@ -247,13 +233,6 @@ public class MenuTests : IDisposable {
 
     static Storage RailTerminal {
         get { return ((Storage[])UnityEngine.Object.FindObjectsOfType(typeof(Storage))).First(s => s.name == "Transshipment"); }
-    }
-
-    static void BuyRailTerminal() {
-        Click(Button("Rail terminal"));
-        Click(Button("Buy"));
-        Click(Button("Yes"));
-        Click(c => c.Image == "btn_close");
     }
 
     static void LoadFirstSave() {

@@ -136,6 +136,13 @@ public static class Play {
         Click(Button("Accept"));
     }
 
+    /// <summary>The storage of that button bought, the price agreed to.</summary>
+    public static void Buy(string storage) {
+        Click(Button(storage));
+        Click(Button("Buy"));
+        Click(Button("Yes"));
+    }
+
     /// <summary>Save game from the options window.</summary>
     public static void SaveGame() {
         Click(Button("Menu"));

@@ -195,12 +195,8 @@ public class SkyTests : IDisposable {
         Hold(KeyCode.X, 20);
         Vector3 position = cam.transform.position;
         Vector3 angles = cam.transform.eulerAngles;
-        Click(Button("Menu"));
-        Click(Button("Save game"));
-        Click(Button("Menu"));
-        Click(Button("Back to main menu"));
-        Click(Button("Yes"));
-        EngineLoop.Run(5);
+        SaveGame();
+        Leave();
         Assert.True(SaveGameManager.Instance.Load(0));
         EngineLoop.Run(5);
         Bind();

@@ -341,9 +341,7 @@ public class VehiclesTests : IDisposable {
     /// <summary>The rail terminal bought (its crane comes with it), a container in its stack's first slot,
     /// the player in the crane.</summary>
     CraneControl CraneWithContainer(out StackHolder stack, out Logic.ContainerInstance container) {
-        Click(Button("Rail terminal"));
-        Click(Button("Buy"));
-        Click(Button("Yes"));
+        Buy("Rail terminal");
         EngineLoop.Run(2);
         CraneControl crane = (CraneControl)Vehicle("Crane");
         stack = crane.Location.StackHolder[0];

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using GUIEx;
 using UnityEngine;
@@ -8,8 +9,8 @@ using static Play;
 
 /// <summary>
 /// The HUD's windows and the purchases through the host's in-game scene, as the player uses them:
-/// a storage's window, its stacks and lanes, the options window, tooltips and the HUD in front of
-/// the world; then the rules of affording and saving.
+/// a storage's window, its stacks and lanes, the options window and its save, tooltips and the HUD
+/// in front of the world; then the rules of affording and saving.
 /// </summary>
 [Collection("Loca")]
 public class WindowsTests : IDisposable {
@@ -60,7 +61,7 @@ public class WindowsTests : IDisposable {
     }
 
     [Fact]
-    public void Options_CancelCloses_SaveWrites_LeaveAsksThenGoesToTheMenu() {
+    public void Options_CancelCloses_SaveWritesAndShowsItsNameForFiveSeconds_LeaveAsksThenGoesToTheMenu() {
         game = NewGame();
         Click(Button("Menu"));
         Assert.True(Drawn(c => c.Kind == "Window" && c.Text == "Options"));
@@ -73,7 +74,13 @@ public class WindowsTests : IDisposable {
         Assert.True(Button("Save game").Enabled);
         Click(Button("Save game"));
         Assert.Equal(1, SaveGameManager.Instance.NumSaveGames);
-        Assert.True(Drawn(c => c.Kind == "Box" && c.Text.StartsWith("Saved:")));
+        Assert.Single(Directory.GetFiles(Folder, "savegame_*.xml"));
+        string saved = "Saved:" + SaveGameManager.Instance.GetSaveGameName(0);
+        Assert.True(Drawn(c => c.Kind == "Box" && c.Text == saved));
+        EngineLoop.Run(240);
+        Assert.True(Drawn(c => c.Kind == "Box" && c.Text == saved));
+        EngineLoop.Run(20);
+        Assert.False(Drawn(c => c.Kind == "Box" && c.Text == saved));
 
         Click(Button("Menu"));
         Click(Button("Back to main menu"));
