@@ -159,7 +159,7 @@ public static class Play {
 
     /// <summary>Whether the main menu's button is drawn with its screen faded in: a click on a screen's
     /// first frame leaves the menu stuck.</summary>
-    public static bool Shown(string button) {
+    static bool Shown(string button) {
         return Drawn(c => c.Kind == "Button" && c.Text == button && c.Color.a == 1f);
     }
 
