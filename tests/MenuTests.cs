@@ -142,6 +142,24 @@ public class MenuTests : IDisposable {
     }
 
     [Fact]
+    public void Menu_ClickOnAScreensFirstFrame_StillChangesTheScreen() {
+        Start();
+        Click(Button("Credits"));
+        RunUntil(() => Shown("Back"));
+        Vector2 back = Button("Back").Center;
+        Click(Button("Back"));
+        RunUntil(() => Shown("Credits"));
+        Click(Button("Credits"));
+        while (!Drawn(c => c.Kind == "Button" && c.Text == "Back")) {
+            Input.SetMousePosition(back.x, back.y);
+            Input.SetMouseButton(0, true);
+            Input.SetMouseButton(0, false);
+            EngineLoop.Step();
+        }
+        RunUntil(() => Shown("New game"), 200);
+    }
+
+    [Fact]
     public void NewGame_AsksForTheTutorial_YesShowsItsFirstMessageAndMentor() {
         Start(("GameWasStarted", 1));
         Click(Button("New game"));

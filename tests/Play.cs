@@ -157,9 +157,8 @@ public static class Play {
         RunUntil(() => Shown("New game"));
     }
 
-    /// <summary>Whether the main menu's button is drawn with its screen faded in: a click on a screen's
-    /// first frame leaves the menu stuck.</summary>
-    static bool Shown(string button) {
+    /// <summary>Whether the main menu's button is drawn with its screen faded in.</summary>
+    public static bool Shown(string button) {
         return Drawn(c => c.Kind == "Button" && c.Text == button && c.Color.a == 1f);
     }
 

@@ -263,7 +263,7 @@ public class MainMenu : MonoBehaviour
 			if (fadeCounter > 1f) fadeCounter = 1f;
 			
 		}
-		else if (state != nextState && fadeCounter > 0f)
+		else if (state != nextState && fadeCounter >= 0f)
 		{
 			fadeCounter -= Time.deltaTime / fadeDuration;
 			// Music fades out only when entering the game. For example, fadeCounter 0.4 with music
