@@ -46,7 +46,8 @@ public class ExtrasTests : IDisposable {
 
         Fault("second");
         string printed = Printed(() => Click(Button("Yes")));
-        Assert.StartsWith("OpenURL: http://bugs.example/mantisbt/bug_report_page.php?project_id=41&summary=1.0.1678:Exception&severity=70&description='InvalidOperationException%3A+second", printed);
+        Assert.StartsWith("PlayClipAtPoint: Click ", printed);    // the button's sound, then the report
+        Assert.Contains("\nOpenURL: http://bugs.example/mantisbt/bug_report_page.php?project_id=41&summary=1.0.1678:Exception&severity=70&description='InvalidOperationException%3A+second", printed);
         Assert.True(EngineLoop.QuitRequested);
     }
 
@@ -60,7 +61,7 @@ public class ExtrasTests : IDisposable {
         Assert.DoesNotContain(GUIRecorder.Controls, c => c.Kind == "Button" && c.Text == "No");
 
         Fault("third");
-        Assert.Empty(Printed(() => Click(Button("No"))));
+        Assert.DoesNotContain("OpenURL", Printed(() => Click(Button("No"))));
         Assert.True(EngineLoop.QuitRequested);
     }
 

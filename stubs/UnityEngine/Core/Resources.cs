@@ -8,7 +8,7 @@ namespace UnityEngine
     public static class Resources
     {
         /// <summary>The file at path (without extension) below Resources: a .txt, .xml or .bytes file gives a
-        /// TextAsset; anything else, or nothing, gives null.</summary>
+        /// TextAsset, a .wav file (plain PCM) an AudioClip of its length; anything else, or nothing, gives null.</summary>
         public static Object Load(string path)
         {
             string full = Path.Combine(AppContext.BaseDirectory, "Resources", path);
@@ -27,6 +27,12 @@ namespace UnityEngine
                     && (extension == ".txt" || extension == ".xml" || extension == ".bytes"))
                 {
                     return new TextAsset(stem, File.ReadAllText(file));
+                }
+                if (Path.GetFileNameWithoutExtension(file) == stem && extension == ".wav")
+                {
+                    // The byte rate stands at offset 28 of the header, the samples after its 44 bytes.
+                    byte[] wave = File.ReadAllBytes(file);
+                    return new AudioClip((wave.Length - 44) / (float)BitConverter.ToInt32(wave, 28)) { name = stem };
                 }
             }
             return null;
