@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine.Application (not Unity's code): written from the project's calls.
+// Nothing is drawn, so CaptureScreenshot's picture is the blank (black) screen.
 using System;
 using System.IO;
 
@@ -42,6 +43,17 @@ namespace UnityEngine
         public static void Quit()
         {
             EngineLoop.quit = true;
+        }
+
+        /// <summary>Writes the screen, blank and of Screen's size, as a PNG file at once; a relative filename is
+        /// taken from the current folder.</summary>
+        public static void CaptureScreenshot(string filename)
+        {
+            Color[] screen = new Color[Screen.width * Screen.height];
+            Array.Fill(screen, Color.black);
+            Texture2D capture = new Texture2D(Screen.width, Screen.height);
+            capture.SetPixels(screen);
+            File.WriteAllBytes(filename, capture.EncodeToPNG());
         }
 
         /// <summary>Nothing is opened: the address is printed.</summary>
