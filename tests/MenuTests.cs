@@ -214,11 +214,17 @@ public class MenuTests : IDisposable {
         List<string> before = State();
 
         SaveGame();
+        Assert.True(File.Exists(Path.Combine(Folder, "savegame_001.png")));
         Leave();
         LoadFirstSave();
 
         Assert.Equal(before, State());
         Assert.Equal(new[] { LocaMgr.GetLocaText("Tutorial.Pickup") }, TutorTexts());
+        // The load list's picture, read from the save's file: the screen as captured, blank black here.
+        Texture2D picture = SaveGameManager.Instance.GetSaveGameScreenshot(0);
+        Assert.Equal("savegame_001.png", picture.name);
+        Assert.Equal(new Vector2(Screen.width, Screen.height), new Vector2(picture.width, picture.height));
+        Assert.Equal(Color.black, picture.GetPixel(0, 0));
         Assert.Empty(Failures);
     }
 

@@ -6,7 +6,8 @@ using System.Xml.Serialization;
 using UnityEngine;
 
 /// <summary>
-/// Keeps the save games, one XML file "savegame_NNN.xml" each in Application.persistentDataPath.
+/// Keeps the save games, one XML file "savegame_NNN.xml" each in Application.persistentDataPath,
+/// with the screenshot taken when it was saved beside it, "savegame_NNN.png".
 /// The main menu creates it once and it survives scene loads: Load reads a save and starts the
 /// in-game scene, whose Main takes the data in Start while HasSaveGame is true.
 /// </summary>
@@ -22,6 +23,7 @@ public class SaveGameManager : MonoBehaviour
 	public const string SCENE_MAIN_MENU = "MainMenu";
 	const string FILE_PREFIX = "savegame_";
 	const string FILE_EXTENSION = ".xml";
+	const string SCREENSHOT_EXTENSION = ".png";
 
 	static readonly XmlSerializer serializer = new XmlSerializer(typeof(Game.GameData));
 
@@ -97,6 +99,7 @@ public class SaveGameManager : MonoBehaviour
 		{
 			serializer.Serialize(writer, data);
 		}
+		Application.CaptureScreenshot(ScreenshotPath(path));
 
 		ReadSaveGames();
 		return data.name;
@@ -139,6 +142,7 @@ public class SaveGameManager : MonoBehaviour
 			return;
 
 		File.Delete(SaveGames[index].path);
+		File.Delete(ScreenshotPath(SaveGames[index].path));
 		ReadSaveGames();
 	}
 
@@ -148,15 +152,17 @@ public class SaveGameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A blank picture: no screenshot is taken.
+	/// The screenshot taken with the save, read from its file and named by it; null when there is none.
 	/// </summary>
 	public Texture2D GetSaveGameScreenshot(int index)
 	{
 		SaveGame saveGame = SaveGames[index];
-		if (saveGame.screenshot == null)
+		string path = ScreenshotPath(saveGame.path);
+		if (saveGame.screenshot == null && File.Exists(path))
 		{
-			saveGame.screenshot = new Texture2D(160, 90);
-			saveGame.screenshot.name = Path.GetFileNameWithoutExtension(saveGame.path);
+			saveGame.screenshot = new Texture2D(2, 2);
+			saveGame.screenshot.LoadImage(File.ReadAllBytes(path));
+			saveGame.screenshot.name = Path.GetFileName(path);
 		}
 		return saveGame.screenshot;
 	}
@@ -181,6 +187,14 @@ public class SaveGameManager : MonoBehaviour
 				saveGames.Add(new SaveGame { path = file, name = ReadName(file) });
 		}
 		saveGames.Sort((a, b) => FileNumber(a.path).CompareTo(FileNumber(b.path)));
+	}
+
+	/// <summary>
+	/// The screenshot's file beside the save's.
+	/// </summary>
+	static string ScreenshotPath(string path)
+	{
+		return Path.ChangeExtension(path, SCREENSHOT_EXTENSION);
 	}
 
 	/// <summary>
