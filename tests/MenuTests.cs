@@ -68,7 +68,7 @@ public class MenuTests : IDisposable {
         Click(Button("OK"));
         EngineLoop.Run(60);
 
-        Assert.Empty(Directory.GetFiles(Folder, "savegame_*.xml"));
+        Assert.Empty(Directory.GetFiles(Folder, "savegame_*"));
         Assert.DoesNotContain(GUIRecorder.Controls, c => c.Text == name);
         Click(Button("Back"));
         EngineLoop.Run(60);
