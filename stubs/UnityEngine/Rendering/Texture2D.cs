@@ -1,12 +1,14 @@
 // Stand-in for UnityEngine.Texture2D (not Unity's code): written from the project's calls.
 // Keeps its pixels (rows from y = 0, x fastest); coordinates outside are clamped or repeated by wrapMode.
+// Reads and writes them as PNG files through BigGustave, for Application.CaptureScreenshot and the saves' pictures.
 using System;
+using BigGustave;
 
 namespace UnityEngine
 {
     public sealed class Texture2D : Texture
     {
-        private readonly Color[] pixels;
+        private Color[] pixels;
 
         /// <summary>All pixels start as (0, 0, 0, 0).</summary>
         public Texture2D(int width, int height)
@@ -64,6 +66,52 @@ namespace UnityEngine
                     }
                 }
             }
+        }
+
+        /// <summary>Takes the size and pixels of a PNG file; false, and the texture unchanged, for other data.</summary>
+        public bool LoadImage(byte[] data)
+        {
+            Png png;
+            try
+            {
+                png = Png.Open(data);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            width = png.Width;
+            height = png.Height;
+            pixels = new Color[width * height];
+            for (int y = 0; y < height; y++)
+            {
+                for (int x = 0; x < width; x++)
+                {
+                    Pixel pixel = png.GetPixel(x, height - 1 - y);
+                    pixels[y * width + x] = new Color(pixel.R / 255f, pixel.G / 255f, pixel.B / 255f, pixel.A / 255f);
+                }
+            }
+            return true;
+        }
+
+        /// <summary>The pixels as a PNG file (8-bit RGBA); Unity's is public, here only the capture uses it.</summary>
+        internal byte[] EncodeToPNG()
+        {
+            PngBuilder png = PngBuilder.Create(width, height, true);
+            for (int y = 0; y < height; y++)
+            {
+                for (int x = 0; x < width; x++)
+                {
+                    Color color = pixels[y * width + x];
+                    png.SetPixel(new Pixel(Byte(color.r), Byte(color.g), Byte(color.b), Byte(color.a), false), x, height - 1 - y);
+                }
+            }
+            return png.Save();
+        }
+
+        private static byte Byte(float channel)
+        {
+            return (byte)Mathf.RoundToInt(Mathf.Clamp01(channel) * 255f);
         }
 
         private int Index(int x, int y)
