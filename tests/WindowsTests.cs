@@ -61,6 +61,20 @@ public class WindowsTests : IDisposable {
     }
 
     [Fact]
+    public void BuildingsRollout_ListsTheAdministrationInTheFrameItsWorldButtonAppears() {
+        game = NewGame(tutorial: true);    // its contract keeps the administration closed
+        Click(Toggle("Buildings"));
+        EngineLoop.Run(20);    // the rollout slides open
+        Assert.False(Drawn(c => c.Kind == "Label" && c.Text == "Administration"));
+
+        Find<AdministrationBuilding>().SetAvailable(true);    // as the first morning without that contract does
+        EngineLoop.Step();
+        Assert.True(Drawn(c => c.Kind == "Button" && c.Text == "Administration"));    // its world button, drawn first
+        Assert.True(Drawn(c => c.Kind == "Label" && c.Text == "Administration"));
+        Assert.Empty(Failures);
+    }
+
+    [Fact]
     public void Options_CancelCloses_SaveWritesAndShowsItsNameForFiveSeconds_LeaveAsksThenGoesToTheMenu() {
         game = NewGame();
         Click(Button("Menu"));

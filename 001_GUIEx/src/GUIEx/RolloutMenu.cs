@@ -228,7 +228,9 @@ namespace GUIEx
 			{
 				for (int i = 0; i < elements.Count; i++)
 				{
-					if (elements[i].IsValid && elements[i].IsDirty)
+					// A valid element without a name was skipped by the last layout: it became valid since,
+					// and may have been drawn elsewhere first, which clears its dirty flag.
+					if (elements[i].IsValid && (elements[i].IsDirty || elementName[i] == null))
 					{
 						invalidate = true;
 						break;
