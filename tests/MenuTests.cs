@@ -243,6 +243,28 @@ public class MenuTests : IDisposable {
         Assert.Empty(Failures);
     }
 
+    [Fact]
+    public void Tutorial_StepTextStaysAfterADayChange() {
+        Start();
+        NewGame(tutorial: true);
+        Click(Button("Contracts"));    // the tutorial's first step ends
+        Click(Button("Contracts"));
+        Transport truck = Named<Transport>("Truck");
+        RunUntil(() => truck.HasArrived);
+        // Both containers set down on the truck stop's stack as a vehicle would, without the pick-up the step waits for.
+        StackHolder stack = Named<StackHolder>("Stack1", "TruckStop");
+        ContainerObject[] containers = All<ContainerObject>().ToArray();
+        for (int i = 0; i < containers.Length; i++) {
+            Holder(containers[i]).Remove(containers[i].ContainerInstance);
+            Assert.True(stack.Put(containers[i].ContainerInstance, i, 0, 0));
+        }
+
+        NextDay();
+        EngineLoop.Run(2);
+        Assert.Equal(new[] { LocaMgr.GetLocaText("Tutorial.Pickup") }, TutorTexts());
+        Assert.Empty(Failures);
+    }
+
     // The steps to the scenes, as the player takes them.
 
     static IGameInterface Game {

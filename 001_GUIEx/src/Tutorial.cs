@@ -77,6 +77,11 @@ public class Tutorial : MonoBehaviour
 			++instance.step;
 			instance.showStep = true;
 		}
+		else if (trigger == TutorialTrigger.NextDay)
+		{
+			// The new day clears the notifications: the current step's text is shown again.
+			instance.showStep = true;
+		}
 	}
 
 	public static void OnVehicleImpact()
