@@ -226,10 +226,11 @@ public class MenuTests : IDisposable {
     public void Tutorial_StepsEndOnlyOnTheirOwnTriggerInOrder() {
         Start();
         NewGame(tutorial: true);
-        string[] texts = { "Welcome", "Pickup", "Drop", "FinishTasks", "NextDay", "FreightMarket", "AcceptContract", "Purchase" };
+        string[] texts = { "Welcome", "Pickup", "Drop", "FinishTasks", "NextDay", "Departure", "NextDay", "FreightMarket", "AcceptContract",
+            "Purchase" };
         TutorialTrigger[] triggers = { TutorialTrigger.ActiveContracts, TutorialTrigger.ContainerPickup, TutorialTrigger.ContainerDrop,
-            TutorialTrigger.CanFinishDay, TutorialTrigger.NextDay, TutorialTrigger.FreightMarket, TutorialTrigger.AcceptContract,
-            TutorialTrigger.Purchase };
+            TutorialTrigger.CanFinishDay, TutorialTrigger.NextDay, TutorialTrigger.CanFinishDay, TutorialTrigger.NextDay,
+            TutorialTrigger.FreightMarket, TutorialTrigger.AcceptContract, TutorialTrigger.Purchase };
         for (int i = 0; i < texts.Length; i++) {
             Assert.Equal(new[] { LocaMgr.GetLocaText("Tutorial." + texts[i]) }, TutorTexts());
             Tutorial.OnTrigger(triggers[(i + 1) % triggers.Length]);

@@ -41,6 +41,9 @@ public class Tutorial : MonoBehaviour
 		new Step("Drop", TutorialTrigger.ContainerDrop),
 		new Step("FinishTasks", TutorialTrigger.CanFinishDay),
 		new Step("NextDay", TutorialTrigger.NextDay),
+		// The first contract keeps the freight market closed until its containers have left.
+		new Step("Departure", TutorialTrigger.CanFinishDay),
+		new Step("NextDay", TutorialTrigger.NextDay),
 		new Step("FreightMarket", TutorialTrigger.FreightMarket),
 		new Step("AcceptContract", TutorialTrigger.AcceptContract),
 		new Step("Purchase", TutorialTrigger.Purchase),
