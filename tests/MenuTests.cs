@@ -232,10 +232,11 @@ public class MenuTests : IDisposable {
     public void Tutorial_StepsEndOnlyOnTheirOwnTriggerInOrder() {
         Start();
         NewGame(tutorial: true);
-        string[] texts = { "Welcome", "Pickup", "Drop", "FinishTasks", "NextDay", "FreightMarket", "AcceptContract", "Purchase" };
+        string[] texts = { "Welcome", "Pickup", "Drop", "FinishTasks", "NextDay", "Departure", "NextDay", "FreightMarket", "AcceptContract",
+            "Purchase" };
         TutorialTrigger[] triggers = { TutorialTrigger.ActiveContracts, TutorialTrigger.ContainerPickup, TutorialTrigger.ContainerDrop,
-            TutorialTrigger.CanFinishDay, TutorialTrigger.NextDay, TutorialTrigger.FreightMarket, TutorialTrigger.AcceptContract,
-            TutorialTrigger.Purchase };
+            TutorialTrigger.CanFinishDay, TutorialTrigger.NextDay, TutorialTrigger.CanFinishDay, TutorialTrigger.NextDay,
+            TutorialTrigger.FreightMarket, TutorialTrigger.AcceptContract, TutorialTrigger.Purchase };
         for (int i = 0; i < texts.Length; i++) {
             Assert.Equal(new[] { LocaMgr.GetLocaText("Tutorial." + texts[i]) }, TutorTexts());
             Tutorial.OnTrigger(triggers[(i + 1) % triggers.Length]);
@@ -246,6 +247,28 @@ public class MenuTests : IDisposable {
         }
         Assert.Empty(TutorTexts());
         Assert.DoesNotContain(GUIRecorder.Controls, c => c.Image == "mentor");
+        Assert.Empty(Failures);
+    }
+
+    [Fact]
+    public void Tutorial_StepTextStaysAfterADayChange() {
+        Start();
+        NewGame(tutorial: true);
+        Click(Button("Contracts"));    // the tutorial's first step ends
+        Click(Button("Contracts"));
+        Transport truck = Named<Transport>("Truck");
+        RunUntil(() => truck.HasArrived);
+        // Both containers set down on the truck stop's stack as a vehicle would, without the pick-up the step waits for.
+        StackHolder stack = Named<StackHolder>("Stack1", "TruckStop");
+        ContainerObject[] containers = All<ContainerObject>().ToArray();
+        for (int i = 0; i < containers.Length; i++) {
+            Holder(containers[i]).Remove(containers[i].ContainerInstance);
+            Assert.True(stack.Put(containers[i].ContainerInstance, i, 0, 0));
+        }
+
+        NextDay();
+        EngineLoop.Run(2);
+        Assert.Equal(new[] { LocaMgr.GetLocaText("Tutorial.Pickup") }, TutorTexts());
         Assert.Empty(Failures);
     }
 

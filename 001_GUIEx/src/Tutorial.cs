@@ -41,6 +41,9 @@ public class Tutorial : MonoBehaviour
 		new Step("Drop", TutorialTrigger.ContainerDrop),
 		new Step("FinishTasks", TutorialTrigger.CanFinishDay),
 		new Step("NextDay", TutorialTrigger.NextDay),
+		// The first contract keeps the freight market closed until its containers have left.
+		new Step("Departure", TutorialTrigger.CanFinishDay),
+		new Step("NextDay", TutorialTrigger.NextDay),
 		new Step("FreightMarket", TutorialTrigger.FreightMarket),
 		new Step("AcceptContract", TutorialTrigger.AcceptContract),
 		new Step("Purchase", TutorialTrigger.Purchase),
@@ -75,6 +78,11 @@ public class Tutorial : MonoBehaviour
 		if (instance.steps[instance.step].trigger == trigger)
 		{
 			++instance.step;
+			instance.showStep = true;
+		}
+		else if (trigger == TutorialTrigger.NextDay)
+		{
+			// The new day clears the notifications: the current step's text is shown again.
 			instance.showStep = true;
 		}
 	}
