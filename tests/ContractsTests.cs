@@ -189,6 +189,21 @@ public class ContractsTests : IDisposable {
         Assert.Empty(Failures);
     }
 
+    [Fact]
+    public void Cancel_FreesTheContractsRoom_TheDaysLastOfferCanBeAccepted() {
+        NewGame();
+        Accept(2);
+        CancelFirst();
+        CancelFirst();
+        OpenMarket();
+        // The two had filled the truck's four places on their day.
+        Assert.True(Offers().Single().Enabled);
+        TickOffer();
+        Click(Button("Accept"));
+        Assert.Single(game.ActiveContracts);
+        Assert.Empty(Failures);
+    }
+
     // ---- rules ----
 
     [Fact]

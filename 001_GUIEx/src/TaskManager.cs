@@ -371,6 +371,8 @@ public class TaskManager : MonoBehaviour
 				activeContracts.RemoveAt(i);
 			}
 		}
+		// The offers are checked again against a schedule without the cancelled contract.
+		UpdateSchedule(contract, false);
 		// This forces a completion check on the next FixedUpdate.
 		contentChanged = true;
 		return fine;
