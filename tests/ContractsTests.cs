@@ -204,6 +204,36 @@ public class ContractsTests : IDisposable {
         Assert.Empty(Failures);
     }
 
+    [Fact]
+    public void SortByTo_OrdersTheRowsByTheirEndDates_InTheMarketAndTheActiveContracts() {
+        ContractSettings easy = null;
+        // The first contract is stored seven days: it ends after any of the next day's offers.
+        NewGame(() => {
+            easy = Find<ContractGenerator>().settings[0];
+            easy.minStorageDays = easy.maxStorageDays = 7;
+        });
+        Accept(1);
+        easy.minContracts = easy.maxContracts = 6;
+        easy.minStorageDays = 1;
+        easy.maxStorageDays = 5;
+        NextDay();
+        OpenMarket();
+        // The offer that ends last, ticked and sorted to the top; "To" takes it down.
+        Contract last = game.AvailableContracts.OrderBy(c => c.End).Last();
+        Click(Offers().ElementAt(game.AvailableContracts.OrderBy(c => c.ID).ToList().IndexOf(last)));
+        Click(c => c.Kind == "Toggle" && c.Text == "" && c.Rect.height == 20f);
+        Click(Toggle("To"));
+        Assert.Equal(EndDates(game.AvailableContracts), Column("To"));
+        Click(Button("Accept"));
+
+        // The one accepted before starts a day earlier: "From" puts it first, "To" last.
+        Click(Button("Contracts"));
+        Click(Toggle("From"));
+        Click(Toggle("To"));
+        Assert.Equal(EndDates(game.ActiveContracts), Column("To"));
+        Assert.Empty(Failures);
+    }
+
     // ---- rules ----
 
     [Fact]
@@ -357,6 +387,17 @@ public class ContractsTests : IDisposable {
         box.transform.rotation = rotation;
         box.Connect(holder);
         Assert.Same(holder, box.StackHolder);
+    }
+
+    /// <summary>The contracts' end dates, earliest first.</summary>
+    IEnumerable<string> EndDates(IEnumerable<Contract> contracts) {
+        return contracts.OrderBy(c => c.End).Select(c => game.FormatDate(c.End));
+    }
+
+    /// <summary>The texts of a table's column, top down.</summary>
+    static IEnumerable<string> Column(string header) {
+        float x = Toggle(header).Rect.x;
+        return GUIRecorder.Controls.Where(c => c.Kind == "Toggle" && c.Rect.x == x && c.Rect.height == 32f).OrderBy(c => c.Rect.y).Select(c => c.Text);
     }
 
     Main.DayState StateAfterStep() {

@@ -155,7 +155,7 @@ public class ContractsOverview : BaseWindow
 	{
 		Logic.Contract ca = contracts [ a ].contract;
 		Logic.Contract cb = contracts [ b ].contract;
-		return ( int ) ( ca.Start - cb.Start );
+		return ( int ) ( ca.End - cb.End );
 	}
 
 	int SortByDifficulty ( int a, int b )

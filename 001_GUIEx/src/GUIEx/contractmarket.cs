@@ -264,7 +264,7 @@ public class ContractMarket : BaseWindow
 	{
 		Logic.Contract ca = contracts [ a ].contract;
 		Logic.Contract cb = contracts [ b ].contract;
-		return ( int ) ( ca.Start - cb.Start );
+		return ( int ) ( ca.End - cb.End );
 	}
 
 	int SortByDifficulty ( int a, int b )
