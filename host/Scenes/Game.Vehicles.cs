@@ -100,7 +100,8 @@ namespace Host
             return reacher;
         }
 
-        /// <summary>Straddle carrier: the hook between its legs goes up and down and shifts sideways.</summary>
+        /// <summary>Straddle carrier: the hook between its legs goes up and down and shifts sideways; it takes
+        /// the 40 ft containers, which the train brings.</summary>
         private VehicleControl SaddleCarrier()
         {
             GameObject root = Body("SaddleCarrier", new Vector3(0f, 5f, 0f), new Vector3(4f, 1f, 8f), false);
@@ -111,6 +112,7 @@ namespace Host
             carrier.hookUpDown = Part("HookLift", root.transform, new Vector3(0f, 4f, 0f), root.GetComponent<Rigidbody>(), 1, 3f, out lift);
             carrier.hookLeftRight = Part("HookShift", lift.transform, new Vector3(0f, 4f, 0f), lift, 0, 0.5f, out shift);
             Hook(root, shift);
+            shift.GetComponent<ContainerHook>().containerType = dry40;
             return carrier;
         }
 
