@@ -94,10 +94,14 @@ public class VehiclesTests : IDisposable {
     public void Crane_HookTracesContainer_ConnectPicksItUp_ReleaseStacksIt() {
         CraneControl crane = CraneWithContainer(out StackHolder stack, out Logic.ContainerInstance container);
 
-        Input.SetAxis("UpDown", -1f);
+        // Up and back from rest ramp alike: the hook and the cabin start inside their travel.
+        Input.SetAxis("UpDown", 1f);
+        Input.SetAxis("FwdBack", -1f);
         EngineLoop.Run(5);
         Input.SetAxis("UpDown", 0f);
-        Assert.True(crane.hookMove.joint.targetVelocity.y < 0f);
+        Input.SetAxis("FwdBack", 0f);
+        Assert.True(crane.hookMove.joint.targetVelocity.y > 0f);
+        Assert.Equal(-crane.cabinMove.joint.targetVelocity.z, crane.hookMove.joint.targetVelocity.y, 5);
 
         Transform hook = crane.GetComponentInChildren<ContainerHook>().transform;
         hook.position = new Vector3(900.2f, 0f, 70f);
@@ -269,20 +273,24 @@ public class VehiclesTests : IDisposable {
         EngineLoop.Run(3);
         Assert.True(forklift.forkTilt.joint.targetAngularVelocity.x > 0f);
 
+        // Down and right from rest ramp alike: every part starts inside its travel.
         ReacherControl reacher = (ReacherControl)Vehicle("Reacher");
         game.ControlVehicle(reacher);
+        Input.SetAxis("UpDown", -1f);
         Input.SetAxis("LeftRight", 1f);
         EngineLoop.Run(3);
-        Assert.True(reacher.extractor.joint.targetVelocity.z > 0f && reacher.side.joint.targetVelocity.x > 0f);
+        Assert.True(reacher.side.joint.targetVelocity.x > 0f);
+        Assert.Equal(-reacher.side.joint.targetVelocity.x, reacher.extractor.joint.targetVelocity.z, 5);
         Assert.Equal(Vector3.zero, reacher.rotator.joint.targetAngularVelocity);
         Input.SetButton("Modify", false);
         EngineLoop.Run(3);
-        Assert.True(reacher.rotator.joint.targetAngularVelocity.x > 0f && reacher.hand.joint.targetAngularVelocity.y > 0f);
+        Assert.True(reacher.rotator.joint.targetAngularVelocity.x < 0f && reacher.hand.joint.targetAngularVelocity.y > 0f);
 
         SaddleCarrierControl carrier = (SaddleCarrierControl)Vehicle("SaddleCarrier");
         game.ControlVehicle(carrier);
         EngineLoop.Run(3);
-        Assert.True(carrier.hookUpDown.joint.targetVelocity.y > 0f && carrier.hookLeftRight.joint.targetVelocity.x > 0f);
+        Assert.True(carrier.hookLeftRight.joint.targetVelocity.x > 0f);
+        Assert.Equal(-carrier.hookLeftRight.joint.targetVelocity.x, carrier.hookUpDown.joint.targetVelocity.y, 5);
     }
 
     /// <summary>Traces with the hook at that pose, then connects: whether it took the container.</summary>

@@ -182,7 +182,8 @@ namespace Host
         }
 
         /// <summary>A moving part: a body jointed to its carrier, limited along one axis (0-2 linear x, y, z
-        /// up to ±limit; 3 angular x from -limit/6 up to limit; 4 angular y ±limit).</summary>
+        /// up to ±limit; 3 angular x from -limit/6 up to limit; 4 angular y ±limit), at rest where it is put,
+        /// as a Unity joint is configured in the scene's pose.</summary>
         private static Vehicle.ComponentControl Part(string name, Transform parent, Vector3 position, Rigidbody carrier,
             int axis, float limit, out Rigidbody body)
         {
@@ -190,6 +191,7 @@ namespace Host
             body = go.AddComponent<Rigidbody>();
             ConfigurableJoint joint = go.AddComponent<ConfigurableJoint>();
             joint.connectedBody = carrier;
+            joint.connectedAnchor = carrier.transform.InverseTransformPoint(position);
             joint.linearLimit.limit = limit;
             switch (axis)
             {
