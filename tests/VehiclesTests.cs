@@ -10,7 +10,7 @@ using static Play;
 /// <summary>
 /// The vehicles through the host's in-game scene: a new game is started from the menu, then the player
 /// takes a vehicle, drives it and moves containers with it; input goes in through the stand-in's Input
-/// and motion, which the stand-in's physics does not make, is set on the transforms.
+/// and the arms' motion, which the stand-ins do not make, is set on the transforms.
 /// </summary>
 [Collection("Loca")]
 public class VehiclesTests : IDisposable {
@@ -57,33 +57,40 @@ public class VehiclesTests : IDisposable {
     }
 
     [Fact]
-    public void Drive_AxesGiveTorqueSteerAndBrake_LightsToggle_OffStreetWarns() {
+    public void Drive_AxesMoveAndTurnIt_CameraBehind_ReleasedItBrakesToAStop_LightsToggle_OffStreetWarns() {
         WheelVehicleControl forklift = (WheelVehicleControl)Vehicle("Forklifter");
+        Transform body = forklift.transform;
+        Vector3 start = body.position;
         game.ControlVehicle(forklift);
         Input.SetAxis("Vertical", 1f);
         Input.SetAxis("Horizontal", 1f);
-        EngineLoop.Run(10);
-        // Torque grows 400/s, steer 1 a frame (sign inverted); the wheels get them in the next FixedUpdate.
-        Assert.Equal(72f, forklift.motorizedWheels[0].motorTorque, 3);
-        Assert.Equal(-9f, forklift.steeringWheels[1].steerAngle, 3);
-        Assert.Equal(0f, forklift.steeringWheels[0].motorTorque);
-        // The brake held while uncontrolled is let go at 3/s.
-        Assert.Equal(200f * (1f - 9 * 0.06f), forklift.motorizedWheels[1].brakeTorque, 2);
-        Input.SetAxis("Vertical", 0f);
-        Input.SetAxis("Horizontal", 0f);
-        forklift.GetComponent<Rigidbody>().velocity = 4f * forklift.transform.forward;
-        EngineLoop.Run(30);
+        EngineLoop.Run(50);
+        // Ahead under the motor torque, turned left by the negative steer angle, the camera on its marker behind.
+        Assert.True(body.position.z - start.z > 1f && body.position.x < start.x);
+        Assert.InRange(body.eulerAngles.y, 270f, 359f);
+        Assert.Equal(forklift.TPSCamera.position, Camera.main.transform.position);
+        // The brake pedal fills the brake at 0.6/s; released, it rolls out and stands braked.
         Input.SetButton("Brake", true);
         EngineLoop.Run(11);
         Input.SetButton("Brake", false);
         Assert.Equal(200f * 10 * 0.012f, forklift.motorizedWheels[0].brakeTorque, 2);
+        Input.SetAxis("Vertical", 0f);
+        Input.SetAxis("Horizontal", 0f);
+        RunUntil(() => forklift.motorizedWheels[0].brakeTorque == 200f);
+        Vector3 stopped = body.position;
+        EngineLoop.Run(10);
+        Assert.Equal(stopped, body.position);
 
         Light light = forklift.GetComponentInChildren<Light>();
         Press("Lights");
         EngineLoop.Run(10);
         Assert.True(light.enabled && light.intensity > 0f);
 
-        forklift.transform.position = new Vector3(900f, 0f, 150f);
+        // Driven north off the yard (its edge at z 110): the front wheels on the terrain, warned 5 s later.
+        body.position = new Vector3(900f, 0f, 100f);
+        body.rotation = Quaternion.identity;
+        Input.SetAxis("Vertical", 1f);
+        RunUntil(() => body.position.z > 108.5f);
         EngineLoop.Run(240);
         Assert.DoesNotContain(GUIRecorder.Controls, c => c.Text == "You left the street.");
         EngineLoop.Run(15);
@@ -254,11 +261,10 @@ public class VehiclesTests : IDisposable {
         Input.SetAxis("Vertical", 0f);
         EngineLoop.Run(2);
         Assert.Equal(192f, forklift.motorizedWheels[0].motorTorque, 3);
-        // Standing still without throttle the brake fills at 1/s; against the motion at 10/s.
-        forklift.GetComponent<Rigidbody>().velocity = 4f * forklift.transform.forward;
+        // Against the motion the brake fills at 10/s.
         Input.SetAxis("Vertical", -1f);
         EngineLoop.Run(3);
-        Assert.Equal(200f * (0.04f + 0.4f), forklift.motorizedWheels[0].brakeTorque, 2);
+        Assert.Equal(200f * 0.4f, forklift.motorizedWheels[0].brakeTorque, 2);
     }
 
     [Fact]

@@ -161,7 +161,8 @@ namespace Host
         }
 
         /// <summary>Four wheel colliders, the front pair steering and the rear pair driving, each with its
-        /// mesh (WheelConnection).</summary>
+        /// mesh (WheelConnection), and WheelMotion for the wheel physics: full torque speeds the body up at
+        /// 8/s² to a top speed of about 8.</summary>
         private static void Wheels(WheelVehicleControl vehicle)
         {
             WheelCollider[] wheels = new WheelCollider[4];
@@ -179,6 +180,10 @@ namespace Host
             vehicle.torqueChange = 400f;
             vehicle.maxSteer = 30f;
             vehicle.estimatedTopSpeed = 8f;
+            Rigidbody body = vehicle.GetComponent<Rigidbody>();
+            body.mass = 100f;
+            body.drag = 1f;
+            vehicle.gameObject.AddComponent<WheelMotion>();
         }
 
         /// <summary>A moving part: a body jointed to its carrier, limited along one axis (0-2 linear x, y, z
