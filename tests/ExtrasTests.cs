@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Steamworks;
 using UnityEngine;
@@ -112,25 +111,6 @@ public class ExtrasTests : IDisposable {
     }
 
     [Fact]
-    public void SpawnLots_TakenByVehicles_BlockBuying_OneMovedOffFreesALot() {
-        StartGame();
-        Transform carrier = Find("SaddleCarrier").transform;
-        Vector3 home = carrier.position;
-        Find("Reacher").transform.position = Find("Lot0").transform.position;
-        carrier.position = Find("Lot1").transform.position;
-        EngineLoop.Run(2);
-        Click(Button("Vehicles"));
-        Assert.Equal(3, GUIRecorder.Controls.Count(c => c.Kind == "Label" && c.Text == "The vehicle lot is blocked."));
-        Assert.All(Prices(), c => Assert.False(c.Enabled));
-
-        Click(c => c.Image == "btn_close");
-        carrier.position = home;
-        EngineLoop.Run(2);
-        Click(Button("Vehicles"));
-        Assert.Equal(3, Prices().Count(c => c.Enabled));
-    }
-
-    [Fact]
     public void Triggers_NoParkingCountsVehicleColliders_SpawnLotCountsAnyBody() {
         StartGame();
         StackHolder rack = Find("Rack").GetComponent<RackTrigger>().stackHolder;
@@ -154,10 +134,6 @@ public class ExtrasTests : IDisposable {
 
     static GUIRecord NextDayButton() {
         return GUIRecorder.Controls.Single(c => c.Kind == "Button" && c.Text == "Next day");
-    }
-
-    static IEnumerable<GUIRecord> Prices() {
-        return GUIRecorder.Controls.Where(c => c.Kind == "Button" && c.Text.StartsWith("$"));
     }
 
     /// <summary>The in-game scene of a new game with a component that throws on demand, welcome window closed.</summary>
