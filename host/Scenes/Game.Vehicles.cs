@@ -163,7 +163,8 @@ namespace Host
         }
 
         /// <summary>Four wheel colliders, the front pair steering and the rear pair driving, each with its
-        /// mesh (WheelConnection).</summary>
+        /// mesh (WheelConnection), and WheelMotion for the wheel physics: full torque speeds the body up at
+        /// 8/s² to a top speed of about 8.</summary>
         private static void Wheels(WheelVehicleControl vehicle)
         {
             WheelCollider[] wheels = new WheelCollider[4];
@@ -181,10 +182,15 @@ namespace Host
             vehicle.torqueChange = 400f;
             vehicle.maxSteer = 30f;
             vehicle.estimatedTopSpeed = 8f;
+            Rigidbody body = vehicle.GetComponent<Rigidbody>();
+            body.mass = 100f;
+            body.drag = 1f;
+            vehicle.gameObject.AddComponent<WheelMotion>();
         }
 
         /// <summary>A moving part: a body jointed to its carrier, limited along one axis (0-2 linear x, y, z
-        /// up to ±limit; 3 angular x from -limit/6 up to limit; 4 angular y ±limit).</summary>
+        /// up to ±limit; 3 angular x from -limit/6 up to limit; 4 angular y ±limit), at rest where it is put,
+        /// as a Unity joint is configured in the scene's pose.</summary>
         private static Vehicle.ComponentControl Part(string name, Transform parent, Vector3 position, Rigidbody carrier,
             int axis, float limit, out Rigidbody body)
         {
@@ -192,6 +198,7 @@ namespace Host
             body = go.AddComponent<Rigidbody>();
             ConfigurableJoint joint = go.AddComponent<ConfigurableJoint>();
             joint.connectedBody = carrier;
+            joint.connectedAnchor = carrier.transform.InverseTransformPoint(position);
             joint.linearLimit.limit = limit;
             switch (axis)
             {
