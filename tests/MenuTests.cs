@@ -194,12 +194,7 @@ public class MenuTests : IDisposable {
 
     [Fact]
     public void SaveLoad_RoundTrip_KeepsEveryPart() {
-        Start();
-        NewGame(tutorial: true);
-        Click(Button("Contracts"));    // the tutorial's first step ends
-        Click(Button("Contracts"));
-        Transport truck = Named<Transport>("Truck");
-        RunUntil(() => truck.HasArrived);
+        TutorialTruckArrived();
         // One container set down on the truck stop's stack, as a vehicle would.
         ContainerObject moved = Named<ContainerObject>(null);
         StackHolder stack = Named<StackHolder>("Stack1", "TruckStop");
@@ -252,12 +247,7 @@ public class MenuTests : IDisposable {
 
     [Fact]
     public void Tutorial_StepTextStaysAfterADayChange() {
-        Start();
-        NewGame(tutorial: true);
-        Click(Button("Contracts"));    // the tutorial's first step ends
-        Click(Button("Contracts"));
-        Transport truck = Named<Transport>("Truck");
-        RunUntil(() => truck.HasArrived);
+        TutorialTruckArrived();
         // Both containers set down on the truck stop's stack as a vehicle would, without the pick-up the step waits for.
         StackHolder stack = Named<StackHolder>("Stack1", "TruckStop");
         ContainerObject[] containers = All<ContainerObject>().ToArray();
@@ -280,6 +270,15 @@ public class MenuTests : IDisposable {
 
     static Storage RailTerminal {
         get { return ((Storage[])UnityEngine.Object.FindObjectsOfType(typeof(Storage))).First(s => s.name == "Transshipment"); }
+    }
+
+    static void TutorialTruckArrived() {
+        Start();
+        NewGame(tutorial: true);
+        Click(Button("Contracts"));    // the tutorial's first step ends
+        Click(Button("Contracts"));
+        Transport truck = Named<Transport>("Truck");
+        RunUntil(() => truck.HasArrived);
     }
 
     static void LoadFirstSave() {
