@@ -5,7 +5,7 @@ namespace UnityEngine
     /// A control as GUIRecorder saw it: Kind (Button, Toggle, Label, Box, Texture, Window, Group, Slider), its
     /// visible Rect in screen pixels (origin top left), Text, Image (texture name; for a control without text or
     /// image, its style's background), Tooltip, State ("on"/"off" for toggles, the value for sliders), whether
-    /// GUI.enabled was set, GUI.color, and the dump Line.
+    /// GUI.enabled was set, and GUI.color.
     /// </summary>
     public sealed class GUIRecord
     {
@@ -17,7 +17,6 @@ namespace UnityEngine
         public string State;
         public bool Enabled;
         public Color Color;
-        internal string Line;
 
         /// <summary>The centre of Rect: where a test moves the mouse to click the control.</summary>
         public Vector2 Center

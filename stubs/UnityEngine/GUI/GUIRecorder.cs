@@ -45,10 +45,16 @@ namespace UnityEngine
                 Enabled = GUI.enabled,
                 Color = GUI.color
             };
+            drawing.Add(record);
+        }
+
+        /// <summary>The control's dump line.</summary>
+        private static string Line(GUIRecord record)
+        {
             Rect r = record.Rect;
-            string line = string.Format(CultureInfo.InvariantCulture, "{0} ({1},{2},{3},{4})", kind,
+            string line = string.Format(CultureInfo.InvariantCulture, "{0} ({1},{2},{3},{4})", record.Kind,
                 Round(r.x), Round(r.y), Round(r.width), Round(r.height));
-            if (record.Text.Length > 0 || (record.Image == null && kind != "Slider"))
+            if (record.Text.Length > 0 || (record.Image == null && record.Kind != "Slider"))
             {
                 line += " \"" + record.Text.Replace("\n", "\\n") + "\"";
             }
@@ -60,16 +66,15 @@ namespace UnityEngine
             {
                 line += " tooltip \"" + record.Tooltip.Replace("\n", "\\n") + "\"";
             }
-            if (state != null)
+            if (record.State != null)
             {
-                line += " " + state;
+                line += " " + record.State;
             }
             if (!record.Enabled)
             {
                 line += " disabled";
             }
-            record.Line = line;
-            drawing.Add(record);
+            return line;
         }
 
         private static double Round(float value)
@@ -86,7 +91,7 @@ namespace UnityEngine
                 Console.WriteLine("GUI: " + drawing.Count + " controls");
                 foreach (GUIRecord record in drawing)
                 {
-                    Console.WriteLine("  " + record.Line);
+                    Console.WriteLine("  " + Line(record));
                 }
             }
         }
