@@ -234,7 +234,7 @@ public class ContainerObject : MonoBehaviour, IViewTarget
 
 	/// <summary>
 	/// xyz is the slot's position in the container's space, w the yaw from the container to the slot
-	/// folded into -90..90, since a container turned round fits as well.
+	/// (Container.RangeCheck lets a container turned round fit as well).
 	/// </summary>
 	private Vector4 GetSlotOffset(StackHolder holder, int x, int y, int z)
 	{
@@ -244,14 +244,6 @@ public class ContainerObject : MonoBehaviour, IViewTarget
 
 		Vector4 offset = transform.InverseTransformPoint(slotPosition);
 		offset.w = Mathf.DeltaAngle(transform.eulerAngles.y, slotRotation.eulerAngles.y);
-		if (offset.w > 90f)
-		{
-			offset.w -= 180f;
-		}
-		else if (offset.w < -90f)
-		{
-			offset.w += 180f;
-		}
 		return offset;
 	}
 
