@@ -300,8 +300,8 @@ namespace NMesh
         }
 
         /// <summary>
-        /// Splits edge old at split. The point goes before the end of old that is not its start on
-        /// this polygon's side, and old is swapped for the two new edges in the same slot, so
+        /// Splits edge old at split. The point goes after the start of old on this polygon's side,
+        /// and old is swapped for the two new edges in the same slot, so
         /// points and edges stay matched by index.
         /// </summary>
         public void Replace(Edge old, Point split, Edge[] newEdge)
@@ -318,7 +318,6 @@ namespace NMesh
             }
             int num = p;
             Point point = old.Points[side];
-            Point point2 = old.Points[num];
             Point[] array = new Point[this.points.Length + 1];
             int i = 0;
             int num2 = 0;
