@@ -79,7 +79,6 @@ namespace NMesh
             Vector3 apex = this.start;
             Vector3 sideA = apex;
             Vector3 sideB = apex;
-            int apexIndex = 0;
             int indexA = 0;
             int indexB = 0;
             for (int i = 1; i < this.portalA.Count; i++)
@@ -116,9 +115,9 @@ namespace NMesh
                 if (corner != -1)
                 {
                     this.AddCorner(apex, (corner > this.polygons.Count) ? endPolygon : this.polygons[corner - 1], ref length);
-                    apexIndex = indexA = indexB = corner;
+                    indexA = indexB = corner;
                     sideA = sideB = apex;
-                    i = apexIndex;
+                    i = corner;
                 }
             }
             this.AddCorner(end, endPolygon, ref length);
