@@ -85,7 +85,7 @@ namespace GUIEx
 				return;
 
 			this.content = new GUIContent(LocaMgr.GetLocaText(this.locaId));
-			this.defaultTooltip = string.IsNullOrEmpty(this.tooltipId) ? string.Empty : LocaMgr.GetLocaText(this.tooltipId);
+			this.defaultTooltip = LocaMgr.GetLocaText(this.tooltipId);
 
 			Vector2 size = GUI.skin.button.CalcSize(this.content);
 			this.rect = new Rect(0f, 0f, size.x, size.y);
