@@ -101,7 +101,8 @@ public class SaveGameManager : MonoBehaviour
 		}
 		Application.CaptureScreenshot(ScreenshotPath(path));
 
-		ReadSaveGames();
+		// The new file has the highest number, so the list stays sorted.
+		saveGames.Add(new SaveGame { path = path, name = data.name });
 		return data.name;
 	}
 
@@ -143,7 +144,7 @@ public class SaveGameManager : MonoBehaviour
 
 		File.Delete(SaveGames[index].path);
 		File.Delete(ScreenshotPath(SaveGames[index].path));
-		ReadSaveGames();
+		saveGames.RemoveAt(index);
 	}
 
 	public string GetSaveGameName(int index)
