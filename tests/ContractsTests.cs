@@ -91,12 +91,9 @@ public class ContractsTests : IDisposable {
     [Fact]
     public void DayEnd_ContractFinished_IsPaidWithItsConditionBonus() {
         NewGame();
-        Accept(1);
+        StreetTransport truck = Arrived(1);
         Contract contract = game.ActiveContracts[0];
-        NextDay();
-        StreetTransport truck = Find<StreetTransport>();
         QueueHolder queue = truck.GetComponentInChildren<QueueHolder>();
-        RunUntil(() => truck.HasArrived);
         foreach (ContainerObject box in Boxes()) Release(box, Stack(Storage.Type.TruckStop));
         RunUntil(() => game.DayState == Main.DayState.Ok);
         Assert.True(Drawn(c => c.Text == "All of today's tasks are done."));
@@ -121,10 +118,7 @@ public class ContractsTests : IDisposable {
     public void Cancel_AsksThenFines_AndAnExpiredCountdownFailsTheOther() {
         // 8 s a container: the other's 16 s run out some 9 s after its truck has come.
         NewGame(() => Find<GameConfig>().countdownSettings[0].secondsPerContainer = 8f);
-        Accept(2);
-        NextDay();
-        StreetTransport truck = Find<StreetTransport>();
-        RunUntil(() => truck.HasArrived);
+        StreetTransport truck = Arrived(2);
         Contract[] accepted = game.ActiveContracts.ToArray();
 
         Click(Button("Contracts"));
@@ -239,10 +233,7 @@ public class ContractsTests : IDisposable {
     [Fact]
     public void DayState_TellsWhyTheDayCannotChange() {
         NewGame();
-        Accept(1);
-        NextDay();
-        StreetTransport truck = Find<StreetTransport>();
-        RunUntil(() => truck.HasArrived);
+        StreetTransport truck = Arrived(1);
         ContainerObject[] boxes = Boxes();
         StackHolder stack = Stack(Storage.Type.TruckStop);
 
@@ -370,6 +361,15 @@ public class ContractsTests : IDisposable {
         Assert.Equal(offers, game.ActiveContracts.Count);
     }
 
+    /// <summary>The offers accepted and the next day begun, until their truck has brought their containers.</summary>
+    StreetTransport Arrived(int offers) {
+        Accept(offers);
+        NextDay();
+        StreetTransport truck = Find<StreetTransport>();
+        RunUntil(() => truck.HasArrived);
+        return truck;
+    }
+
     void CancelFirst() {
         Click(Button("Contracts"));
         Click(c => c.Image == "btn_remove");
@@ -410,8 +410,7 @@ public class ContractsTests : IDisposable {
     }
 
     static StackHolder Stack(Storage.Type type) {
-        return UnityEngine.Object.FindObjectsOfType(typeof(StackHolder)).Cast<StackHolder>()
-            .First(h => !(h is QueueHolder) && h.ParentStorage.type == type);
+        return Storage.FindStorageOfType(type).StackHolder[0];
     }
 
     static string Money(long amount) {

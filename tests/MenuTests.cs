@@ -27,8 +27,7 @@ public class MenuTests : IDisposable {
         Buy("Rail terminal");
         Click(c => c.Image == "btn_close");
         NextDay();
-        Rect buildings = Toggle("Buildings").Rect;
-        ClickAt(buildings.xMax - 20f, buildings.y + 14f);
+        Click(Toggle("Buildings"));
         EngineLoop.Run(30);
         float row = Controls("Label").First(c => c.Text == "Truck stop").Rect.y;
         Click(c => c.Image == "btn_focus" && Math.Abs(c.Rect.y - row) < 20f);
@@ -122,8 +121,8 @@ public class MenuTests : IDisposable {
         Restart();
         Click(Button("Options"));
         EngineLoop.Run(60);
-        Assert.Equal("off", Controls("Toggle").First(c => c.Text == "Shadows").State);
-        Assert.Equal("on", Controls("Toggle").First(c => c.Text == "Changing weather").State);
+        Assert.Equal("off", Toggle("Shadows").State);
+        Assert.Equal("on", Toggle("Changing weather").State);
         Assert.True(Has("Label", Mathf.RoundToInt(music * 100f) + "%"));
         Assert.Empty(Failures);
     }
@@ -198,7 +197,7 @@ public class MenuTests : IDisposable {
         // One container set down on the truck stop's stack, as a vehicle would.
         ContainerObject moved = Named<ContainerObject>(null);
         StackHolder stack = Named<StackHolder>("Stack1", "TruckStop");
-        Holder(moved).Remove(moved.ContainerInstance);
+        moved.StackHolder.Remove(moved.ContainerInstance);
         Assert.True(stack.Put(moved.ContainerInstance, 1, 0, 0));
         // The reach stacker driven off its lot with its boom raised, as physics would.
         VehicleControl reacher = Named<VehicleControl>("Reacher");
@@ -252,7 +251,7 @@ public class MenuTests : IDisposable {
         StackHolder stack = Named<StackHolder>("Stack1", "TruckStop");
         ContainerObject[] containers = All<ContainerObject>().ToArray();
         for (int i = 0; i < containers.Length; i++) {
-            Holder(containers[i]).Remove(containers[i].ContainerInstance);
+            containers[i].StackHolder.Remove(containers[i].ContainerInstance);
             Assert.True(stack.Put(containers[i].ContainerInstance, i, 0, 0));
         }
 
@@ -269,7 +268,7 @@ public class MenuTests : IDisposable {
     }
 
     static Storage RailTerminal {
-        get { return ((Storage[])UnityEngine.Object.FindObjectsOfType(typeof(Storage))).First(s => s.name == "Transshipment"); }
+        get { return Storage.FindStorageOfType(Storage.Type.Transshipment); }
     }
 
     static void TutorialTruckArrived() {
@@ -297,7 +296,7 @@ public class MenuTests : IDisposable {
         foreach (StackHolder holder in All<StackHolder>()) state.Add(PathOf(holder.transform) + " " + holder.enabled);
         foreach (ContainerObject container in All<ContainerObject>()) {
             int x, y, z;
-            StackHolder holder = Holder(container);
+            StackHolder holder = container.StackHolder;
             holder.Find(container.ContainerInstance, out x, out y, out z);
             state.Add(container.name + " " + container.ContainerInstance.ContractId + "/" + container.ContainerInstance.ContractIndex
                 + " in " + PathOf(holder.transform) + " " + x + "," + y + "," + z + " at " + container.transform.position);
@@ -311,10 +310,6 @@ public class MenuTests : IDisposable {
         foreach (Logic.Contract contract in Game.AvailableContracts) state.Add("offer " + contract.ID);
         state.AddRange(QuestTexts().Select(q => "quest " + q));
         return state;
-    }
-
-    static StackHolder Holder(ContainerObject container) {
-        return All<StackHolder>().Single(h => h.Contains(container.ContainerInstance));
     }
 
     static string PathOf(Transform t) {

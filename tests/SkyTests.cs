@@ -567,6 +567,6 @@ public class SkyTests : IDisposable {
     /// <summary>Clicks the first control with that image drawn after the one matched.</summary>
     static void ClickAfter(Func<GUIRecord, bool> match, string image) {
         GUIRecord after = GUIRecorder.Controls.SkipWhile(c => !match(c)).First(c => c.Image == image);
-        Click(c => c == after);
+        Click(after);
     }
 }

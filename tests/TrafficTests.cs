@@ -18,9 +18,7 @@ public class TrafficTests : IDisposable {
         Assert.True((expected - actual).magnitude < tolerance, expected + " != " + actual);
 
     static T Piece<T>(Transform parent, Vector3 position, float heading, float length, float angle = 0f, float speed = 1f) where T : Segment {
-        GameObject go = new GameObject("Piece");
-        go.transform.parent = parent;
-        go.transform.position = position;
+        GameObject go = Host.Make.Object("Piece", parent, position);
         go.transform.rotation = Quaternion.Euler(0f, heading, 0f);
         T segment = go.AddComponent<T>();
         segment.length = length;
@@ -273,17 +271,11 @@ public class TrafficTests : IDisposable {
     }
 
     static Node Street(StreetNetwork network, Vector3 position) {
-        GameObject go = new GameObject("Node");
-        go.transform.parent = network.transform;
-        go.transform.position = position;
-        return go.AddComponent<Node>();
+        return Host.Make.Object("Node", network.transform, position).AddComponent<Node>();
     }
 
     static void StreetEnd(StreetNetwork network, Vector3 position, Node node) {
-        GameObject go = new GameObject("End");
-        go.transform.parent = network.transform;
-        go.transform.position = position;
-        go.AddComponent<EndPoint>().connection = node;
+        Host.Make.Object("End", network.transform, position).AddComponent<EndPoint>().connection = node;
     }
 
     /// <summary>A truck at speed 50 stopping at the start of the second piece (400): it slows inside
@@ -365,9 +357,6 @@ public class TrafficTests : IDisposable {
     }
 
     static RailMover Axle(Transform waggon, float z) {
-        GameObject go = new GameObject("Axle");
-        go.transform.parent = waggon;
-        go.transform.position = new Vector3(0f, 0f, z);
-        return go.AddComponent<RailMover>();
+        return Host.Make.Object("Axle", waggon, new Vector3(0f, 0f, z)).AddComponent<RailMover>();
     }
 }

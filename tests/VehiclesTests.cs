@@ -314,7 +314,7 @@ public class VehiclesTests : IDisposable {
         AcceptOffers();
         Logic.Contract contract = game.ActiveContracts[0];
         NextDay();
-        queue = ((Transport)UnityEngine.Object.FindObjectOfType(typeof(StreetTransport))).GetComponentInChildren<QueueHolder>();
+        queue = Find<StreetTransport>().GetComponentInChildren<QueueHolder>();
         QueueHolder arriving = queue;
         RunUntil(() => arriving.HasTransporterArrived);
         return contract;

@@ -101,10 +101,7 @@ public class WindowsTests : IDisposable {
         Assert.True(Drawn(c => c.Kind == "Label" && c.Text == "Are you sure?"));
         Click(Button("No"));
         Assert.NotNull(Find<Main>());
-        Click(Button("Menu"));
-        Click(Button("Back to main menu"));
-        Click(Button("Yes"));
-        RunUntil(() => Find<MainMenu>() != null);
+        Leave();
         Assert.Null(Find<Main>());
         Assert.Empty(Failures);
     }
