@@ -63,21 +63,10 @@ namespace Host
 
         static void PrintLog(string condition, string stackTrace, LogType type)
         {
-            switch (type)
+            Console.WriteLine(type.ToString().ToUpperInvariant() + ": " + condition);
+            if (type != LogType.Log && type != LogType.Warning && !string.IsNullOrEmpty(stackTrace))
             {
-                case LogType.Log:
-                    Console.WriteLine("LOG: " + condition);
-                    break;
-                case LogType.Warning:
-                    Console.WriteLine("WARNING: " + condition);
-                    break;
-                default:
-                    Console.WriteLine(type.ToString().ToUpperInvariant() + ": " + condition);
-                    if (!string.IsNullOrEmpty(stackTrace))
-                    {
-                        Console.WriteLine(stackTrace);
-                    }
-                    break;
+                Console.WriteLine(stackTrace);
             }
         }
     }
