@@ -172,6 +172,19 @@ public class VehiclesTests : IDisposable {
     }
 
     [Fact]
+    public void DamagedContainerGone_ItsWarningLeaves_TheOthersStayAtTheScreensBottom() {
+        CraneControl crane = CraneWithContainer(out StackHolder stack, out Logic.ContainerInstance container);
+        crane.GetComponentInChildren<ContainerHook>().transform.position = new Vector3(900f, 0f, 70f);
+        EngineLoop.Run(2);
+        Press("Connect");
+        Collide(crane, container, new Vector3(9f, 0f, 12f));
+        container.Destroy(false);
+        EngineLoop.Run(2);
+        Assert.DoesNotContain(GUIRecorder.Controls, c => c.Text.StartsWith("A container was damaged"));
+        Assert.Equal(Screen.height, GUIRecorder.Controls.Single(c => c.Text.StartsWith("Careful!")).Rect.yMax);
+    }
+
+    [Fact]
     public void LocationList_Invalidated_IsRebuiltWhenAVehicleLooksForItsLocation() {
         ReacherControl reacher = (ReacherControl)Vehicle("Reacher");
         game.ControlVehicle(reacher);

@@ -71,6 +71,8 @@ public class Notifier : MonoBehaviour
             if(null == reference || object.ReferenceEquals(notification.Reference, reference))
             {
                 this.notifications.RemoveAt(i);
+                // The remaining entries are laid out anew, as after Add.
+                this.size = Vector2.zero;
             }
         }
     }
@@ -79,13 +81,15 @@ public class Notifier : MonoBehaviour
     {
         if(0 == this.notifications.Count)
         {
+            // Nothing shown: no hit area is left where the last entries were.
+            this.currentRect = new Rect();
             return;
         }
 
         Color prev = GUI.color;
 
-        // Sizes are recomputed only after Add has reset them; otherwise the cached layout is
-        // reused.
+        // Sizes are recomputed only after Add or Clear has reset them; otherwise the cached layout
+        // is reused.
         if(0 == this.size.x)
         {
             this.DoLayout(rectMessage.width);
