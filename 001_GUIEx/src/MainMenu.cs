@@ -812,9 +812,9 @@ public class MainMenu : MonoBehaviour
 			{
 				linesCredits.Add(new CreditsLine(string.Empty, false));
 			}
-			else if (line[0] == '%' && line[1] == '%')
+			else if (line.Length > 1 && line[0] == '%' && line[1] == '%')
 			{
-				linesCredits.Add(new CreditsLine(line.Substring(line[2] == ' ' ? 3 : 2), true));
+				linesCredits.Add(new CreditsLine(line.Substring(line.Length > 2 && line[2] == ' ' ? 3 : 2), true));
 			}
 			else
 			{
