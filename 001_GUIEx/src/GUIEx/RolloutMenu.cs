@@ -74,8 +74,9 @@ namespace GUIEx
 			
 			rectTotal.x = x;
 			
-			// A step of deltaTime * 2.5 per frame fully opens or closes the panel in 0.4 s.
-			UpdateRolloutPosition(y, Time.deltaTime * RCP_SCROLL_DURATION);
+			// A step of deltaTime * 2.5 per frame fully opens or closes the panel in 0.4 s. Draw runs
+			// for every GUI event of a frame; the step is taken once, on Repaint.
+			UpdateRolloutPosition(y, Event.current.type == EventType.Repaint ? Time.deltaTime * RCP_SCROLL_DURATION : 0f);
 			
 			GUI.enabled = enabled;
 			GUI.BeginGroup(rectTotal);
