@@ -178,7 +178,7 @@ public class HUDHelper : MonoBehaviour
         }
         set
         {
-            HUDHelper.discardMouseClick = true;
+            HUDHelper.discardMouseClick = value;
         }
     }
 
