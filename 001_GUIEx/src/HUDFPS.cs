@@ -45,10 +45,14 @@ public class HUDFPS : MonoBehaviour
 	{
 		while (true)
 		{
-			float fps = accum / frames;
-			sFPS = fps.ToString("f" + Mathf.Clamp(nbDecimal, 0, 10));
-			// Green from 29 fps, yellow above 19, red otherwise.
-			color = (fps >= 29) ? Color.green : ((fps > 19) ? Color.yellow : Color.red);
+			// The first pass runs in Start, before any frame was counted: the text waits for the next.
+			if (frames > 0)
+			{
+				float fps = accum / frames;
+				sFPS = fps.ToString("f" + Mathf.Clamp(nbDecimal, 0, 10));
+				// Green from 29 fps, yellow above 19, red otherwise.
+				color = (fps >= 29) ? Color.green : ((fps > 19) ? Color.yellow : Color.red);
+			}
 	
 			accum = 0.0f;
 			frames = 0;
