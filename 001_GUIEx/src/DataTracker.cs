@@ -29,6 +29,13 @@ public class DataTracker : MonoBehaviour
 		sampleIndex = 0;
 	}
 	
+	void OnDestroy ()
+	{
+		// The texture is hidden and never saved, so only this releases it.
+		if (null != texture)
+			Destroy(texture);
+	}
+	
 	// Update is called once per frame
 	void Update ()
 	{
