@@ -315,6 +315,21 @@ public class ContractsTests : IDisposable {
     }
 
     [Fact]
+    public void Schedule_ATaskFittingItsTypesPlaces_LeavesTheOtherQueueFree() {
+        GameScene();
+        // The train depot bought with its second lane: two queues of two places.
+        Storage depot = Storage.FindStorageOfType(Storage.Type.TrainDepot);
+        depot.enabled = true;
+        depot.QueueHolder[1].enabled = true;
+        StorageSchedule schedule = new StorageSchedule();
+        // Two arrivals of one on day 5: the second fills the first's queue.
+        Assert.True(schedule.Add(Offer(1, 5, Storage.Type.TrainDepot, 7, Storage.Type.TrainDepot, 0f, false, 4, 2)));
+
+        // The other queue is still free to fetch two on day 5.
+        Assert.True(Checked(schedule, Offer(2, 4, Storage.Type.TrainDepot, 5, Storage.Type.TrainDepot, 0f, false, 4)).CanAccept);
+    }
+
+    [Fact]
     public void Countdown_StartsOnce_RunsOutOnce() {
         Arrival task = new Arrival(1, 5, Storage.Type.TruckStop, 90f);
         Assert.True(task.UpdateCountdown());

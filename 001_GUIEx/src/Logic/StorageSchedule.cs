@@ -145,10 +145,10 @@ namespace Logic
 
         /// <summary>
         /// Fills slots for task.day in two phases per round. First it tops up existing slots of the
-        /// same runtime task type in every active queue. Then it opens one new slot in the first
-        /// active queue with no entry for that day. Example: two empty queues of capacity 4 and 6
-        /// containers give a slot of 4 in queue 0, then a slot of 2 in queue 1, and it returns
-        /// true.
+        /// same runtime task type in every active queue. Then, if containers are left, it opens one
+        /// new slot in the first active queue with no entry for that day. Example: two empty queues
+        /// of capacity 4 and 6 containers give a slot of 4 in queue 0, then a slot of 2 in queue 1,
+        /// and it returns true.
         /// </summary>
         private bool Add(SubTask task, bool tempValue)
         {
@@ -192,7 +192,7 @@ namespace Logic
                     }
                 }
 
-                if (freeIndex != -1)
+                if (freeIndex != -1 && required > 0)
                 {
                     Content content = new Content();
                     content.task = task;
