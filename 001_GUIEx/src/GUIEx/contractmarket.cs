@@ -271,7 +271,7 @@ public class ContractMarket : BaseWindow
 	{
 		Logic.Contract ca = contracts [ a ].contract;
 		Logic.Contract cb = contracts [ b ].contract;
-		return ( ca.Difficulty < cb.Difficulty ) ? -1 : 1;
+		return ca.Difficulty.CompareTo ( cb.Difficulty );
 	}
 
 	int SortByContractRevenue ( int a, int b )
