@@ -125,6 +125,7 @@ public class ContractGenerator : AbstractContractGenerator {
         uint arrivalStart = day + 1 + (uint)UnityEngine.Random.Range(0, contractSettings.arrivalStartOffset);
         Logic.Arrival[] arrivals = this.CreateArrivals(id, arrivalStart, company, storageSchedule);
         if (arrivals == null) {
+            storageSchedule.ResetTemp();
             return null;
         }
 
