@@ -464,6 +464,7 @@ public class TaskManager : MonoBehaviour
 
 		randomSeed = data.seed;
 		difficultyBias = data.difficultyBias;
+		UpdateDifficultySettings();
 		currentDay = day;
 
 		// Active contracts have to be in the schedule before available ones run CheckConditions
