@@ -86,11 +86,14 @@ public class VehiclesTests : IDisposable {
         EngineLoop.Run(10);
         Assert.True(light.enabled && light.intensity > 0f);
 
-        // Driven north off the yard (its edge at z 110): the front wheels on the terrain, warned 5 s later.
-        body.position = new Vector3(900f, 0f, 100f);
+        // Stopped astride the yard's edge (z 110): the front wheels on the terrain are half, not more, no warning.
+        body.position = new Vector3(900f, 0f, 110f);
         body.rotation = Quaternion.identity;
+        EngineLoop.Run(300);
+        Assert.DoesNotContain(GUIRecorder.Controls, c => c.Text == "You left the street.");
+        // Driven on north off the yard: all four wheels on the terrain, warned 5 s later.
         Input.SetAxis("Vertical", 1f);
-        RunUntil(() => body.position.z > 108.5f);
+        RunUntil(() => body.position.z > 111.5f);
         EngineLoop.Run(240);
         Assert.DoesNotContain(GUIRecorder.Controls, c => c.Text == "You left the street.");
         EngineLoop.Run(15);

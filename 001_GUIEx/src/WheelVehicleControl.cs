@@ -433,7 +433,7 @@ public abstract class WheelVehicleControl : VehicleControl
 		}
 		
 		// If on average more than half of the wheels are off the street notify the player.
-		if(wheelsOnStreet>=wheels.Length/2)
+		if(wheelsOnStreet>wheels.Length/2)
 		{
 			isOnStreet = false;
 		}
