@@ -385,8 +385,8 @@ public abstract class VehicleControl : MonoBehaviour, GUIEx.IRolloutElement, IVi
 		Transform com = ToolFunctions.FindChild(myTransform, "CoM");
 		if(com!=null && myRigidBody!=null)
 		{
-			// The "CoM" marker's position is converted into this transform's local space.
-			myRigidBody.centerOfMass = myTransform.InverseTransformPoint (com.position);
+			// The "CoM" marker's position is converted into the rigid body's local space.
+			myRigidBody.centerOfMass = myRigidBody.transform.InverseTransformPoint (com.position);
 		}
 		
 		// Find camera and target markers.
