@@ -73,7 +73,7 @@ public class ComponentSound : MonoBehaviour
 			source[0].clip = end;
 			source[0].Play();
 			fadeTime = 0f;
-			fadeDuration = start.length * fadeOut;
+			fadeDuration = end.length * fadeOut;
 		}
 	}
 
