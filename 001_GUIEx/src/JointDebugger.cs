@@ -108,11 +108,12 @@ public class JointDebugger : MonoBehaviour {
 	
 	/// <summary>
 	/// Inverse of the starting relative rotation, so readings are measured from the pose at Start.
-	/// Needs a connected body.
+	/// Without a connected body the joint is attached to the world, whose rotation is the identity.
 	/// </summary>
 	static Quaternion GetInitialRotation(ConfigurableJoint j)
 	{
-		Quaternion dR = Quaternion.Inverse(j.transform.rotation) * j.connectedBody.transform.rotation;
+		Quaternion connected = null != j.connectedBody ? j.connectedBody.transform.rotation : Quaternion.identity;
+		Quaternion dR = Quaternion.Inverse(j.transform.rotation) * connected;
 		return Quaternion.Inverse(dR);
 	}
 	
@@ -120,18 +121,19 @@ public class JointDebugger : MonoBehaviour {
 	{
 		Vector3 jointValue = Vector3.zero;
 		Transform jT = j.transform;
-		Transform jCT = j.connectedBody.transform;
+		// Without a connected body the joint is attached to the world: its origin, unrotated.
+		Transform jCT = null != j.connectedBody ? j.connectedBody.transform : null;
 		if (linear)
 		{
 			// Connected body position in the joint's local frame, taken relative to the anchor and
 			// then rotated into joint axes.
-			jointValue = jT.InverseTransformPoint(jCT.transform.position);
+			jointValue = jT.InverseTransformPoint(null != jCT ? jCT.transform.position : Vector3.zero);
 			jointValue -= j.anchor;
 			jointValue = jr * jointValue;
 		}
 		else
 		{
-			Quaternion dR = Quaternion.Inverse(jT.rotation) * jCT.rotation;
+			Quaternion dR = Quaternion.Inverse(jT.rotation) * (null != jCT ? jCT.rotation : Quaternion.identity);
 			dR *= ir;
 			jointValue = dR.eulerAngles;
 			// eulerAngles returns 0 to 360, so each angle goes through WrapHeading before it is
