@@ -147,7 +147,8 @@ public class JointDebugger : MonoBehaviour {
 	
 	void OnGUI()
 	{
-		if (!showGUI)
+		// Without a limited axis (-1) there is no value to report.
+		if (!showGUI || axis < 0)
 			return;
 		
 		jointValue = UpdateJointMotor(joint, isLinear, jointRotation, initRotation);
@@ -186,6 +187,10 @@ public class JointDebugger : MonoBehaviour {
 		// anchor
 		Gizmos.color = Color.yellow;
 		Gizmos.DrawSphere(j.anchor, jointAnchorSize);
+		
+		// Without a limited axis (-1) there are no limits to draw.
+		if (a < 0)
+			return;
 		
 		if (iL)
 		{
