@@ -480,6 +480,9 @@ namespace Vehicle
 			if (-1 == axis)
 			{
 				Debug.LogWarning("Could not determine axis for " + joint + "!");
+				// Without an axis there is nothing to drive: the control is turned off.
+				enabled = false;
+				return;
 			}
 
 			//-------------------------------------------------
@@ -537,6 +540,12 @@ namespace Vehicle
 
 			joint.connectedBody.transform.localPosition = data.otherPosition.Vector3;
 			joint.connectedBody.transform.localRotation = data.otherRotation.Quaternion;
+
+			// Without an axis there is no value to read or hold.
+			if (-1 == axis)
+			{
+				return;
+			}
 
 			UpdateJointValue();
 			SetJointHold(true);
