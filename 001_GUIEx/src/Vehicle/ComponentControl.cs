@@ -119,8 +119,8 @@ namespace Vehicle
 			// Input is != 0 therefore process UI movement
 			if (dir != 0.0f)
 			{
-				// 0-user ended
-				if (isZeroing)
+				// 0-user ended, or the input reversed: the old direction's rate is dropped
+				if (isZeroing || change * dir < 0.0f)
 				{
 					change = 0.0f;
 					isZeroing = false;
