@@ -96,6 +96,18 @@ public class GarvoMexTests {
     }
 
     [Fact]
+    public void CharacterSet_FollowsTheEditsAndANewTable() {
+        ILocaManager loca = LoadText("<language id=\"en\"><A><x>cab</x></A><characterset>abc</characterset></language>");
+        ILocaEdit editor = ILocaManager.GetEditor();
+        Assert.True(editor.Set("A.y", "dog"));
+        Assert.Equal("abcdgo", loca.GetUsedCharacterSet());
+        editor.InitNewLocaTable("de");
+        Assert.Equal("", loca.GetUsedCharacterSet());
+        Assert.True(editor.Set("B.z", "xyz"));
+        Assert.Equal("xyz", loca.GetUsedCharacterSet());
+    }
+
+    [Fact]
     public void Lookup_OnlyGroupAndIdCount_MissingOrMalformedKeysGiveNull() {
         ILocaManager loca = LoadText(Table);
         Assert.Equal("Quit", loca["Menu.Quit.extra"]);

@@ -126,8 +126,8 @@ namespace GarvoMex {
 
 
         public override string GetUsedCharacterSet() {
-            // A cached set from a load is returned as is; only a missing or empty set triggers
-            // collection from the current texts.
+            // A cached set from a load is returned as is until an edit or a new table drops it;
+            // only a missing or empty set triggers collection from the current texts.
             if (usedCharacters == null || usedCharacters.Length==0) {
                 usedCharacters = CollectUniqueCharacters();
             }
@@ -217,16 +217,18 @@ namespace GarvoMex {
                     }
                 }
             }
+            if (ok) {
+                this.usedCharacters = null;
+            }
             return ok;
         }
 
         // ******************************* Editor Implementation ***********************
 
         public void InitNewLocaTable(string locale) {
-            // Does not clear usedCharacters; GetUsedCharacterSet may return the previous table's
-            // set until the next save.
             currentLocale = locale;
             locaGroup.Clear();
+            this.usedCharacters = null;
         }
 
         public IList<string> GetLocaGroupNames() {
