@@ -38,6 +38,18 @@ public class GarvoMexTests {
     }
 
     [Fact]
+    public void LoadWithComments_ReadsOnlyTheTexts_AndSavesBack() {
+        ILocaManager loca = LoadText("<!-- texts --><language id=\"en\"><!-- menu --><Menu><!-- first -->"
+            + "<Start>Start<!-- button --></Start><Quit>Quit</Quit></Menu></language>");
+        Assert.Equal(new[] { "Menu.Start", "Menu.Quit" }, loca.GetKeys());
+        Assert.Equal("Start", loca["Menu.Start"]);
+        Assert.Equal(new[] { "Menu" }, ILocaManager.GetEditor().GetLocaGroupNames());
+
+        LoadText(ILocaManager.GetEditor().SaveToText());
+        Assert.Equal(new[] { "Menu.Start", "Menu.Quit" }, loca.GetKeys());
+    }
+
+    [Fact]
     public void LoadFromBytes_WithByteOrderMark_ReadsTexts() {
         byte[] bom = Encoding.UTF8.GetPreamble();
         byte[] body = Encoding.UTF8.GetBytes(Table);

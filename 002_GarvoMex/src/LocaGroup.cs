@@ -20,9 +20,9 @@ namespace GarvoMex {
 
         public void Load(XmlNode xmlNode) {
             this.entries.Clear();
-            foreach (XmlNode child in xmlNode) {
-                // Duplicate child element names make Add throw; whitespace and comment nodes are
-                // also taken as entries.
+            foreach (XmlNode child in xmlNode.SelectNodes("*")) {
+                // Duplicate child element names make Add throw; comments and other nodes that are
+                // not elements are skipped.
                 entries.Add(child.Name, child.InnerText);
             }
         }

@@ -53,7 +53,7 @@ namespace GarvoMex {
             // already cleared by the caller stay empty.
             this.currentLocale = languageNode.Attributes["id"].InnerText;
 
-            foreach (XmlNode groupNode in languageNode.ChildNodes) {
+            foreach (XmlNode groupNode in languageNode.SelectNodes("*")) {
                 // Any child named "characterset" is taken as the stored character list, so no
                 // group can be called that; a later one overwrites an earlier.
                 if (groupNode.Name.CompareTo("characterset") == 0) {
