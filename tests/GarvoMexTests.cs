@@ -156,6 +156,19 @@ public class GarvoMexTests {
     }
 
     [Fact]
+    public void Set_GroupOrIdThatIsNoXmlName_IsRefused_SoTheTableStillSaves() {
+        ILocaManager loca = LoadText(Table);
+        ILocaEdit editor = ILocaManager.GetEditor();
+        Assert.False(editor.Set("Menu.Start game", "Go"));
+        Assert.False(editor.Set("Main menu.Start", "Go"));
+        Assert.False(editor.Set("Menu.1st", "Go"));
+        Assert.False(editor.Set("My:Menu.Start", "Go"));
+        Assert.Equal(3, loca.NumEntries);
+        LoadText(editor.SaveToText());
+        Assert.Equal(3, loca.NumEntries);
+    }
+
+    [Fact]
     public void Set_GroupNameWithoutId_RemovesTheWholeGroup() {
         ILocaManager loca = LoadText(Table);
         ILocaEdit editor = ILocaManager.GetEditor();

@@ -201,7 +201,7 @@ namespace GarvoMex {
                         // Useless.. , so delete it...
                         locaGroup.Remove(keys[0]);
                         ok = true;
-                    } else {
+                    } else if (IsElementName(keys[1])) {
                         // An empty or null value removes the id but leaves the group, even if it
                         // becomes empty.
                         entry.Set(keys[1], value);
@@ -209,7 +209,7 @@ namespace GarvoMex {
                     }
                 } else {
                     // can only create valid entries, so check...
-                    if (keys.Length > 1 && keys[1].Length>0 && value != null && value.Length>0) {
+                    if (keys.Length > 1 && IsElementName(keys[0]) && IsElementName(keys[1]) && value != null && value.Length>0) {
                         entry = new LocaGroup(keys[0]);
                         entry.Set(keys[1], value);
                         locaGroup.Add(keys[0], entry);
@@ -221,6 +221,11 @@ namespace GarvoMex {
                 this.usedCharacters = null;
             }
             return ok;
+        }
+
+        // Group and id are saved as element names, which take no prefix (colon) here.
+        private static bool IsElementName(string name) {
+            return XmlReader.IsName(name) && name.IndexOf(':') < 0;
         }
 
         // ******************************* Editor Implementation ***********************
