@@ -46,11 +46,9 @@ namespace GarvoMex {
             if (languageNode == null) {
                 return false;
             }
-            if (languageNode.Name.CompareTo("language")!=0) {
+            if (languageNode.Name.CompareTo("language")!=0 || languageNode.Attributes["id"] == null) {
                 return false;
             }
-            // Missing "id" attribute makes this throw instead of returning false, and groups
-            // already cleared by the caller stay empty.
             this.currentLocale = languageNode.Attributes["id"].InnerText;
 
             foreach (XmlNode groupNode in languageNode.SelectNodes("*")) {
