@@ -88,6 +88,22 @@ public class NMeshTests
     }
 
     [Fact]
+    public void SetTarget_OnAMovedMesh_EndsThePathAtTheTarget()
+    {
+        Load(false);
+        Vector3 offset = new Vector3(100f, 5f, -50f);
+        mesh.transform.position = offset;
+        walker.transform.position = Start + offset;
+        Vector3 target = Target + offset;
+        Assert.True(Finder.SetTarget(ref target));
+        Near(Target + offset, target);
+        RunSearch();
+
+        Near(Start, path[0].position);
+        Near(Target, path[path.Count - 1].position);
+    }
+
+    [Fact]
     public void PathFollower_WalksThePathFrameByFrameToTheTarget()
     {
         Load(true);

@@ -178,9 +178,9 @@ public class PathFinder : MonoBehaviour
     }
 
     /// <summary>
-    /// Projects the target onto the plane of the picked polygon, converts it to mesh space and
-    /// starts a search. Returns false when there is no mesh, the current position is off the mesh,
-    /// or the target is off the mesh.
+    /// Converts the target to mesh space, projects it onto the plane of the picked polygon (and
+    /// gives it back so, in world space) and starts a search. Returns false when there is no mesh,
+    /// the current position is off the mesh, or the target is off the mesh.
     /// </summary>
     public bool SetTarget(ref Vector3 position)
     {
@@ -189,9 +189,9 @@ public class PathFinder : MonoBehaviour
             return false;
         }
         Vector3 position2 = base.transform.position;
-        // The stored start is in mesh space while the transform position is in world space, so
-        // this comparison only skips the refresh when both happen to match.
-        if (position2 != this.startPosition && !this.UpdateLocation(ref position2))
+        // The stored start is in mesh space, so the position is compared in mesh space too.
+        if (this.navigationMesh.transform.InverseTransformPoint(position2) != this.startPosition
+            && !this.UpdateLocation(ref position2))
         {
             return false;
         }
@@ -202,9 +202,10 @@ public class PathFinder : MonoBehaviour
         }
         this.endNode = this.nodeStorage[num];
         Polygon polygon = this.navigationMesh.Polygons[num];
-        float distanceToPoint = polygon.Plane.GetDistanceToPoint(position);
-        position -= polygon.Plane.normal * distanceToPoint;
         this.endPosition = this.navigationMesh.transform.InverseTransformPoint(position);
+        float distanceToPoint = polygon.Plane.GetDistanceToPoint(this.endPosition);
+        this.endPosition -= polygon.Plane.normal * distanceToPoint;
+        position = this.navigationMesh.transform.TransformPoint(this.endPosition);
         base.StartCoroutine(this.IncompleteFunnelSearch());
         return true;
     }
