@@ -452,8 +452,10 @@ public class PathFinder : MonoBehaviour
         {
             return false;
         }
-        // The neighbour is placed at the point on the shared edge nearest the current node.
-        this.GetNearestPointToEdge(out node3.position, node.position, polygon, polygon.Edges[connection]);
+        // The neighbour is placed at the point on the shared edge nearest the current node, when
+        // this route opens it or is shorter.
+        Vector3 position;
+        this.GetNearestPointToEdge(out position, node.position, polygon, polygon.Edges[connection]);
 
         float num = this.RecalculateCorridor(node, connection);
 
@@ -462,6 +464,7 @@ public class PathFinder : MonoBehaviour
         {
             node3.parent = node;
             node3.parentEdge = connection;
+            node3.position = position;
             node3.distanceFromStart = num;
             node3.estimatedDistanceToGoal = this.EstimateDistance(node3.position, this.startPosition);
             node3.UpdateTotal();
@@ -471,7 +474,9 @@ public class PathFinder : MonoBehaviour
         {
             node3.parent = node;
             node3.parentEdge = connection;
+            node3.position = position;
             node3.distanceFromStart = num;
+            node3.estimatedDistanceToGoal = this.EstimateDistance(node3.position, this.startPosition);
             node3.UpdateTotal();
             this.UpdateOpenList(node3);
         }
