@@ -38,6 +38,18 @@ public class GarvoMexTests {
     }
 
     [Fact]
+    public void LoadWithComments_ReadsOnlyTheTexts_AndSavesBack() {
+        ILocaManager loca = LoadText("<!-- texts --><language id=\"en\"><!-- menu --><Menu><!-- first -->"
+            + "<Start>Start<!-- button --></Start><Quit>Quit</Quit></Menu></language>");
+        Assert.Equal(new[] { "Menu.Start", "Menu.Quit" }, loca.GetKeys());
+        Assert.Equal("Start", loca["Menu.Start"]);
+        Assert.Equal(new[] { "Menu" }, ILocaManager.GetEditor().GetLocaGroupNames());
+
+        LoadText(ILocaManager.GetEditor().SaveToText());
+        Assert.Equal(new[] { "Menu.Start", "Menu.Quit" }, loca.GetKeys());
+    }
+
+    [Fact]
     public void LoadFromBytes_WithByteOrderMark_ReadsTexts() {
         byte[] bom = Encoding.UTF8.GetPreamble();
         byte[] body = Encoding.UTF8.GetBytes(Table);
@@ -96,6 +108,18 @@ public class GarvoMexTests {
     }
 
     [Fact]
+    public void CharacterSet_FollowsTheEditsAndANewTable() {
+        ILocaManager loca = LoadText("<language id=\"en\"><A><x>cab</x></A><characterset>abc</characterset></language>");
+        ILocaEdit editor = ILocaManager.GetEditor();
+        Assert.True(editor.Set("A.y", "dog"));
+        Assert.Equal("abcdgo", loca.GetUsedCharacterSet());
+        editor.InitNewLocaTable("de");
+        Assert.Equal("", loca.GetUsedCharacterSet());
+        Assert.True(editor.Set("B.z", "xyz"));
+        Assert.Equal("xyz", loca.GetUsedCharacterSet());
+    }
+
+    [Fact]
     public void Lookup_OnlyGroupAndIdCount_MissingOrMalformedKeysGiveNull() {
         ILocaManager loca = LoadText(Table);
         Assert.Equal("Quit", loca["Menu.Quit.extra"]);
@@ -129,6 +153,19 @@ public class GarvoMexTests {
         Assert.False(editor.Set("Options.", "Sound"));
         Assert.False(editor.Set(".Sound", "Sound"));
         Assert.Equal(2, editor.GetLocaGroupNames().Count);
+    }
+
+    [Fact]
+    public void Set_GroupOrIdThatIsNoXmlName_IsRefused_SoTheTableStillSaves() {
+        ILocaManager loca = LoadText(Table);
+        ILocaEdit editor = ILocaManager.GetEditor();
+        Assert.False(editor.Set("Menu.Start game", "Go"));
+        Assert.False(editor.Set("Main menu.Start", "Go"));
+        Assert.False(editor.Set("Menu.1st", "Go"));
+        Assert.False(editor.Set("My:Menu.Start", "Go"));
+        Assert.Equal(3, loca.NumEntries);
+        LoadText(editor.SaveToText());
+        Assert.Equal(3, loca.NumEntries);
     }
 
     [Fact]

@@ -46,14 +46,12 @@ namespace GarvoMex {
             if (languageNode == null) {
                 return false;
             }
-            if (languageNode.Name.CompareTo("language")!=0) {
+            if (languageNode.Name.CompareTo("language")!=0 || languageNode.Attributes["id"] == null) {
                 return false;
             }
-            // Missing "id" attribute makes this throw instead of returning false, and groups
-            // already cleared by the caller stay empty.
             this.currentLocale = languageNode.Attributes["id"].InnerText;
 
-            foreach (XmlNode groupNode in languageNode.ChildNodes) {
+            foreach (XmlNode groupNode in languageNode.SelectNodes("*")) {
                 // Any child named "characterset" is taken as the stored character list, so no
                 // group can be called that; a later one overwrites an earlier.
                 if (groupNode.Name.CompareTo("characterset") == 0) {
@@ -126,8 +124,8 @@ namespace GarvoMex {
 
 
         public override string GetUsedCharacterSet() {
-            // A cached set from a load is returned as is; only a missing or empty set triggers
-            // collection from the current texts.
+            // A cached set from a load is returned as is until an edit or a new table drops it;
+            // only a missing or empty set triggers collection from the current texts.
             if (usedCharacters == null || usedCharacters.Length==0) {
                 usedCharacters = CollectUniqueCharacters();
             }
@@ -201,7 +199,7 @@ namespace GarvoMex {
                         // Useless.. , so delete it...
                         locaGroup.Remove(keys[0]);
                         ok = true;
-                    } else {
+                    } else if (IsElementName(keys[1])) {
                         // An empty or null value removes the id but leaves the group, even if it
                         // becomes empty.
                         entry.Set(keys[1], value);
@@ -209,7 +207,7 @@ namespace GarvoMex {
                     }
                 } else {
                     // can only create valid entries, so check...
-                    if (keys.Length > 1 && keys[1].Length>0 && value != null && value.Length>0) {
+                    if (keys.Length > 1 && IsElementName(keys[0]) && IsElementName(keys[1]) && value != null && value.Length>0) {
                         entry = new LocaGroup(keys[0]);
                         entry.Set(keys[1], value);
                         locaGroup.Add(keys[0], entry);
@@ -217,16 +215,23 @@ namespace GarvoMex {
                     }
                 }
             }
+            if (ok) {
+                this.usedCharacters = null;
+            }
             return ok;
+        }
+
+        // Group and id are saved as element names, which take no prefix (colon) here.
+        private static bool IsElementName(string name) {
+            return XmlReader.IsName(name) && name.IndexOf(':') < 0;
         }
 
         // ******************************* Editor Implementation ***********************
 
         public void InitNewLocaTable(string locale) {
-            // Does not clear usedCharacters; GetUsedCharacterSet may return the previous table's
-            // set until the next save.
             currentLocale = locale;
             locaGroup.Clear();
+            this.usedCharacters = null;
         }
 
         public IList<string> GetLocaGroupNames() {
