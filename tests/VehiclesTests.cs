@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using GUIEx;
 using UnityEngine;
 using Xunit;
@@ -211,6 +212,23 @@ public class VehiclesTests : IDisposable {
     }
 
     [Fact]
+    public void Tooltip_ATimedTasksCountdown_ThenItsDoneMarker_InTheTopRightCorner() {
+        Logic.Contract contract = ArrivedContract(out QueueHolder queue);
+        ContainerObject box = Box(contract, 0);
+        ReacherControl reacher = (ReacherControl)Vehicle("Reacher");
+        game.ControlVehicle(reacher);
+        Hover(box);
+        Assert.True(InTooltipCorner(c => c.Kind == "Label" && Regex.IsMatch(c.Text, @"^\d+:\d\d$")));
+
+        StackHolder stack = queue.ParentStorage.StackHolder[0];
+        Carry(reacher, box, stack, 0, 0, 0);
+        Carry(reacher, Box(contract, 1), stack, 1, 0, 0);
+        RunUntil(() => game.DayState == Main.DayState.Ok);
+        Hover(box);
+        Assert.True(InTooltipCorner(c => c.Kind == "Box" && c.Image == "icon_ok"));
+    }
+
+    [Fact]
     public void Loop_AContractsContainersUnloadedIntoAStackAndLoadedOntoTheirDeparture_ThePaidContract() {
         Logic.Contract contract = ArrivedContract(out QueueHolder queue);
         ReacherControl reacher = (ReacherControl)Vehicle("Reacher");
@@ -346,6 +364,12 @@ public class VehiclesTests : IDisposable {
         Vector3 screen = Camera.main.WorldToScreenPoint(box.Position + 1.3f * Vector3.up);
         Input.SetMousePosition(screen.x, Screen.height - screen.y);
         EngineLoop.Run(40);
+    }
+
+    /// <summary>Whether such a control is drawn in the top-right corner of the tooltip's task line.</summary>
+    static bool InTooltipCorner(Func<GUIRecord, bool> match) {
+        Rect line = GUIRecorder.Controls.Single(c => c.Kind == "Group").Rect;
+        return GUIRecorder.Controls.Any(c => match(c) && c.Rect.xMax == line.xMax && c.Rect.y == line.y);
     }
 
     static ContainerObject Box(Logic.Contract contract, int index) {

@@ -299,8 +299,7 @@ namespace GUIEx
 			if (timerContent != null && !task.IsComplete)
 			{
 			  var timerRect = new Rect(0f, 0f, timerSize.x, timerSize.y);
-			  timerRect.x = markerRect.x + markerRect.width - timerRect.width;
-			  timerRect.y = markerRect.y;
+			  timerRect.x = markerRect.width - timerRect.width;
 			  GUI.Label(timerRect, timerContent);
 			}
 
@@ -308,7 +307,7 @@ namespace GUIEx
 			if (containerList != null)
 			{
 			  var containerListRect = markerRect;
-			  containerListRect.x += _styleBackground.padding.left;
+			  containerListRect.x = _styleBackground.padding.left;
 			  containerListRect.y = rect.yMax + _styleBackground.padding.top;
 			  containerListRect.height = markerRect.height - containerListRect.y;
 
@@ -352,8 +351,9 @@ namespace GUIEx
 			  var markerOKRect = markerRect;
 			  markerOKRect.width = _styleOk.fixedWidth;
 			  markerOKRect.height = _styleOk.fixedHeight;
-			  // The done marker sits in the top-right corner.
-			  markerOKRect.x = markerRect.xMax - markerOKRect.width;
+			  // The done marker sits in the top-right corner, in the group's own coordinates.
+			  markerOKRect.x = markerRect.width - markerOKRect.width;
+			  markerOKRect.y = 0f;
 
 			  GUI.Box(markerOKRect, GUIContent.none, _styleOk);
 			}
