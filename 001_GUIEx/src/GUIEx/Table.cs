@@ -392,6 +392,9 @@ namespace GUIEx
 				if (row.selected)
 					NumSelected++;
 			}
+
+			// A disabled last row must not leave the caller's controls disabled.
+			GUI.enabled = !HUDHelper.Exclusive;
 		}
 
 		private bool IsRowEnabled(int index)
