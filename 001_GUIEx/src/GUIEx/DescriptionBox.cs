@@ -101,7 +101,7 @@ namespace GUIEx
 		{
 			// Drawing starts at the origin, and each Draw step advances rect.x.
 			var rect = new Rect();
-			GUI.enabled = true;
+			GUI.enabled = enabled;
 
 			OnDraw(enabled, gameInterface, ref rect, width, height);
 		}
@@ -261,7 +261,7 @@ namespace GUIEx
 
 		protected override void OnDraw(bool enabled, IGameInterface gameInterface, ref Rect rect, float width, float height)
 		{
-			GUI.enabled = true;
+			GUI.enabled = enabled;
 
 			if (DrawIconButton(ref rect))
 			  gameInterface.OpenContextMenu(Storage);
@@ -339,7 +339,7 @@ namespace GUIEx
 			if (Vehicle.canBeResetted)
 			{
 			  // Clickable only while the vehicle lot is free.
-			  GUI.enabled = gameInterface.IsVehicleLotFree();
+			  GUI.enabled = enabled && gameInterface.IsVehicleLotFree();
 			  if (GUI.Button(resetRect, _contentReset, _styleReset))
 			  {
 			    UISound.Play("Click");
