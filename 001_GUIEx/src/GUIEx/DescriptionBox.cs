@@ -345,6 +345,7 @@ namespace GUIEx
 			    UISound.Play("Click");
 			    gameInterface.ResetVehicle(Vehicle);
 			  }
+			  GUI.enabled = enabled;
 			}
 		}
 
