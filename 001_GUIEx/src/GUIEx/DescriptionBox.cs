@@ -250,7 +250,7 @@ namespace GUIEx
 
 		public override Vector2 CalcSize()
 		{
-			var result = base.CalcSize();
+			var result = CalcSizeWithFocus();
 			return result;
 		}
 
