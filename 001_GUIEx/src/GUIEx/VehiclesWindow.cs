@@ -129,7 +129,7 @@ namespace GUIEx
 					// and an info width of 200.
 					float w = previews[i].portrait.width + previews[i].sizeName.x + previews[i].sizeBuy.x;
 					previews[i].height = Mathf.Max(previews[i].portrait.height, previews[i].sizeName.y);
-					previews[i].height = Mathf.Max(previews[i].height, previews[i].sizeBuy.y);
+					previews[i].height = Mathf.Max(previews[i].height, previews[i].sizeName.y + previews[i].sizeBuy.y);
 
 					string strInfo = null;
 					if (false == gameInterface.CanAfford(vehicleList[i].cost))
@@ -148,7 +148,7 @@ namespace GUIEx
 						previews[i].contentInfo = new GUIContent(strInfo);
 						previews[i].sizeInfo.x = w - previews[i].portrait.width;
 						previews[i].sizeInfo.y = GUI.skin.label.CalcHeight(previews[i].contentInfo, previews[i].sizeInfo.x);
-						previews[i].height = Mathf.Max(previews[i].height, previews[i].sizeInfo.y);
+						previews[i].height = Mathf.Max(previews[i].height, previews[i].sizeName.y + previews[i].sizeBuy.y + previews[i].sizeInfo.y);
 					}
 
 					previewSize.width = Mathf.Max(previewSize.width, w);
