@@ -224,8 +224,15 @@ public class VehiclesTests : IDisposable {
         Carry(reacher, box, stack, 0, 0, 0);
         Carry(reacher, Box(contract, 1), stack, 1, 0, 0);
         RunUntil(() => game.DayState == Main.DayState.Ok);
+        // Taken again and set down beside the stack: still done, and Straighten greyed does not grey the marker.
+        Transform hook = Place(reacher, box.Position, box.transform.rotation);
+        Press("Connect");
+        hook.position = new Vector3(845f, 0f, 50f);
+        EngineLoop.Run(2);
+        Press("Connect");
         Hover(box);
-        Assert.True(InTooltipCorner(c => c.Kind == "Box" && c.Image == "icon_ok"));
+        Assert.False(GUIRecorder.Controls.First(c => c.Text == "Straighten").Enabled);
+        Assert.True(InTooltipCorner(c => c.Kind == "Box" && c.Image == "icon_ok" && c.Enabled));
     }
 
     [Fact]

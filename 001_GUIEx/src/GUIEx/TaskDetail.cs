@@ -322,6 +322,7 @@ namespace GUIEx
 			  buttonRect.y = markerRect.height - _styleBackground.padding.bottom - buttonRect.height;
 			  buttonRect.x = _styleBackground.padding.left;
 
+			  var enabled = GUI.enabled;
 			  GUI.enabled = containerObject.CanReset;
 
 			  if (GUI.Button(buttonRect, contentReset))
@@ -344,6 +345,9 @@ namespace GUIEx
 			    containerObject.Reorient();
 			    requestUpdate = true;
 			  }
+
+			  // The buttons' states must not grey the marker and the controls drawn after them.
+			  GUI.enabled = enabled;
 			}
 
 			if (task.IsComplete)
