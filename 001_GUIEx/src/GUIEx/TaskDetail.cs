@@ -299,8 +299,7 @@ namespace GUIEx
 			if (timerContent != null && !task.IsComplete)
 			{
 			  var timerRect = new Rect(0f, 0f, timerSize.x, timerSize.y);
-			  timerRect.x = markerRect.x + markerRect.width - timerRect.width;
-			  timerRect.y = markerRect.y;
+			  timerRect.x = markerRect.width - timerRect.width;
 			  GUI.Label(timerRect, timerContent);
 			}
 
@@ -308,7 +307,7 @@ namespace GUIEx
 			if (containerList != null)
 			{
 			  var containerListRect = markerRect;
-			  containerListRect.x += _styleBackground.padding.left;
+			  containerListRect.x = _styleBackground.padding.left;
 			  containerListRect.y = rect.yMax + _styleBackground.padding.top;
 			  containerListRect.height = markerRect.height - containerListRect.y;
 
@@ -323,6 +322,7 @@ namespace GUIEx
 			  buttonRect.y = markerRect.height - _styleBackground.padding.bottom - buttonRect.height;
 			  buttonRect.x = _styleBackground.padding.left;
 
+			  var enabled = GUI.enabled;
 			  GUI.enabled = containerObject.CanReset;
 
 			  if (GUI.Button(buttonRect, contentReset))
@@ -345,6 +345,9 @@ namespace GUIEx
 			    containerObject.Reorient();
 			    requestUpdate = true;
 			  }
+
+			  // The buttons' states must not grey the marker and the controls drawn after them.
+			  GUI.enabled = enabled;
 			}
 
 			if (task.IsComplete)
@@ -352,8 +355,9 @@ namespace GUIEx
 			  var markerOKRect = markerRect;
 			  markerOKRect.width = _styleOk.fixedWidth;
 			  markerOKRect.height = _styleOk.fixedHeight;
-			  // The done marker sits in the top-right corner.
-			  markerOKRect.x = markerRect.xMax - markerOKRect.width;
+			  // The done marker sits in the top-right corner, in the group's own coordinates.
+			  markerOKRect.x = markerRect.width - markerOKRect.width;
+			  markerOKRect.y = 0f;
 
 			  GUI.Box(markerOKRect, GUIContent.none, _styleOk);
 			}
