@@ -78,6 +78,14 @@ public class VehicleRulesTests {
         Assert.Equal(holder.GetLocalPosition(1, 0, 0), c[3].ViewTarget.Transform.localPosition);
         Assert.Equal(3, holder.Count);
         Assert.False(holder.Remove(c[1]));
+
+        // Column (0,*,0): [A, B, E]; removing E from the top leaves A and B in their slots.
+        Logic.ContainerInstance e = new Logic.ContainerInstance(holder.container, 9, 4, null);
+        Assert.True(holder.Put(c[1], 0, 1, 0) && holder.Put(e, 0, 2, 0));
+        Assert.True(holder.Remove(e));
+        Assert.Same(c[0], holder.GetAt(0, 0, 0));
+        Assert.Same(c[1], holder.GetAt(0, 1, 0));
+        Assert.Equal(4, holder.Count);
     }
 
     /// <summary>A holder of 20 ft containers at (10, 0, 20): pitch 3 x 2.7 x 7 above a 0.2 offset.</summary>

@@ -349,7 +349,7 @@ public class StackHolder : MonoBehaviour, IPurchaseable
         // The removed instance is detached (no holder, indices -1) before the column is changed.
         ci.SetStackHolder(null, -1, -1, -1, null);
 
-        for (int t = 0; t < height - 1; ++t)
+        for (int t = y; t < height - 1; ++t)
         {
             if (containerInstances[x, t+1, z] != null)
             {
