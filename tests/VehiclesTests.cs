@@ -241,10 +241,11 @@ public class VehiclesTests : IDisposable {
         ContainerHook hook = crane.GetComponentInChildren<ContainerHook>();
         Container other = new Container { name = "Other", size = stack.container.size, visual = stack.container.visual };
         stack.Put(new Logic.ContainerInstance(other, 7, 2, null), 1, 0, 0);
-        // 0.8 off, 4 degrees off: traced, not taken; the other kind: only the slot above it named; 0.7 and 2
-        // degrees off: taken.
+        // 0.8 off, 4 degrees off, at the free slot a layer above it: traced, not taken; the other kind: only
+        // the slot above it named; 0.7 and 2 degrees off: taken.
         Assert.False(TakeAt(hook, new Vector3(900.8f, 0f, 70f), 90f, "7-1"));
         Assert.False(TakeAt(hook, new Vector3(900f, 0f, 70f), 94f, "7-1"));
+        Assert.False(TakeAt(hook, new Vector3(900f, 2.7f, 70f), 90f, "7-1"));
         Assert.False(TakeAt(hook, new Vector3(903f, 0f, 70f), 90f, "Rail terminal: [1,1,0]"));
         Assert.True(TakeAt(hook, new Vector3(900.7f, 0.7f, 69.3f), 92f, "7-1"));
         Assert.Equal(1, stack.Count);

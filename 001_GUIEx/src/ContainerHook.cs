@@ -211,7 +211,9 @@ public class ContainerHook : ContainerConnector
 
 	private bool TraceContainer(ref Vector4 offset, ref string name)
 	{
+		// Only the container's own range counts for a pickup, not the stack slot traced before.
 		containerBody = null;
+		inRange = false;
 
 		// The ray starts raycastOffset (default 15) above the hook along its up axis and points
 		// straight down.
