@@ -151,6 +151,16 @@ public class VehiclesTests : IDisposable {
         forklift.transform.position += new Vector3(0f, 0f, -4f);
         EngineLoop.Run(2);
         Assert.Same(container, rack.GetAt(1, 0, 0));
+
+        // Still inside the rack, the fork takes it again and sets it down in the slot beside.
+        forklift.transform.position += new Vector3(0f, 0f, 4f);
+        EngineLoop.Run(2);
+        forklift.transform.position += new Vector3(3f, 0f, 0f);
+        box.position += new Vector3(3f, 0f, 0f);
+        EngineLoop.Run(2);
+        forklift.transform.position += new Vector3(0f, 0f, -4f);
+        EngineLoop.Run(2);
+        Assert.Same(container, rack.GetAt(2, 0, 0));
     }
 
     [Fact]

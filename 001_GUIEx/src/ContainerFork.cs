@@ -119,7 +119,6 @@ public class ContainerFork : ContainerConnector
 						container.Connect(stackHolder);
 						Tutorial.OnTrigger(TutorialTrigger.ContainerDrop, container.ContainerInstance.Container);
 					}
-					stackHolder = null;
 				}
 
 				container.Hook = null;
