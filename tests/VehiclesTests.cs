@@ -161,6 +161,17 @@ public class VehiclesTests : IDisposable {
         forklift.transform.position += new Vector3(0f, 0f, -4f);
         EngineLoop.Run(2);
         Assert.Same(container, rack.GetAt(2, 0, 0));
+
+        // A container without a contract on the first slot: the fork backing out of it lets it go.
+        GameObject bare = (GameObject)UnityEngine.Object.Instantiate(rack.container.visual[0]);
+        bare.AddComponent<ContainerObject>();
+        rack.GetWorldTransform(0, 0, 0, out Vector3 first, out Quaternion _);
+        bare.transform.position = first;
+        forklift.transform.position = first + new Vector3(0f, 0.3f, -3.5f);
+        EngineLoop.Run(2);
+        forklift.transform.position += new Vector3(0f, 0f, -4f);
+        EngineLoop.Run(2);
+        Assert.False(forklift.GetComponentInChildren<ContainerFork>().IsConnected);
     }
 
     [Fact]

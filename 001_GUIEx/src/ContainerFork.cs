@@ -117,7 +117,10 @@ public class ContainerFork : ContainerConnector
 					if (inRange)
 					{
 						container.Connect(stackHolder);
-						Tutorial.OnTrigger(TutorialTrigger.ContainerDrop, container.ContainerInstance.Container);
+						if (container.ContainerInstance != null)
+						{
+							Tutorial.OnTrigger(TutorialTrigger.ContainerDrop, container.ContainerInstance.Container);
+						}
 					}
 				}
 
@@ -134,7 +137,10 @@ public class ContainerFork : ContainerConnector
 				if (container != null)
 				{
 					container.Connect(null);
-					Tutorial.OnTrigger(TutorialTrigger.ContainerPickup, container.ContainerInstance.Container);
+					if (container.ContainerInstance != null)
+					{
+						Tutorial.OnTrigger(TutorialTrigger.ContainerPickup, container.ContainerInstance.Container);
+					}
 				}
 				stackHolder = null;
                 stackHolderObject = null;
