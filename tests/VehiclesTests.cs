@@ -273,6 +273,37 @@ public class VehiclesTests : IDisposable {
     }
 
     [Fact]
+    public void StackHolder_CustomSlotsForSomeOnly_TheOthersAreTracedAndFoundOnTheGrid() {
+        // A warehouse stack of 2 x 2 x 1 slots whose (1,0,0) alone has its own transform, 10 m off the grid.
+        GameObject go = new GameObject("Custom");
+        go.SetActive(false);
+        go.transform.parent = Find("Warehouse").transform;
+        go.transform.position = new Vector3(900f, 0f, 0f);
+        StackHolder holder = go.AddComponent<StackHolder>();
+        holder.width = 2;
+        holder.height = 2;
+        holder.length = 1;
+        holder.spacing = new Vector2(0.5f, 1f);
+        holder.heightSpacing = 0.1f;
+        holder.container = Find("Rack").GetComponent<RackTrigger>().stackHolder.container;
+        Transform own = new GameObject("Slot").transform;
+        own.parent = go.transform;
+        own.position = new Vector3(903f, 0f, 10f);
+        go.AddComponent<ContainerPosition>().customTransform = new[] { new ContainerPosition.CustomTransform { parent = own, x = 1 } };
+        go.SetActive(true);
+
+        Assert.True(holder.GetFreeStackPosition(new Vector3(900.2f, 0f, 0f), out int x, out int y, out int z));
+        Assert.Equal(new[] { 0, 0, 0 }, new[] { x, y, z });
+        Assert.True(holder.Trace(new Vector3(900.2f, 0f, 0f), out Vector4 offset, out string name));
+        Assert.Equal(("Warehouse: [0,0,0]", new Vector4(900f, 0f, 0f, 0f)), (name, offset));
+        // Its own slot taken, the one above it has no transform of its own: the grid's.
+        Assert.True(holder.Put(new Logic.ContainerInstance(holder.container, 7, 1, null), 1, 0, 0));
+        Assert.True(holder.Trace(own.position, out offset, out name));
+        holder.GetWorldTransform(1, 1, 0, out Vector3 above, out Quaternion _);
+        Assert.Equal(("Warehouse: [1,1,0]", (Vector4)above), (name, offset));
+    }
+
+    [Fact]
     public void Wheels_UncontrolledBrakeFully_TorqueClampsAndDecays_OpposingInputWhileMovingBrakes() {
         WheelVehicleControl forklift = (WheelVehicleControl)Vehicle("Forklifter");
         Assert.Equal(200f, forklift.motorizedWheels[0].brakeTorque);

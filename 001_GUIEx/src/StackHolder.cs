@@ -500,7 +500,10 @@ public class StackHolder : MonoBehaviour, IPurchaseable
             {
                 for (int ix = 0; ix < width; ++ix)
                 {
-                    Vector3 localPosition = customTransform[ix, 0, iz].InverseTransformPoint(position);
+                    // A slot without its own transform lies on the grid.
+                    Vector3 localPosition = customTransform[ix, 0, iz] != null
+                        ? customTransform[ix, 0, iz].InverseTransformPoint(position)
+                        : myTransform.InverseTransformPoint(position) - GetLocalPosition(ix, 0, iz);
                     // Normalized by container size. With csize.x = 6 and local x = 2.5, the value
                     // is 0.42, which is inside the half-size window.
                     float normalizedX = localPosition.x / csize.x;
@@ -518,8 +521,8 @@ public class StackHolder : MonoBehaviour, IPurchaseable
                             {
                                 Vector3 localPosition2 = GetLocalPosition(x, y, z);
                                 // For a custom slot GetLocalPosition is zero, so offset is that
-                                // slot transform's world origin.
-                                offset = customTransform[x, y, z].TransformPoint(localPosition2);
+                                // slot transform's world origin; a slot without one is on the grid.
+                                offset = customTransform[x, y, z] != null ? customTransform[x, y, z].TransformPoint(localPosition2) : myTransform.TransformPoint(localPosition2);
                                 name = string.Format("{0}: [{1},{2},{3}]", ParentStorage.description.Name, x, y, z);
 
                                 return true;
@@ -656,6 +659,9 @@ public class StackHolder : MonoBehaviour, IPurchaseable
                 {
                     for (int ix = 0; ix < width; ++ix)
                     {
+                        // A slot without its own transform is found on the grid below.
+                        if (null == customTransform[ix, iy, iz])
+                            continue;
                         Vector3 localPosition = customTransform[ix, iy, iz].InverseTransformPoint(position);
                         x = Mathf.RoundToInt(localPosition.x / csize.x);
                         y = Mathf.FloorToInt(localPosition.y / csize.y);
