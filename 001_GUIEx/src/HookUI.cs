@@ -116,8 +116,8 @@ public class HookUI : VehicleUI
 		targetMarkerPos.x += targetContainerNameRect.x + 0.5f * targetContainerNameRect.width  - targetScreen.padding.left;
 		targetMarkerPos.y += targetContainerNameRect.y + 0.5f * targetContainerNameRect.height - targetScreen.padding.top;
 		
-		targetMarkerRect.x = targetMarkerPos.x - 0.5f * targetContainerNameRect.width;
-		targetMarkerRect.y = targetMarkerPos.y - 0.5f * targetContainerNameRect.height;
+		targetMarkerRect.x = targetMarkerPos.x - 0.5f * targetMarkerRect.width;
+		targetMarkerRect.y = targetMarkerPos.y - 0.5f * targetMarkerRect.height;
 
 		GUIUtility.ScaleAroundPivot(scaler, targetMarkerPos);
 		GUIUtility.RotateAroundPivot(this.hookRotation, targetMarkerPos);
