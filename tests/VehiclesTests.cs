@@ -155,6 +155,27 @@ public class VehiclesTests : IDisposable {
         forklift.transform.position += new Vector3(0f, 0f, -4f);
         EngineLoop.Run(2);
         Assert.Same(container, rack.GetAt(1, 0, 0));
+
+        // Still inside the rack, the fork takes it again and sets it down in the slot beside.
+        forklift.transform.position += new Vector3(0f, 0f, 4f);
+        EngineLoop.Run(2);
+        forklift.transform.position += new Vector3(3f, 0f, 0f);
+        box.position += new Vector3(3f, 0f, 0f);
+        EngineLoop.Run(2);
+        forklift.transform.position += new Vector3(0f, 0f, -4f);
+        EngineLoop.Run(2);
+        Assert.Same(container, rack.GetAt(2, 0, 0));
+
+        // A container without a contract on the first slot: the fork backing out of it lets it go.
+        GameObject bare = (GameObject)UnityEngine.Object.Instantiate(rack.container.visual[0]);
+        bare.AddComponent<ContainerObject>();
+        rack.GetWorldTransform(0, 0, 0, out Vector3 first, out Quaternion _);
+        bare.transform.position = first;
+        forklift.transform.position = first + new Vector3(0f, 0.3f, -3.5f);
+        EngineLoop.Run(2);
+        forklift.transform.position += new Vector3(0f, 0f, -4f);
+        EngineLoop.Run(2);
+        Assert.False(forklift.GetComponentInChildren<ContainerFork>().IsConnected);
     }
 
     [Fact]
@@ -282,13 +303,45 @@ public class VehiclesTests : IDisposable {
         ContainerHook hook = crane.GetComponentInChildren<ContainerHook>();
         Container other = new Container { name = "Other", size = stack.container.size, visual = stack.container.visual };
         stack.Put(new Logic.ContainerInstance(other, 7, 2, null), 1, 0, 0);
-        // 0.8 off, 4 degrees off: traced, not taken; the other kind: only the slot above it named; 0.7 and 2
-        // degrees off: taken.
+        // 0.8 off, 4 degrees off, at the free slot a layer above it: traced, not taken; the other kind: only
+        // the slot above it named; 0.7 and 2 degrees off: taken.
         Assert.False(TakeAt(hook, new Vector3(900.8f, 0f, 70f), 90f, "7-1"));
         Assert.False(TakeAt(hook, new Vector3(900f, 0f, 70f), 94f, "7-1"));
+        Assert.False(TakeAt(hook, new Vector3(900f, 2.7f, 70f), 90f, "7-1"));
         Assert.False(TakeAt(hook, new Vector3(903f, 0f, 70f), 90f, "Rail terminal: [1,1,0]"));
         Assert.True(TakeAt(hook, new Vector3(900.7f, 0.7f, 69.3f), 92f, "7-1"));
         Assert.Equal(1, stack.Count);
+    }
+
+    [Fact]
+    public void StackHolder_CustomSlotsForSomeOnly_TheOthersAreTracedAndFoundOnTheGrid() {
+        // A warehouse stack of 2 x 2 x 1 slots whose (1,0,0) alone has its own transform, 10 m off the grid.
+        GameObject go = new GameObject("Custom");
+        go.SetActive(false);
+        go.transform.parent = Find("Warehouse").transform;
+        go.transform.position = new Vector3(900f, 0f, 0f);
+        StackHolder holder = go.AddComponent<StackHolder>();
+        holder.width = 2;
+        holder.height = 2;
+        holder.length = 1;
+        holder.spacing = new Vector2(0.5f, 1f);
+        holder.heightSpacing = 0.1f;
+        holder.container = Find("Rack").GetComponent<RackTrigger>().stackHolder.container;
+        Transform own = new GameObject("Slot").transform;
+        own.parent = go.transform;
+        own.position = new Vector3(903f, 0f, 10f);
+        go.AddComponent<ContainerPosition>().customTransform = new[] { new ContainerPosition.CustomTransform { parent = own, x = 1 } };
+        go.SetActive(true);
+
+        Assert.True(holder.GetFreeStackPosition(new Vector3(900.2f, 0f, 0f), out int x, out int y, out int z));
+        Assert.Equal(new[] { 0, 0, 0 }, new[] { x, y, z });
+        Assert.True(holder.Trace(new Vector3(900.2f, 0f, 0f), out Vector4 offset, out string name));
+        Assert.Equal(("Warehouse: [0,0,0]", new Vector4(900f, 0f, 0f, 0f)), (name, offset));
+        // Its own slot taken, the one above it has no transform of its own: the grid's.
+        Assert.True(holder.Put(new Logic.ContainerInstance(holder.container, 7, 1, null), 1, 0, 0));
+        Assert.True(holder.Trace(own.position, out offset, out name));
+        holder.GetWorldTransform(1, 1, 0, out Vector3 above, out Quaternion _);
+        Assert.Equal(("Warehouse: [1,1,0]", (Vector4)above), (name, offset));
     }
 
     [Fact]
