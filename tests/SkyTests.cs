@@ -320,6 +320,34 @@ public class SkyTests : IDisposable {
         Assert.Equal(1u, game.Day);
     }
 
+    // Rules: a fast-forward arrives and calls back once: at midnight asked for where the day stopped (a
+    // whole day round), at noon (0, crossed at 360), and with the automatic sunrise on.
+    [Fact]
+    public void FastForward_ArrivesAtTheTimeItIsAt_AtNoon_AndWithAutoSunrise() {
+        Start();
+        NewGame(() => Find<Skydome>().rotationSpeed = 100f);    // 2 degrees a frame: the day stops at 180 exactly
+        Bind();
+        Transform pivot = sky.sunLight.transform.parent;
+        EngineLoop.Run(150);
+        sky.rotationSpeed = 2f;
+        int calls = 0;
+        sky.FastForward(Skydome.DayTime.Midnight, () => calls++);
+        EngineLoop.Run(160);
+        Assert.Equal(1, calls);
+        Assert.InRange(pivot.eulerAngles.z, 180f, 183f);
+
+        sky.FastForward(Skydome.DayTime.Noon, () => calls++);
+        EngineLoop.Run(160);
+        Assert.Equal(2, calls);
+        Assert.InRange(Mathf.DeltaAngle(0f, pivot.eulerAngles.z), 0f, 3f);
+
+        sky.autoSunrise = true;
+        sky.FastForward(Skydome.DayTime.Sunrise, () => calls++);
+        EngineLoop.Run(160);
+        Assert.Equal(3, calls);
+        Assert.InRange(pivot.eulerAngles.z, 290f, 293f);
+    }
+
     // Rules: in a storm the bolt flashes up and back (the clouds see it) and thunder plays.
     [Fact]
     public void Lightning_InAStorm_FlashesAndThunders() {

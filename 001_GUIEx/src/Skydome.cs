@@ -223,8 +223,9 @@ public class Skydome : MonoBehaviour
 		fastForwardStep = this.targetRotation - sunRotation;
 		
 		// The step always goes forward through the day. Example: sun at 300, target SUN_SET 90
-		// gives 90 - 300 = -210, plus 360 = 150 degrees.
-		if (fastForwardStep < 0.0f)
+		// gives 90 - 300 = -210, plus 360 = 150 degrees; a sun already at the target goes a whole
+		// day round.
+		if (fastForwardStep <= 0.0f)
 		{
 			fastForwardStep += 360.0f;
 		}
@@ -268,14 +269,14 @@ public class Skydome : MonoBehaviour
 			sunRotation += rotationAmount;
 			
 			
-			if (!autoSunrise)
+			if (!autoSunrise || fastForward)
 			{
 				if (fastForward)
 				{
 					// Arrival is detected as a crossing of the target during this frame, before
-					// wrapping at 360. The callback therefore fires once, on the frame the sun
-					// passes the target.
-					if ((oldRotation < targetRotation) && (sunRotation >= targetRotation))
+					// wrapping at 360, so noon (0) is crossed where the sun passes 360. The callback
+					// therefore fires once, on the frame the sun passes the target.
+					if (((oldRotation < targetRotation) && (sunRotation >= targetRotation)) || (sunRotation >= targetRotation + 360.0f))
 					{
 						fastForward = false;
 						
