@@ -410,8 +410,8 @@ public class SkyTests : IDisposable {
         }
     }
 
-    // Rules: the ScreenFX option off leaves bloom and HDR off; Shadows off strips the sun's and the
-    // lamps' shadows.
+    // Rules: the ScreenFX option off leaves bloom and HDR off, and turns them off where a camera starts
+    // with them on; Shadows off strips the sun's and the lamps' shadows.
     [Fact]
     public void Options_ScreenFXAndShadowsOff_SwitchBloomAndShadows() {
         StartGame(("ScreenFX", 0), ("Shadows", 0));
@@ -420,6 +420,15 @@ public class SkyTests : IDisposable {
         Assert.False(cam.hdr);
         Assert.Equal(LightShadows.None, sky.sunLight.shadows);
         Assert.Equal(LightShadows.None, Find("LampLight").GetComponent<Light>().shadows);
+
+        GameObject effects = new GameObject("EffectsCamera");    // a camera whose bloom and HDR start on
+        effects.SetActive(false);
+        effects.AddComponent<Camera>().hdr = true;
+        effects.AddComponent<Bloom>();
+        effects.AddComponent<FXController>();
+        effects.SetActive(true);
+        Assert.False(effects.GetComponent<Bloom>().enabled);
+        Assert.False(effects.GetComponent<Camera>().hdr);
     }
 
     // Rules: rain splashes land on the depth map's surface near the view, sized by the intensity, and the

@@ -13,8 +13,10 @@ public class FXController : MonoBehaviour
     {
         bloom = GetComponent<Bloom>();
         // The enabled state follows the ScreenFX setting, default 1. Bloom and HDR are switched
-        // together with this component's enable state.
+        // together with this component's enable state; disabled here, OnDisable is not sent, so
+        // they are switched off at once.
         enabled = 1 == PlayerPrefs.GetInt("ScreenFX",1);
+        SetImageFX(enabled);
     }
 
     void OnEnable() {
