@@ -432,14 +432,16 @@ public class SkyTests : IDisposable {
     }
 
     // Rules: rain splashes land on the depth map's surface near the view, sized by the intensity, and the
-    // streak layers get the intensity and their depths; a point past a corner of the map is refused;
-    // without the visible volume the map covers the view ahead.
+    // streak layers get the intensity and their depths; the map reaches 0.5 past the bottom of its volume;
+    // a point past a corner of the map is refused; without the visible volume the map covers the view ahead.
     [Fact]
     public void Rain_SplashesLandOnTheDepthMap() {
         StartGame();
         DepthMapGenerator depth = Find<DepthMapGenerator>();
         RenderTexture map = depth.camera.targetTexture;
         Transform t = depth.transform;
+        float bottom = t.position.y - depth.GetComponent<VisibleObjectManager>().BoundingVolume.min.y;
+        Assert.Equal(0.5f, depth.camera.farClipPlane - bottom, 3);
         float d = (t.position.y - depth.camera.nearClipPlane) / (depth.camera.farClipPlane - depth.camera.nearClipPlane);
         map.pixels = Enumerable.Repeat(new Color(d, 0f, 0f, 1f), map.width * map.height).ToArray();
         Find<RainFX>().Intensity = 0.5f;

@@ -105,8 +105,8 @@ public class DepthMapGenerator : MonoBehaviour
 		float projHeight = bounds.extents.z;
 		float nearPlane = 0.5f;
 		// The top of the bounds lies at distance 1 and the bottom at 1 + 2 * extents.y, which
-		// leaves 0.5 of margin on each side. For example, extents.y 3 gives near 0.5 and far 7.
-		float farPlane = nearPlane + 2.0f * bounds.extents.y + 0.5f;
+		// leaves 0.5 of margin on each side. For example, extents.y 3 gives near 0.5 and far 7.5.
+		float farPlane = 1.0f + 2.0f * bounds.extents.y + 0.5f;
 
 		// Degenerate bounds keep the previous projection.
 		if (projWidth != 0.0f && projHeight != 0.0f && farPlane > nearPlane)
