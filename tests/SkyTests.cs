@@ -433,7 +433,8 @@ public class SkyTests : IDisposable {
 
     // Rules: rain splashes land on the depth map's surface near the view, sized by the intensity, and the
     // streak layers get the intensity and their depths; the map reaches 0.5 past the bottom of its volume;
-    // a point past a corner of the map is refused; without the visible volume the map covers the view ahead.
+    // a point past a corner of the map is refused; without the visible volume the map covers the view ahead;
+    // a scaled object's volume points take its scale once.
     [Fact]
     public void Rain_SplashesLandOnTheDepthMap() {
         StartGame();
@@ -473,6 +474,18 @@ public class SkyTests : IDisposable {
         EngineLoop.Step();
         Vector3 ahead = cam.transform.position + cam.transform.forward * 300f;
         Assert.True(Flat(t.position, ahead) < 1f);
+
+        GameObject crate = new GameObject("Crate");
+        crate.SetActive(false);
+        crate.transform.position = new Vector3(900f, 0f, 0f);
+        crate.transform.localScale = new Vector3(2f, 3f, 4f);
+        crate.AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(new Vector3(0f, 0.5f, 0f), Vector3.one) };
+        VisibleObject box = crate.AddComponent<VisibleObject>();
+        box.VisibleObjectManager = depth.GetComponent<VisibleObjectManager>();
+        crate.SetActive(true);
+        EngineLoop.Step();
+        Assert.Equal(new Vector3(899f, 0f, -2f), box.Points[0]);
+        Assert.Equal(new Vector3(901f, 3f, 2f), box.Points[7]);
     }
 
     // Rules: the wiper sweeps between its limits, turning after it passes one, and tells the glass where it is.

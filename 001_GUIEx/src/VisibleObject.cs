@@ -135,6 +135,9 @@ public class VisibleObject : MonoBehaviour
     Vector3 center = objectBounds.center;
     Vector3 extents = objectBounds.extents;
 
+    center.x *= objectScale.x;
+    center.y *= objectScale.y;
+    center.z *= objectScale.z;
     extents.x *= objectScale.x;
     extents.y *= objectScale.y;
     extents.z *= objectScale.z;
@@ -150,10 +153,10 @@ public class VisibleObject : MonoBehaviour
     objectPoints[6] = new Vector3(center.x - extents.x, center.y + extents.y, center.z + extents.z);
     objectPoints[7] = new Vector3(center.x + extents.x, center.y + extents.y, center.z + extents.z);
 
-    // Transform local coordinates to world coords.
+    // Transform local coordinates to world coords; the scale is already applied above.
     for (int i = 0; i < objectPoints.Length; ++i)
     {
-      objectPoints[i] = myTransform.TransformPoint(objectPoints[i]);
+      objectPoints[i] = myTransform.position + myTransform.rotation * objectPoints[i];
     } // for each point
   }
 
