@@ -180,10 +180,9 @@ public class SkyTests : IDisposable {
         Assert.InRange(Shake(shaker, origin), 0.5f, 1f);
         shaker.vehiclePosition = origin + new Vector3(0f, 0f, 40f);
         Assert.InRange(Shake(shaker, origin), 0.25f, 0.5f);
-        Vector3 still = shaker.transform.position;
         shaker.vehiclePosition = origin + new Vector3(0f, 0f, 71f);
         EngineLoop.Run(5);
-        Assert.Equal(still, shaker.transform.position);
+        Assert.Equal(origin, shaker.transform.position);
     }
 
     // 7. The overview camera is saved with the game and restored when it is loaded.

@@ -24,6 +24,9 @@ public class CamShaker : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
+		// Back at the start position unless shaken below, so shaking switched off or out of range
+		// leaves no offset behind.
+		transform.position = posOrg;
 		if(vehicleIntensity > 0.0f)
 		{
 			float dist = Vector3.Distance(posOrg, vehiclePosition);
