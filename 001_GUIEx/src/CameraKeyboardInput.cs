@@ -42,6 +42,13 @@ public class CameraKeyboardInput : CameraInput {
     }
 
     protected override void OnDeactivate() {
+        // A motion going on ends; OnActivate starts again from rest.
+        if (movement.x != 0f || movement.y != 0f)
+            control.Move(Vector2.zero, View.CameraControlEvent.END);
+        if (height != 0f)
+            control.ChangeHeight(0f, View.CameraControlEvent.END);
+        if (rotation != 0f)
+            control.Rotate(0f, View.CameraControlEvent.END);
     }
 
     void Update() {

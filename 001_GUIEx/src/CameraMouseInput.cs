@@ -23,6 +23,15 @@ public class CameraMouseInput : CameraInput {
     }
 
     protected override void OnDeactivate() {
+        // A drag or scroll going on ends and the cursor comes back; OnActivate starts again from STATIC.
+        if (mode == Mode.MOVE)
+            control.Move(Vector2.zero, View.CameraControlEvent.END);
+        else if (mode == Mode.ROTATE)
+            control.Rotate(0f, View.CameraControlEvent.END);
+        if (bMouseWheel)
+            control.ChangeHeight(0f, View.CameraControlEvent.END);
+        if (mode != Mode.STATIC)
+            Screen.showCursor = true;
     }
 
     void Update() {
