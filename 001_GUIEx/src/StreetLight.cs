@@ -36,14 +36,14 @@ public class StreetLight : MonoBehaviour {
 		// Build list of materials to update
 		lightMaterials = new Dictionary<Light, Material[]>();
 		for (int i = 0; i < lights.Length; i++) {
+			if (lights[i].shadows != LightShadows.None && !shadows) {
+				lights[i].shadows = LightShadows.None;
+			}
 			Transform parent = lights[i].transform.parent;
 			// Lights without a parent get no material entry. They are still enabled and disabled
 			// later, because the TryGetValue lookups simply find nothing for them.
 			if (null == parent) {
 				continue;
-			}
-			if (lights[i].shadows != LightShadows.None && !shadows) {
-				lights[i].shadows = LightShadows.None;
 			}
 			List<Material> materials = new List<Material>();
 
