@@ -180,10 +180,9 @@ public class SkyTests : IDisposable {
         Assert.InRange(Shake(shaker, origin), 0.5f, 1f);
         shaker.vehiclePosition = origin + new Vector3(0f, 0f, 40f);
         Assert.InRange(Shake(shaker, origin), 0.25f, 0.5f);
-        Vector3 still = shaker.transform.position;
         shaker.vehiclePosition = origin + new Vector3(0f, 0f, 71f);
         EngineLoop.Run(5);
-        Assert.Equal(still, shaker.transform.position);
+        Assert.Equal(origin, shaker.transform.position);
     }
 
     // 7. The overview camera is saved with the game and restored when it is loaded.
@@ -320,6 +319,34 @@ public class SkyTests : IDisposable {
         Assert.Equal(1u, game.Day);
     }
 
+    // Rules: a fast-forward arrives and calls back once: at midnight asked for where the day stopped (a
+    // whole day round), at noon (0, crossed at 360), and with the automatic sunrise on.
+    [Fact]
+    public void FastForward_ArrivesAtTheTimeItIsAt_AtNoon_AndWithAutoSunrise() {
+        Start();
+        NewGame(() => Find<Skydome>().rotationSpeed = 100f);    // 2 degrees a frame: the day stops at 180 exactly
+        Bind();
+        Transform pivot = sky.sunLight.transform.parent;
+        EngineLoop.Run(150);
+        sky.rotationSpeed = 2f;
+        int calls = 0;
+        sky.FastForward(Skydome.DayTime.Midnight, () => calls++);
+        EngineLoop.Run(160);
+        Assert.Equal(1, calls);
+        Assert.InRange(pivot.eulerAngles.z, 180f, 183f);
+
+        sky.FastForward(Skydome.DayTime.Noon, () => calls++);
+        EngineLoop.Run(160);
+        Assert.Equal(2, calls);
+        Assert.InRange(Mathf.DeltaAngle(0f, pivot.eulerAngles.z), 0f, 3f);
+
+        sky.autoSunrise = true;
+        sky.FastForward(Skydome.DayTime.Sunrise, () => calls++);
+        EngineLoop.Run(160);
+        Assert.Equal(3, calls);
+        Assert.InRange(pivot.eulerAngles.z, 290f, 293f);
+    }
+
     // Rules: in a storm the bolt flashes up and back (the clouds see it) and thunder plays.
     [Fact]
     public void Lightning_InAStorm_FlashesAndThunders() {
@@ -382,8 +409,8 @@ public class SkyTests : IDisposable {
         }
     }
 
-    // Rules: the ScreenFX option off leaves bloom and HDR off; Shadows off strips the sun's and the
-    // lamps' shadows.
+    // Rules: the ScreenFX option off leaves bloom and HDR off, and turns them off where a camera starts
+    // with them on; Shadows off strips the sun's and the lamps' shadows.
     [Fact]
     public void Options_ScreenFXAndShadowsOff_SwitchBloomAndShadows() {
         StartGame(("ScreenFX", 0), ("Shadows", 0));
@@ -392,17 +419,29 @@ public class SkyTests : IDisposable {
         Assert.False(cam.hdr);
         Assert.Equal(LightShadows.None, sky.sunLight.shadows);
         Assert.Equal(LightShadows.None, Find("LampLight").GetComponent<Light>().shadows);
+
+        GameObject effects = new GameObject("EffectsCamera");    // a camera whose bloom and HDR start on
+        effects.SetActive(false);
+        effects.AddComponent<Camera>().hdr = true;
+        effects.AddComponent<Bloom>();
+        effects.AddComponent<FXController>();
+        effects.SetActive(true);
+        Assert.False(effects.GetComponent<Bloom>().enabled);
+        Assert.False(effects.GetComponent<Camera>().hdr);
     }
 
     // Rules: rain splashes land on the depth map's surface near the view, sized by the intensity, and the
-    // streak layers get the intensity and their depths; a point past a corner of the map is refused;
-    // without the visible volume the map covers the view ahead.
+    // streak layers get the intensity and their depths; the map reaches 0.5 past the bottom of its volume;
+    // a point past a corner of the map is refused; without the visible volume the map covers the view ahead;
+    // a scaled object's volume points take its scale once.
     [Fact]
     public void Rain_SplashesLandOnTheDepthMap() {
         StartGame();
         DepthMapGenerator depth = Find<DepthMapGenerator>();
         RenderTexture map = depth.camera.targetTexture;
         Transform t = depth.transform;
+        float bottom = t.position.y - depth.GetComponent<VisibleObjectManager>().BoundingVolume.min.y;
+        Assert.Equal(0.5f, depth.camera.farClipPlane - bottom, 3);
         float d = (t.position.y - depth.camera.nearClipPlane) / (depth.camera.farClipPlane - depth.camera.nearClipPlane);
         map.pixels = Enumerable.Repeat(new Color(d, 0f, 0f, 1f), map.width * map.height).ToArray();
         Find<RainFX>().Intensity = 0.5f;
@@ -434,6 +473,18 @@ public class SkyTests : IDisposable {
         EngineLoop.Step();
         Vector3 ahead = cam.transform.position + cam.transform.forward * 300f;
         Assert.True(Flat(t.position, ahead) < 1f);
+
+        GameObject crate = new GameObject("Crate");
+        crate.SetActive(false);
+        crate.transform.position = new Vector3(900f, 0f, 0f);
+        crate.transform.localScale = new Vector3(2f, 3f, 4f);
+        crate.AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(new Vector3(0f, 0.5f, 0f), Vector3.one) };
+        VisibleObject box = crate.AddComponent<VisibleObject>();
+        box.VisibleObjectManager = depth.GetComponent<VisibleObjectManager>();
+        crate.SetActive(true);
+        EngineLoop.Step();
+        Assert.Equal(new Vector3(899f, 0f, -2f), box.Points[0]);
+        Assert.Equal(new Vector3(901f, 3f, 2f), box.Points[7]);
     }
 
     // Rules: the wiper sweeps between its limits, turning after it passes one, and tells the glass where it is.
