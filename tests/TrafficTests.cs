@@ -163,6 +163,42 @@ public class TrafficTests : IDisposable {
         Assert.Empty(Failures);
     }
 
+    /// <summary>Two walkers on an L of three squares. With seed 0 the second picks the first for a talk
+    /// while the first one's search for a random spot still runs; with seed 1 one picks the other while
+    /// that one cuts the inner corner off the mesh. Either way the two come to talk.</summary>
+    [Fact]
+    public void Walkers_TalkWhenThePartnerIsSearchingOrOffTheMesh() {
+        foreach (int seed in new[] { 0, 1 }) {
+            Animation first = null, second = null;
+            StartScene(() => {
+                NMesh.NavigationMesh plaza = new GameObject("Plaza").AddComponent<NMesh.NavigationMesh>();
+                plaza.points = new[] {
+                    new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 20f), new Vector3(20f, 0f, 20f), new Vector3(20f, 0f, 0f),
+                    new Vector3(40f, 0f, 20f), new Vector3(40f, 0f, 0f), new Vector3(20f, 0f, -20f), new Vector3(40f, 0f, -20f),
+                };
+                plaza.polygons = new[] {
+                    new NMesh.NavigationMesh.PolygonData { points = new[] { 0, 1, 2, 3 } },
+                    new NMesh.NavigationMesh.PolygonData { points = new[] { 3, 2, 4, 5 } },
+                    new NMesh.NavigationMesh.PolygonData { points = new[] { 6, 3, 5, 7 } },
+                };
+                first = Walker(new Vector3(5f, 0f, 10f));
+                second = Walker(new Vector3(30f, 0f, -15f));
+                UnityEngine.Random.seed = seed;
+            });
+            RunUntil(() => first["idle_speak"].weight > 0f && second["idle_speak"].weight > 0f, 4000);
+            Assert.Empty(Failures);
+        }
+    }
+
+    static Animation Walker(Vector3 position) {
+        GameObject go = Host.Make.Object("Walker", null, position);
+        Animation animation = go.AddComponent<Animation>();
+        animation.clipNames.AddRange(new[] { "idle", "walk", "idle_speak" });
+        go.AddComponent<PathFinder>();
+        go.AddComponent<NPC>();
+        return animation;
+    }
+
     [Fact]
     public void StreetLights_SwitchOnAtNightAndOffByDay() {
         StartInGame();

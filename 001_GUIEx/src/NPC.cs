@@ -239,7 +239,12 @@ public class NPC : MonoBehaviour {
 					> targetDistance * targetDistance) {
 					targetNPC = other;
 					Vector3 pos = targetNPC.myTransform.position;
-					pathFinder.SetTarget(ref pos);
+					// No search starts while either one stands off the navigation mesh (cutting a corner):
+					// then there is no talk.
+					if (!pathFinder.SetTarget(ref pos)) {
+						targetNPC = null;
+						return;
+					}
 
 					other.waitForNPC = true;
 					other.targetNPC = this;
@@ -330,6 +335,11 @@ public class NPC : MonoBehaviour {
 	}
 
 	private void OnPathSearchComplete(Transform transform, IList<NMesh.PathPoint> path) {
+		// A partner stays put for its talk: a search it started before it was picked ends unused.
+		if (waitForNPC) {
+			return;
+		}
+
 		// Convert PathPoint to Vector3 path
 		this.path = new Vector3[path.Count];
 		for (int i = 0; i < this.path.Length; i++) {
