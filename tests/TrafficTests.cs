@@ -392,6 +392,39 @@ public class TrafficTests : IDisposable {
         Assert.Empty(Failures);
     }
 
+    /// <summary>A vehicle in the way of an arriving train still far from its stop halts it; once the
+    /// vehicle has left, the train drives on to its stop.</summary>
+    [Fact]
+    public void TrainTransport_DrivesOnToItsStopOnceAVehicleLeftItsWay() {
+        TrainTransport train = null;
+        TruckEngine engine = null;
+        GameObject car = null;
+        StartScene(() => {
+            GameObject rails = new GameObject("Rails");
+            Piece<RailSegment>(rails.transform, Vector3.zero, 0f, 1000f);
+            Railtrack track = rails.AddComponent<Railtrack>();
+            GameObject go = new GameObject("Train");
+            Host.Make.Box(go, new Vector3(3f, 3f, 12f)).isTrigger = true;
+            train = go.AddComponent<TrainTransport>();
+            train.waitDistance = 700f;
+            engine = go.AddComponent<TruckEngine>();
+            engine.track = track;
+            car = Host.Make.Object("Car", null, new Vector3(50f, 0f, 0f));
+            Host.Make.Box(car, new Vector3(2f, 2f, 4f), "Vehicle");
+            car.AddComponent<Rigidbody>();
+        });
+        bool arrived = false;
+        train.SetActive(true, true, 0f, (t, active) => arrived = active);
+        RunUntil(() => engine.Distance > 100f);
+        car.transform.position = train.transform.position;
+        EngineLoop.Run(5);
+        Assert.Equal(0f, engine.Speed);
+        car.transform.position = new Vector3(50f, 0f, 0f);
+        RunUntil(() => arrived);
+        Assert.InRange(engine.Distance, 700f, 700.2f);
+        Assert.Empty(Failures);
+    }
+
     static RailMover Axle(Transform waggon, float z) {
         return Host.Make.Object("Axle", waggon, new Vector3(0f, 0f, z)).AddComponent<RailMover>();
     }

@@ -71,6 +71,11 @@ public class TrainTransport : Transport
 					// 50.
 					currentSpeed = targetSpeed * (0.15f + distanceTarget / distanceBrake);
 				}
+				else if (currentSpeed < targetSpeed)
+				{
+					// After a halt for objects in the trigger it gains speed again as a departure does.
+					currentSpeed += speed * Time.deltaTime/brakeDuration;
+				}
 			}
 		}
 		else
