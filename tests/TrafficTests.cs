@@ -351,6 +351,29 @@ public class TrafficTests : IDisposable {
         Assert.Empty(Failures);
     }
 
+    /// <summary>A truck without a waiting segment drives its whole street path and waits at its end.</summary>
+    [Fact]
+    public void StreetTransport_WithoutAWaitingSegment_WaitsAtTheEndOfItsPath() {
+        StreetTransport truck = null;
+        TruckEngine engine = null;
+        StartScene(() => {
+            GameObject road = new GameObject("Road");
+            Piece<StreetSegment>(road.transform, Vector3.zero, 0f, 400f);
+            Piece<StreetSegment>(road.transform, new Vector3(0f, 0f, 400f), 0f, 100f);
+            StreetPath path = road.AddComponent<StreetPath>();
+            GameObject go = new GameObject("Truck");
+            truck = go.AddComponent<StreetTransport>();
+            engine = go.AddComponent<TruckEngine>();
+            engine.track = path;
+        });
+        bool arrived = false;
+        truck.SetActive(true, true, 0f, (t, active) => arrived = active);
+        RunUntil(() => arrived);
+        Assert.InRange(engine.Distance, 499.9f, 500f);
+        Near(new Vector3(0f, 0f, engine.Distance), truck.transform.position);
+        Assert.Empty(Failures);
+    }
+
     /// <summary>A waggon whose axles stand 10 apart on a straight piece runs through a curve to its
     /// waiting distance on the next straight: both axles move alike, the body sits between them facing
     /// the front one, the wheels turn with the distance.</summary>

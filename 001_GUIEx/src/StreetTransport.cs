@@ -6,7 +6,7 @@ public class StreetTransport : Transport
 	public float speed = 50.0f;
 	public float brakeDuration = 5.0f;
 	/// <summary>
-	/// -1 means no wait segment, and waitDistance then stays at -1.
+	/// -1 means no wait segment: the vehicle then waits at the end of its track.
 	/// </summary>
 	public int waitAtSegment = -1;
 	
@@ -63,18 +63,22 @@ public class StreetTransport : Transport
 		
 		if (isArriving)
 		{
-			if (waitDistance < 0.0f && waitAtSegment != -1)
+			if (waitDistance < 0.0f)
 			{
-				waitDistance = segmentMover.track.FindDistance(waitAtSegment);
+				waitDistance = waitAtSegment != -1 ? segmentMover.track.FindDistance(waitAtSegment) : segmentMover.track.Length;
 				Debug.Log("Wait at: " + waitDistance);
 			}
 			
 			float distanceTarget = waitDistance - segmentMover.Distance;
-			if (distanceTarget <= 0.0f)
+			// The end of the track itself is never reached: the mover stops at its last valid point.
+			if (distanceTarget <= 0.0f || segmentMover.ReachedEndOfTrack)
 			{
 				currentSpeed = 0.0f;
 				// Snap to the exact stop point, removing any overshoot from the last frame.
-				segmentMover.SetToDistance(waitDistance);
+				if (!segmentMover.ReachedEndOfTrack)
+				{
+					segmentMover.SetToDistance(waitDistance);
+				}
 				result = false;
 			}
 			else
