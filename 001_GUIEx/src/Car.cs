@@ -172,7 +172,7 @@ public class Car : MonoBehaviour
 		else if (throttle > targetThrottle)
 		{
 			throttle -= Time.deltaTime;
-			throttle = Mathf.Max(throttle, -1f);
+			throttle = Mathf.Max(throttle, 0f);
 			// Brake builds only while throttle is falling and resets as soon as throttle rises.
 			brake += Time.deltaTime;
 		}
