@@ -220,9 +220,9 @@ public class Car : MonoBehaviour
 			float angle = steering * steeringAngle;
 			if (Mathf.Abs(angle) > 5f)
 			{
-				float r = 0.5f*trackLength + wheelBase / Mathf.Sin(angle * Mathf.Deg2Rad);
+				float r = 0.5f*trackLength + wheelBase / Mathf.Sin(Mathf.Abs(angle) * Mathf.Deg2Rad);
 				Vector3 o;
-				if (steeringAngle > 0f)
+				if (angle > 0f)
 					o = myTransform.right;
 				else
 					o = -myTransform.right;
