@@ -163,6 +163,42 @@ public class TrafficTests : IDisposable {
         Assert.Empty(Failures);
     }
 
+    /// <summary>Two walkers on an L of three squares. With seed 0 the second picks the first for a talk
+    /// while the first one's search for a random spot still runs; with seed 1 one picks the other while
+    /// that one cuts the inner corner off the mesh. Either way the two come to talk.</summary>
+    [Fact]
+    public void Walkers_TalkWhenThePartnerIsSearchingOrOffTheMesh() {
+        foreach (int seed in new[] { 0, 1 }) {
+            Animation first = null, second = null;
+            StartScene(() => {
+                NMesh.NavigationMesh plaza = new GameObject("Plaza").AddComponent<NMesh.NavigationMesh>();
+                plaza.points = new[] {
+                    new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 20f), new Vector3(20f, 0f, 20f), new Vector3(20f, 0f, 0f),
+                    new Vector3(40f, 0f, 20f), new Vector3(40f, 0f, 0f), new Vector3(20f, 0f, -20f), new Vector3(40f, 0f, -20f),
+                };
+                plaza.polygons = new[] {
+                    new NMesh.NavigationMesh.PolygonData { points = new[] { 0, 1, 2, 3 } },
+                    new NMesh.NavigationMesh.PolygonData { points = new[] { 3, 2, 4, 5 } },
+                    new NMesh.NavigationMesh.PolygonData { points = new[] { 6, 3, 5, 7 } },
+                };
+                first = Walker(new Vector3(5f, 0f, 10f));
+                second = Walker(new Vector3(30f, 0f, -15f));
+                UnityEngine.Random.seed = seed;
+            });
+            RunUntil(() => first["idle_speak"].weight > 0f && second["idle_speak"].weight > 0f, 4000);
+            Assert.Empty(Failures);
+        }
+    }
+
+    static Animation Walker(Vector3 position) {
+        GameObject go = Host.Make.Object("Walker", null, position);
+        Animation animation = go.AddComponent<Animation>();
+        animation.clipNames.AddRange(new[] { "idle", "walk", "idle_speak" });
+        go.AddComponent<PathFinder>();
+        go.AddComponent<NPC>();
+        return animation;
+    }
+
     [Fact]
     public void StreetLights_SwitchOnAtNightAndOffByDay() {
         StartInGame();
@@ -315,6 +351,29 @@ public class TrafficTests : IDisposable {
         Assert.Empty(Failures);
     }
 
+    /// <summary>A truck without a waiting segment drives its whole street path and waits at its end.</summary>
+    [Fact]
+    public void StreetTransport_WithoutAWaitingSegment_WaitsAtTheEndOfItsPath() {
+        StreetTransport truck = null;
+        TruckEngine engine = null;
+        StartScene(() => {
+            GameObject road = new GameObject("Road");
+            Piece<StreetSegment>(road.transform, Vector3.zero, 0f, 400f);
+            Piece<StreetSegment>(road.transform, new Vector3(0f, 0f, 400f), 0f, 100f);
+            StreetPath path = road.AddComponent<StreetPath>();
+            GameObject go = new GameObject("Truck");
+            truck = go.AddComponent<StreetTransport>();
+            engine = go.AddComponent<TruckEngine>();
+            engine.track = path;
+        });
+        bool arrived = false;
+        truck.SetActive(true, true, 0f, (t, active) => arrived = active);
+        RunUntil(() => arrived);
+        Assert.InRange(engine.Distance, 499.9f, 500f);
+        Near(new Vector3(0f, 0f, engine.Distance), truck.transform.position);
+        Assert.Empty(Failures);
+    }
+
     /// <summary>A waggon whose axles stand 10 apart on a straight piece runs through a curve to its
     /// waiting distance on the next straight: both axles move alike, the body sits between them facing
     /// the front one, the wheels turn with the distance.</summary>
@@ -353,6 +412,39 @@ public class TrafficTests : IDisposable {
         EngineLoop.Step();
         Near(waggon.front.Position, waggon.front.transform.position);
         Near(Quaternion.Euler((waggon.Distance - 12f) * 180f / (Mathf.PI * 0.5f), 0f, 0f) * Vector3.up, wheel.localRotation * Vector3.up, 1e-2f);
+        Assert.Empty(Failures);
+    }
+
+    /// <summary>A vehicle in the way of an arriving train still far from its stop halts it; once the
+    /// vehicle has left, the train drives on to its stop.</summary>
+    [Fact]
+    public void TrainTransport_DrivesOnToItsStopOnceAVehicleLeftItsWay() {
+        TrainTransport train = null;
+        TruckEngine engine = null;
+        GameObject car = null;
+        StartScene(() => {
+            GameObject rails = new GameObject("Rails");
+            Piece<RailSegment>(rails.transform, Vector3.zero, 0f, 1000f);
+            Railtrack track = rails.AddComponent<Railtrack>();
+            GameObject go = new GameObject("Train");
+            Host.Make.Box(go, new Vector3(3f, 3f, 12f)).isTrigger = true;
+            train = go.AddComponent<TrainTransport>();
+            train.waitDistance = 700f;
+            engine = go.AddComponent<TruckEngine>();
+            engine.track = track;
+            car = Host.Make.Object("Car", null, new Vector3(50f, 0f, 0f));
+            Host.Make.Box(car, new Vector3(2f, 2f, 4f), "Vehicle");
+            car.AddComponent<Rigidbody>();
+        });
+        bool arrived = false;
+        train.SetActive(true, true, 0f, (t, active) => arrived = active);
+        RunUntil(() => engine.Distance > 100f);
+        car.transform.position = train.transform.position;
+        EngineLoop.Run(5);
+        Assert.Equal(0f, engine.Speed);
+        car.transform.position = new Vector3(50f, 0f, 0f);
+        RunUntil(() => arrived);
+        Assert.InRange(engine.Distance, 700f, 700.2f);
         Assert.Empty(Failures);
     }
 

@@ -172,7 +172,7 @@ public class Car : MonoBehaviour
 		else if (throttle > targetThrottle)
 		{
 			throttle -= Time.deltaTime;
-			throttle = Mathf.Max(throttle, -1f);
+			throttle = Mathf.Max(throttle, 0f);
 			// Brake builds only while throttle is falling and resets as soon as throttle rises.
 			brake += Time.deltaTime;
 		}
@@ -220,9 +220,9 @@ public class Car : MonoBehaviour
 			float angle = steering * steeringAngle;
 			if (Mathf.Abs(angle) > 5f)
 			{
-				float r = 0.5f*trackLength + wheelBase / Mathf.Sin(angle * Mathf.Deg2Rad);
+				float r = 0.5f*trackLength + wheelBase / Mathf.Sin(Mathf.Abs(angle) * Mathf.Deg2Rad);
 				Vector3 o;
-				if (steeringAngle > 0f)
+				if (angle > 0f)
 					o = myTransform.right;
 				else
 					o = -myTransform.right;
