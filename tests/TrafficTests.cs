@@ -318,19 +318,8 @@ public class TrafficTests : IDisposable {
     /// the brake window, never below the 1 % creep, stops exactly there and can be set back.</summary>
     [Fact]
     public void StreetTransport_BrakesToItsWaitingSegment() {
-        StreetTransport truck = null;
-        TruckEngine engine = null;
-        StartScene(() => {
-            GameObject road = new GameObject("Road");
-            Piece<StreetSegment>(road.transform, Vector3.zero, 0f, 400f);
-            Piece<StreetSegment>(road.transform, new Vector3(0f, 0f, 400f), 0f, 100f);
-            StreetPath path = road.AddComponent<StreetPath>();
-            GameObject go = new GameObject("Truck");
-            truck = go.AddComponent<StreetTransport>();
-            truck.waitAtSegment = 1;
-            engine = go.AddComponent<TruckEngine>();
-            engine.track = path;
-        });
+        StreetTransport truck = TruckOnARoad(1);
+        TruckEngine engine = truck.GetComponent<TruckEngine>();
         bool arrived = false;
         truck.SetActive(true, true, 0f, (t, active) => arrived = active);
         float last = float.MaxValue;
@@ -354,18 +343,8 @@ public class TrafficTests : IDisposable {
     /// <summary>A truck without a waiting segment drives its whole street path and waits at its end.</summary>
     [Fact]
     public void StreetTransport_WithoutAWaitingSegment_WaitsAtTheEndOfItsPath() {
-        StreetTransport truck = null;
-        TruckEngine engine = null;
-        StartScene(() => {
-            GameObject road = new GameObject("Road");
-            Piece<StreetSegment>(road.transform, Vector3.zero, 0f, 400f);
-            Piece<StreetSegment>(road.transform, new Vector3(0f, 0f, 400f), 0f, 100f);
-            StreetPath path = road.AddComponent<StreetPath>();
-            GameObject go = new GameObject("Truck");
-            truck = go.AddComponent<StreetTransport>();
-            engine = go.AddComponent<TruckEngine>();
-            engine.track = path;
-        });
+        StreetTransport truck = TruckOnARoad(-1);
+        TruckEngine engine = truck.GetComponent<TruckEngine>();
         bool arrived = false;
         truck.SetActive(true, true, 0f, (t, active) => arrived = active);
         RunUntil(() => arrived);
@@ -446,6 +425,23 @@ public class TrafficTests : IDisposable {
         RunUntil(() => arrived);
         Assert.InRange(engine.Distance, 700f, 700.2f);
         Assert.Empty(Failures);
+    }
+
+    /// <summary>A scene of a street path of two straight pieces, 400 and 100 long, and a truck on it
+    /// that waits at the given segment (-1: none).</summary>
+    static StreetTransport TruckOnARoad(int waitAtSegment) {
+        StreetTransport truck = null;
+        StartScene(() => {
+            GameObject road = new GameObject("Road");
+            Piece<StreetSegment>(road.transform, Vector3.zero, 0f, 400f);
+            Piece<StreetSegment>(road.transform, new Vector3(0f, 0f, 400f), 0f, 100f);
+            StreetPath path = road.AddComponent<StreetPath>();
+            GameObject go = new GameObject("Truck");
+            truck = go.AddComponent<StreetTransport>();
+            truck.waitAtSegment = waitAtSegment;
+            go.AddComponent<TruckEngine>().track = path;
+        });
+        return truck;
     }
 
     static RailMover Axle(Transform waggon, float z) {
