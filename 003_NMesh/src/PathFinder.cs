@@ -111,14 +111,14 @@ public class PathFinder : MonoBehaviour
     /// </summary>
     private void Start()
     {
-        NavigationMesh[] array = (NavigationMesh[])UnityEngine.Object.FindObjectsOfType(typeof(NavigationMesh));
-        for (int i = 0; i < array.Length; i++)
+        NavigationMesh[] navigationMeshes = (NavigationMesh[])UnityEngine.Object.FindObjectsOfType(typeof(NavigationMesh));
+        for (int i = 0; i < navigationMeshes.Length; i++)
         {
-            NavigationMesh navigationMesh = array[i];
-            int num = navigationMesh.Pick(base.transform.position);
-            if (num != -1)
+            NavigationMesh navigationMesh = navigationMeshes[i];
+            int polygonIndex = navigationMesh.Pick(base.transform.position);
+            if (polygonIndex != -1)
             {
-                this.InitNavigationMesh(navigationMesh, num);
+                this.InitNavigationMesh(navigationMesh, polygonIndex);
                 break;
             }
         }
@@ -167,12 +167,12 @@ public class PathFinder : MonoBehaviour
         {
             return;
         }
-        Vector3 vector;
-        int num = this.navigationMesh.PickPolygon(ray, out vector);
-        if (num != -1)
+        Vector3 hitPoint;
+        int polygonIndex = this.navigationMesh.PickPolygon(ray, out hitPoint);
+        if (polygonIndex != -1)
         {
-            this.endNode = this.nodeStorage[num];
-            this.endPosition = vector;
+            this.endNode = this.nodeStorage[polygonIndex];
+            this.endPosition = hitPoint;
             base.StartCoroutine(this.IncompleteFunnelSearch());
         }
     }
@@ -188,20 +188,20 @@ public class PathFinder : MonoBehaviour
         {
             return false;
         }
-        Vector3 position2 = base.transform.position;
+        Vector3 currentPosition = base.transform.position;
         // The stored start is in mesh space, so the position is compared in mesh space too.
-        if (this.navigationMesh.transform.InverseTransformPoint(position2) != this.startPosition
-            && !this.UpdateLocation(ref position2))
+        if (this.navigationMesh.transform.InverseTransformPoint(currentPosition) != this.startPosition
+            && !this.UpdateLocation(ref currentPosition))
         {
             return false;
         }
-        int num = this.navigationMesh.Pick(position);
-        if (num == -1)
+        int polygonIndex = this.navigationMesh.Pick(position);
+        if (polygonIndex == -1)
         {
             return false;
         }
-        this.endNode = this.nodeStorage[num];
-        Polygon polygon = this.navigationMesh.Polygons[num];
+        this.endNode = this.nodeStorage[polygonIndex];
+        Polygon polygon = this.navigationMesh.Polygons[polygonIndex];
         this.endPosition = this.navigationMesh.transform.InverseTransformPoint(position);
         float distanceToPoint = polygon.Plane.GetDistanceToPoint(this.endPosition);
         this.endPosition -= polygon.Plane.normal * distanceToPoint;
@@ -233,19 +233,19 @@ public class PathFinder : MonoBehaviour
         }
         if (this.startNode == null)
         {
-            int num = this.navigationMesh.Pick(positionOnPolygon);
-            if (num != -1)
+            int polygonIndex = this.navigationMesh.Pick(positionOnPolygon);
+            if (polygonIndex != -1)
             {
-                this.startNode = this.nodeStorage[num];
+                this.startNode = this.nodeStorage[polygonIndex];
             }
         }
         if (this.startNode != null)
         {
-            Polygon polygon2 = this.navigationMesh.Polygons[this.startNode.polygon];
-            float distanceToPoint = polygon2.Plane.GetDistanceToPoint(this.startPosition);
+            Polygon polygon = this.navigationMesh.Polygons[this.startNode.polygon];
+            float distanceToPoint = polygon.Plane.GetDistanceToPoint(this.startPosition);
             // Projects onto the plane: for a point 0.3 above the plane the result is the point
             // moved 0.3 along -normal.
-            positionOnPolygon = polygon2.Plane.normal * -distanceToPoint;
+            positionOnPolygon = polygon.Plane.normal * -distanceToPoint;
             positionOnPolygon += this.startPosition;
             positionOnPolygon = this.navigationMesh.transform.TransformPoint(positionOnPolygon);
         }
@@ -434,8 +434,8 @@ public class PathFinder : MonoBehaviour
     /// </summary>
     private float EstimateDistance(Vector3 source, Vector3 target)
     {
-        Vector3 vector = target - source;
-        return Mathf.Abs(vector.x) + Mathf.Abs(vector.y) + Mathf.Abs(vector.z);
+        Vector3 difference = target - source;
+        return Mathf.Abs(difference.x) + Mathf.Abs(difference.y) + Mathf.Abs(difference.z);
     }
 
     /// <summary>
@@ -446,9 +446,9 @@ public class PathFinder : MonoBehaviour
     private bool TestPolygonConnection(PathFinder.Node node, int connection)
     {
         Polygon polygon = this.navigationMesh.Polygons[node.polygon];
-        Polygon node2 = polygon.Connection[connection];
-        PathFinder.Node node3 = this.GetNode(node2);
-        if (node3.listType == PathFinder.ListType.CLOSED)
+        Polygon neighbour = polygon.Connection[connection];
+        PathFinder.Node neighbourNode = this.GetNode(neighbour);
+        if (neighbourNode.listType == PathFinder.ListType.CLOSED)
         {
             return false;
         }
@@ -457,28 +457,28 @@ public class PathFinder : MonoBehaviour
         Vector3 position;
         this.GetNearestPointToEdge(out position, node.position, polygon, polygon.Edges[connection]);
 
-        float num = this.RecalculateCorridor(node, connection);
+        float distance = this.RecalculateCorridor(node, connection);
 
         // if not opened, or the new path is shorter
-        if (node3.listType != PathFinder.ListType.OPEN)
+        if (neighbourNode.listType != PathFinder.ListType.OPEN)
         {
-            node3.parent = node;
-            node3.parentEdge = connection;
-            node3.position = position;
-            node3.distanceFromStart = num;
-            node3.estimatedDistanceToGoal = this.EstimateDistance(node3.position, this.startPosition);
-            node3.UpdateTotal();
-            this.InsertIntoOpenList(node3);
+            neighbourNode.parent = node;
+            neighbourNode.parentEdge = connection;
+            neighbourNode.position = position;
+            neighbourNode.distanceFromStart = distance;
+            neighbourNode.estimatedDistanceToGoal = this.EstimateDistance(neighbourNode.position, this.startPosition);
+            neighbourNode.UpdateTotal();
+            this.InsertIntoOpenList(neighbourNode);
         }
-        else if (num < node3.distanceFromStart)
+        else if (distance < neighbourNode.distanceFromStart)
         {
-            node3.parent = node;
-            node3.parentEdge = connection;
-            node3.position = position;
-            node3.distanceFromStart = num;
-            node3.estimatedDistanceToGoal = this.EstimateDistance(node3.position, this.startPosition);
-            node3.UpdateTotal();
-            this.UpdateOpenList(node3);
+            neighbourNode.parent = node;
+            neighbourNode.parentEdge = connection;
+            neighbourNode.position = position;
+            neighbourNode.distanceFromStart = distance;
+            neighbourNode.estimatedDistanceToGoal = this.EstimateDistance(neighbourNode.position, this.startPosition);
+            neighbourNode.UpdateTotal();
+            this.UpdateOpenList(neighbourNode);
         }
         return true;
     }
@@ -503,13 +503,13 @@ public class PathFinder : MonoBehaviour
         int edgeIndex = connection;
         while (node != null)
         {
-            Polygon node2 = this.navigationMesh.Polygons[node.polygon];
-            this.polygonCorridor.AddSegment(node2, node2.Edges[edgeIndex]);
+            Polygon polygon = this.navigationMesh.Polygons[node.polygon];
+            this.polygonCorridor.AddSegment(polygon, polygon.Edges[edgeIndex]);
             edgeIndex = node.parentEdge;
             node = node.parent;
         }
-        Polygon startNode = this.navigationMesh.Polygons[this.startNode.polygon];
-        Polygon endNode = this.navigationMesh.Polygons[this.endNode.polygon];
-        return this.polygonCorridor.Finish(this.endPosition, this.edgeOffset, startNode, endNode);
+        Polygon startPolygon = this.navigationMesh.Polygons[this.startNode.polygon];
+        Polygon endPolygon = this.navigationMesh.Polygons[this.endNode.polygon];
+        return this.polygonCorridor.Finish(this.endPosition, this.edgeOffset, startPolygon, endPolygon);
     }
 }

@@ -41,26 +41,26 @@ public class PathFollower : MonoBehaviour
         // Once nextNode passes the last point, the follower stops.
         if (this.pathNodes != null && this.nextNode < this.pathNodes.Length)
         {
-            float num = this.speed * Time.deltaTime;
-            Vector3 vector = base.transform.position;
-            Vector3 vector2 = this.pathNodes[this.nextNode].position - vector;
+            float step = this.speed * Time.deltaTime;
+            Vector3 position = base.transform.position;
+            Vector3 direction = this.pathNodes[this.nextNode].position - position;
             // Height is ignored, so steps are horizontal and the height comes from snapping to the
             // polygon below.
-            vector2.y = 0f;
+            direction.y = 0f;
             // A point is reached once it is within one frame's step. At speed 10 and 0.02 s that
             // is 0.2 units.
-            if (vector2.sqrMagnitude <= num * num)
+            if (direction.sqrMagnitude <= step * step)
             {
                 this.nextNode++;
             }
             else
             {
-                vector2.Normalize();
-                vector += vector2.normalized * num;
+                direction.Normalize();
+                position += direction.normalized * step;
                 // Snaps the new position onto the current polygon's plane. If no polygon contains
                 // it, the position is used unchanged.
-                this.pathFinder.UpdateLocation(ref vector);
-                base.transform.position = vector;
+                this.pathFinder.UpdateLocation(ref position);
+                base.transform.position = position;
             }
         }
     }
@@ -72,12 +72,12 @@ public class PathFollower : MonoBehaviour
             return;
         }
         Gizmos.color = Color.cyan;
-        Vector3 vector = this.pathNodes[0].position;
+        Vector3 previous = this.pathNodes[0].position;
         for (int i = 1; i < this.pathNodes.Length; i++)
         {
             Vector3 position = this.pathNodes[i].position;
-            Gizmos.DrawLine(vector, position);
-            vector = position;
+            Gizmos.DrawLine(previous, position);
+            previous = position;
         }
     }
 
