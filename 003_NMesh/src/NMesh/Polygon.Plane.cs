@@ -15,7 +15,7 @@ namespace NMesh
             {
                 center += this.points[i].Position;
             }
-            center /= (float)this.points.Length;
+            center /= this.points.Length;
             Vector3 normal = Vector3.zero;
             for (int j = 0; j < this.points.Length; j++)
             {

@@ -202,18 +202,18 @@ namespace NMesh
         /// </summary>
         public Point[] ClonePoints(int ignore)
         {
-            Point[] array = new Point[this.points.Length - 1];
+            Point[] clone = new Point[this.points.Length - 1];
             int i = 0;
-            int num = 0;
+            int count = 0;
             while (i < this.points.Length)
             {
                 if (i != ignore)
                 {
-                    array[num++] = this.points[i];
+                    clone[count++] = this.points[i];
                 }
                 i++;
             }
-            return array;
+            return clone;
         }
 
         /// <summary>
@@ -221,16 +221,16 @@ namespace NMesh
         /// </summary>
         public Edge[] GetEdges(int index)
         {
-            Edge[] array = new Edge[2];
-            array[0] = this.edges[index];
-            array[1] = ((index >= this.edges.Length - 1) ? this.edges[0] : this.edges[index + 1]);
-            return array;
+            Edge[] result = new Edge[2];
+            result[0] = this.edges[index];
+            result[1] = ((index >= this.edges.Length - 1) ? this.edges[0] : this.edges[index + 1]);
+            return result;
         }
 
         public void DrawPolygonFilled(Color color, Transform transform)
         {
-            Vector3 a = transform.TransformPoint(this.points[0].Position);
-            Vector3 vector = transform.TransformPoint(this.points[1].Position);
+            Vector3 first = transform.TransformPoint(this.points[0].Position);
+            Vector3 previous = transform.TransformPoint(this.points[1].Position);
             // Non-convex polygons are drawn red so they stand out.
             if (!this.IsConvex)
             {
@@ -241,9 +241,9 @@ namespace NMesh
             // Fan triangulation from point 0, which is only correct for convex polygons.
             for (int i = 2; i < this.points.Length; i++)
             {
-                Vector3 vector2 = transform.TransformPoint(this.points[i].Position);
-                PolyTools.PushTriangle(a, vector, vector2);
-                vector = vector2;
+                Vector3 next = transform.TransformPoint(this.points[i].Position);
+                PolyTools.PushTriangle(first, previous, next);
+                previous = next;
             }
             PolyTools.EndTriangles();
         }
@@ -261,10 +261,9 @@ namespace NMesh
         {
             // A point lies inside only if it is on the non-negative side of every edge. Points on
             // an edge count as inside.
-            Edge[] array = this.edges;
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < this.edges.Length; i++)
             {
-                Edge edge = array[i];
+                Edge edge = this.edges[i];
                 float side = edge.GetSide(this, position);
                 if (side < 0f)
                 {
@@ -307,52 +306,51 @@ namespace NMesh
         public void Replace(Edge old, Point split, Edge[] newEdge)
         {
             int side = old.GetSide(this);
-            int p;
+            int otherSide;
             if (side == 0)
             {
-                p = 1;
+                otherSide = 1;
             }
             else
             {
-                p = 0;
+                otherSide = 0;
             }
-            int num = p;
             Point point = old.Points[side];
-            Point[] array = new Point[this.points.Length + 1];
+            Point[] splitPoints = new Point[this.points.Length + 1];
             int i = 0;
-            int num2 = 0;
+            int pointCount = 0;
             while (i < this.points.Length)
             {
-                array[num2++] = this.points[i];
+                splitPoints[pointCount++] = this.points[i];
                 if (point == this.points[i])
                 {
-                    array[num2++] = split;
+                    splitPoints[pointCount++] = split;
                 }
                 i++;
             }
-            Edge[] array2 = new Edge[this.edges.Length + 1];
+            Edge[] splitEdges = new Edge[this.edges.Length + 1];
             int j = 0;
-            int num3 = 0;
+            int edgeCount = 0;
             while (j < this.edges.Length)
             {
                 if (this.edges[j] != old)
                 {
-                    array2[num3++] = this.edges[j];
+                    splitEdges[edgeCount++] = this.edges[j];
                 }
                 else
                 {
-                    array2[num3] = newEdge[side];
-                    array2[num3].SetPolygon(this, point);
-                    num3++;
-                    array2[num3] = newEdge[num];
-                    array2[num3].SetPolygon(this, split);
-                    num3++;
+                    splitEdges[edgeCount] = newEdge[side];
+                    splitEdges[edgeCount].SetPolygon(this, point);
+                    edgeCount++;
+                    splitEdges[edgeCount] = newEdge[otherSide];
+                    splitEdges[edgeCount].SetPolygon(this, split);
+                    edgeCount++;
                 }
                 j++;
             }
             old.RemovePolygon(this);
-            this.points = array;
-            this.edges = array2;
+            this.points = splitPoints;
+            this.edges = splitEdges;
         }
 
         /// <summary>
@@ -360,12 +358,12 @@ namespace NMesh
         /// </summary>
         public void SetCenter(Vector3 position)
         {
-            Vector3 b = position - this.center;
+            Vector3 offset = position - this.center;
             for (int i = 0; i < this.points.Length; i++)
             {
-                Vector3 position2 = this.points[i].Position;
-                position2 += b;
-                this.points[i].SetPosition(position2);
+                Vector3 pointPosition = this.points[i].Position;
+                pointPosition += offset;
+                this.points[i].SetPosition(pointPosition);
             }
             this.CalculateCenterAndPlane(out this.center, out this.plane);
         }
