@@ -10,13 +10,13 @@ namespace GarvoMex {
 
         string currentLocale;
         private string usedCharacters;
-        Dictionary<string, LocaGroup> locaGroup = new Dictionary<string,LocaGroup>();
+        Dictionary<string, LocaGroup> locaGroups = new Dictionary<string,LocaGroup>();
 
         public LocaManager() {
         }
 
         public override bool Load(string filename) {
-            this.locaGroup.Clear();
+            this.locaGroups.Clear();
             this.usedCharacters = null;
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.XmlResolver = null;
@@ -25,7 +25,7 @@ namespace GarvoMex {
         }
 
         public override bool LoadFromText(byte[] xmlBytes) {
-            locaGroup.Clear();
+            locaGroups.Clear();
             this.usedCharacters = null;
             MemoryStream xmlStream = new MemoryStream(xmlBytes);
 
@@ -57,11 +57,11 @@ namespace GarvoMex {
                 if (groupNode.Name.CompareTo("characterset") == 0) {
                     this.usedCharacters = groupNode.InnerText;
                 } else {
-                    LocaGroup entry = new LocaGroup(groupNode.Name);
-                    entry.Load(groupNode);
+                    LocaGroup group = new LocaGroup(groupNode.Name);
+                    group.Load(groupNode);
                     // Two sibling groups with the same element name make Add throw and abort the
                     // load partway.
-                    locaGroup.Add(groupNode.Name, entry);
+                    locaGroups.Add(groupNode.Name, group);
                 }
             }
             return true;
@@ -89,7 +89,7 @@ namespace GarvoMex {
             languageNode.Attributes.Append(xmlDoc.CreateAttribute("id")).InnerText = this.currentLocale;
 
             // add all the groups (< group : name > ...child nodes... < /group >)
-            foreach (KeyValuePair<string, LocaGroup> entry in locaGroup) {
+            foreach (KeyValuePair<string, LocaGroup> entry in locaGroups) {
                 string gName = entry.Key;
                 LocaGroup group = entry.Value;
                 
@@ -148,18 +148,18 @@ namespace GarvoMex {
 
         public override IList<string> GetKeys() {
             List<string> keys = new List<string>();
-            foreach (KeyValuePair<string, LocaGroup> entry in locaGroup) {
+            foreach (KeyValuePair<string, LocaGroup> entry in locaGroups) {
                 LocaGroup g = entry.Value;
                 IList<string> groupKeys = g.GetIDs();
-                foreach(string l in groupKeys) {
-                    keys.Add( entry.Key+"."+l);
+                foreach(string id in groupKeys) {
+                    keys.Add( entry.Key+"."+id);
                 }
             }
             return keys;
         }
         public override IList<string> GetKeys(string group) {
             LocaGroup gr = null;
-            if (locaGroup.TryGetValue(group, out gr)) {
+            if (locaGroups.TryGetValue(group, out gr)) {
                 return gr.GetIDs();
             }
             return null;
@@ -171,12 +171,12 @@ namespace GarvoMex {
             // a key without a dot returns null.
             string[] keys = key.Split(KeySplitter);
             if (keys != null && keys.Length >= 2) {
-                LocaGroup entry = null;
-                if (!locaGroup.TryGetValue(keys[0], out entry)) {
+                LocaGroup group = null;
+                if (!locaGroups.TryGetValue(keys[0], out group)) {
                     return null;
                 }
-                if (entry != null) {
-                    return entry[keys[1]];
+                if (group != null) {
+                    return group[keys[1]];
                 }
             }
             return null;
@@ -188,29 +188,29 @@ namespace GarvoMex {
             // Split always returns at least one element, so keys[0] is safe; an empty group name,
             // as in ".id", is refused.
             if (keys != null && keys[0].Length > 0) {
-                LocaGroup entry = null;
-                if (locaGroup.ContainsKey(keys[0])) {
-                    entry = locaGroup[keys[0]];
+                LocaGroup group = null;
+                if (locaGroups.ContainsKey(keys[0])) {
+                    group = locaGroups[keys[0]];
                 }
-                if (entry != null) {
+                if (group != null) {
                     // "menu" or "menu." with an existing group removes the whole group, whatever
                     // value is passed.
                     if (keys.Length == 1 || keys[1] == null ||  keys[1].Length==0) {
                         // Useless.. , so delete it...
-                        locaGroup.Remove(keys[0]);
+                        locaGroups.Remove(keys[0]);
                         ok = true;
                     } else if (IsElementName(keys[1])) {
                         // An empty or null value removes the id but leaves the group, even if it
                         // becomes empty.
-                        entry.Set(keys[1], value);
+                        group.Set(keys[1], value);
                         ok = true;
                     }
                 } else {
                     // can only create valid entries, so check...
                     if (keys.Length > 1 && IsElementName(keys[0]) && IsElementName(keys[1]) && value != null && value.Length>0) {
-                        entry = new LocaGroup(keys[0]);
-                        entry.Set(keys[1], value);
-                        locaGroup.Add(keys[0], entry);
+                        group = new LocaGroup(keys[0]);
+                        group.Set(keys[1], value);
+                        locaGroups.Add(keys[0], group);
                         ok = true;
                     }
                 }
@@ -230,28 +230,28 @@ namespace GarvoMex {
 
         public void InitNewLocaTable(string locale) {
             currentLocale = locale;
-            locaGroup.Clear();
+            locaGroups.Clear();
             this.usedCharacters = null;
         }
 
         public IList<string> GetLocaGroupNames() {
             List<string> grpNames = new List<string>();
-            foreach (KeyValuePair<string, LocaGroup> entry in locaGroup) {
+            foreach (KeyValuePair<string, LocaGroup> entry in locaGroups) {
                 grpNames.Add(entry.Key);
             }
             return grpNames;
         }
         public IList<string> GetLocaIDs(string groupName) {
-            if (!locaGroup.ContainsKey(groupName)) {
+            if (!locaGroups.ContainsKey(groupName)) {
                 return null;
             }
-            return locaGroup[groupName].GetIDs();
+            return locaGroups[groupName].GetIDs();
         }
 
         public override int NumEntries {
             get {
                 int count = 0;
-                foreach (KeyValuePair<string, LocaGroup> entry in locaGroup) {
+                foreach (KeyValuePair<string, LocaGroup> entry in locaGroups) {
                     count += entry.Value.NumEntries;
                 }
                 return count;
@@ -261,7 +261,7 @@ namespace GarvoMex {
         // used to collect and sort for each (snap) export
         private string CollectUniqueCharacters() {
             StringBuilder sb = new StringBuilder();
-            foreach (KeyValuePair<string, LocaGroup> entry in locaGroup) {
+            foreach (KeyValuePair<string, LocaGroup> entry in locaGroups) {
                 entry.Value.CollectUniqueCharacters(sb);
             }
 
