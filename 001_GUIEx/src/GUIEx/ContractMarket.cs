@@ -89,7 +89,7 @@ public class ContractMarket : BaseWindow
 		table.Draw ( ClientRect.x, ClientRect.y );
 		// Accept is clickable only while at least one contract is ticked and no exclusive HUD
 		// element is open. GUI.enabled is reset afterwards so later controls are not greyed out.
-		GUI.enabled = GUI.enabled = ! HUDHelper.Exclusive && numAccepted > 0;
+		GUI.enabled = ! HUDHelper.Exclusive && numAccepted > 0;
 		Rect ra = new Rect ( 0, 0, sizeAccept.x, sizeAccept.y );
 		ToolFunctions.SetAnchor ( ref ra, TextAnchor.LowerCenter, ClientRect );
 		if ( GUI.Button ( ra, contentAccept ) )
@@ -132,7 +132,7 @@ public class ContractMarket : BaseWindow
 
 	protected override bool UpdateContent ( ref Rect windowRect )
 	{
-		float maxHeight = 0.4f * Screen.height;
+		float minHeight = 0.4f * Screen.height;
 		float maxTableHeight = 0.7f * Screen.height;
 		bool changed = false;
 
@@ -140,7 +140,7 @@ public class ContractMarket : BaseWindow
 		// height is then added below it.
 		if ( ! contentValid )
 		{
-			table.Init ( contracts, tableHeader, maxHeight, maxTableHeight, null, columnsAlign );
+			table.Init ( contracts, tableHeader, minHeight, maxTableHeight, null, columnsAlign );
 			table.SetSorting ( 1 );
 			windowRect.width = table.Size.x;
 			windowRect.height = table.Size.y;
@@ -158,9 +158,9 @@ public class ContractMarket : BaseWindow
 		}
 		if ( contentFreespace == null )
 		{
-			int w, h;
-			gameInterface.GetContainerSpace ( out w, out h );
-			contentFreespace = new GUIContent ( LocaMgr.Format ( "Text.FreeSpace", w, h ) );
+			int numContainer, totalSlots;
+			gameInterface.GetContainerSpace ( out numContainer, out totalSlots );
+			contentFreespace = new GUIContent ( LocaMgr.Format ( "Text.FreeSpace", numContainer, totalSlots ) );
 			sizeFreespace = GUI.skin.label.CalcSize ( contentFreespace );
 		}
 
@@ -175,7 +175,7 @@ public class ContractMarket : BaseWindow
 		}
 		if ( invalidateTableLayout )
 		{
-			table.InvalidateLayout ( maxHeight );
+			table.InvalidateLayout ( minHeight );
 			// Restores the scroll position saved in SelectionChange after the relayout.
 			table.ScrollPosition = scrollPositionBackup;
 			invalidateTableLayout = false;
