@@ -77,13 +77,13 @@ public class ContractsOverview : BaseWindow
 
 	protected override bool UpdateContent ( ref Rect windowRect )
 	{
-		float maxHeight = 0.4f * Screen.height;
+		float minHeight = 0.4f * Screen.height;
 		float maxTableHeight = 0.7f * Screen.height;
 		bool changed = false;
 
 		if ( ! contentValid )
 		{
-			table.Init ( contracts, tableHeader, maxHeight, maxTableHeight, null, columnsAlign );
+			table.Init ( contracts, tableHeader, minHeight, maxTableHeight, null, columnsAlign );
 			// Initial sort is by column 1, the client column, since this table has no accept
 			// column at index 0.
 			table.SetSorting ( 1 );
@@ -105,7 +105,7 @@ public class ContractsOverview : BaseWindow
 		}
 		if ( invalidateTableLayout )
 		{
-			table.InvalidateLayout ( maxHeight );
+			table.InvalidateLayout ( minHeight );
 			table.ScrollPosition = scrollPositionBackup;
 			invalidateTableLayout = false;
 		}
