@@ -333,11 +333,11 @@ public class MainUI : MonoBehaviour, IHUDElement
             // The size is measured again only when the text changes.
             if(GUI.tooltip != lastTooltip)
             {
-                GUIContent guicontent = new GUIContent(GUI.tooltip);
-                Vector2 vector = MainUI.styleTooltip.CalcSize(guicontent);
+                GUIContent content = new GUIContent(GUI.tooltip);
+                Vector2 size = MainUI.styleTooltip.CalcSize(content);
 
-                MainUI.rectToolTip.width = vector.x;
-                MainUI.rectToolTip.height = vector.y;
+                MainUI.rectToolTip.width = size.x;
+                MainUI.rectToolTip.height = size.y;
 
                 MainUI.lastTooltip = GUI.tooltip;
             }
