@@ -10,7 +10,7 @@ namespace Notifications
     {
         #region Delegates
 
-        public delegate void NotificationCallback(Base notificiation);
+        public delegate void NotificationCallback(Base notification);
 
         #endregion Delegates
 
@@ -117,8 +117,7 @@ namespace Notifications
                 // Built once and cached, so the icon assigned to it during layout stays with it.
                 if(null == this.guiContent)
                 {
-                    string message = this.GetMessage();
-                    this.guiContent = new GUIContent(message);
+                    this.guiContent = new GUIContent(this.GetMessage());
                 }
 
                 return this.guiContent;
