@@ -4,9 +4,9 @@ namespace Notifications
     {
         #region Public Methods
 
-        public static void Create(string message)
+        public static void Create(string locaId)
         {
-            Notifier.Instance.Add(new Tutor(message));
+            Notifier.Instance.Add(new Tutor(locaId));
         }
 
         #endregion Public Methods
