@@ -250,8 +250,7 @@ namespace GUIEx
 
 		public override Vector2 CalcSize()
 		{
-			var result = CalcSizeWithFocus();
-			return result;
+			return CalcSizeWithFocus();
 		}
 
 		protected override void UpdateContent()
