@@ -192,7 +192,7 @@ namespace GUIEx
 			
 			// The window content is 65% of screen width: at 1920 pixels that is 1248, and the
 			// description gets what the thumbnail leaves.
-			float resolution = 0.65f * UnityEngine.Screen.width;
+			float contentWidth = 0.65f * UnityEngine.Screen.width;
 			
 			if (null == this.thumbNail)
 			{
@@ -209,7 +209,7 @@ namespace GUIEx
 				
 				this.rectDescription.x = this.thumbNail.rect.xMax;
 				this.rectDescription.y = this.thumbNail.rect.y;
-				this.rectDescription.width = resolution - this.thumbNail.rect.width;
+				this.rectDescription.width = contentWidth - this.thumbNail.rect.width;
 				this.rectDescription.height = this.thumbNail.rect.height;
 				
 				this.description.rect.x = 0;
