@@ -45,12 +45,12 @@ namespace GUIEx
 			public float height;
 			public bool selected;
 
-			public Row(ITableEntry entry, int numColums, int index)
+			public Row(ITableEntry entry, int numColumns, int index)
 			{
 				this.name = string.Format("row_{0}", index);
 				this.entry = entry;
 
-				cells = new Cell[numColums];
+				cells = new Cell[numColumns];
 
 				for (int i = 0; i < cells.Length; i++)
 					cells[i] = new Cell();
