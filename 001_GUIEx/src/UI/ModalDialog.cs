@@ -74,7 +74,7 @@ namespace UI
 		//! Shows the standard 'Are you sure' message box
 		public static void ShowDefault(OnDialogResult callback, int userData)
 		{
-			Show(LocaMgr.GetLocaText("Menu.Sure"), 2, callback, userData);
+			Show(LocaMgr.GetLocaText("Menu.Sure"), (int)ButtonState.YesNo, callback, userData);
 		}
 
 		//! Returns the control instance
