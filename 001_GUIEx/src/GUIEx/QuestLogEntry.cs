@@ -125,12 +125,12 @@ namespace GUIEx
 				rectTimer.y = rect.y + 0.5f * (rect.height - rectTimer.height);
 
 				// Restores the colour so the countdown tint does not leak into later controls.
-				Color tmp = GUI.color;
+				Color oldColor = GUI.color;
 				GUI.color = task.CountdownColor;
 
 				GUI.Label(rectTimer, contentTimer);
 
-				GUI.color = tmp;
+				GUI.color = oldColor;
 			}
 
 			if (task.IsComplete)
