@@ -97,9 +97,9 @@ public class HookUI : VehicleUI
 		targetMarkerPos.x *= 1f/8f * targetContainerNameRect.width;
 		targetMarkerPos.y *= 1f/8f * targetContainerNameRect.height;
 		
-		Vector2 targetRatio = new Vector2(0.5f * targetContainerNameRect.width, 0.5f * targetContainerNameRect.height);
-		targetMarkerPos.x = Mathf.Clamp(targetMarkerPos.x, -targetRatio.x, targetRatio.x);
-		targetMarkerPos.y = Mathf.Clamp(targetMarkerPos.y, -targetRatio.y, targetRatio.y);
+		Vector2 targetHalfSize = new Vector2(0.5f * targetContainerNameRect.width, 0.5f * targetContainerNameRect.height);
+		targetMarkerPos.x = Mathf.Clamp(targetMarkerPos.x, -targetHalfSize.x, targetHalfSize.x);
+		targetMarkerPos.y = Mathf.Clamp(targetMarkerPos.y, -targetHalfSize.y, targetHalfSize.y);
 		
 		Vector2 scaler = Vector2.one;
 		// Vertical offset scales the marker by 5% per unit: y = -10 gives 0.5. The scale is
