@@ -680,13 +680,13 @@ public class Main : MonoBehaviour, IGameInterface
 	void UpdateCurrentDate()
 	{
 		// The date is startDate plus currentDay days, so day 1 falls one day after the start.
-		System.DateTime currrent = startDate.AddDays(currentDay);
-		currentDate = LocaMgr.GetShortDate(currrent);
+		System.DateTime current = startDate.AddDays(currentDay);
+		currentDate = LocaMgr.GetShortDate(current);
 
 		// create new task_base_id
-		taskBaseId = (uint)(100 * currrent.Day);
-		taskBaseId += (uint)(10000 * currrent.Month);
-		taskBaseId += (uint)(1000000 * currrent.Year);
+		taskBaseId = (uint)(100 * current.Day);
+		taskBaseId += (uint)(10000 * current.Month);
+		taskBaseId += (uint)(1000000 * current.Year);
 	}
 	void UpdateCurrentCash()
 	{
