@@ -111,10 +111,10 @@ public class ContractGenerator : AbstractContractGenerator {
         // together.
         departure[0].container = arrival[0].container;
 
-        Logic.Contract cc = new Logic.Contract(company, id, arrival, departure, customContract.preciousCargo);
-        cc.IsCustomContract = true;
-        cc.EvaluatePayment(currentDay);
-        return cc;
+        Logic.Contract contract = new Logic.Contract(company, id, arrival, departure, customContract.preciousCargo);
+        contract.IsCustomContract = true;
+        contract.EvaluatePayment(currentDay);
+        return contract;
     }
 
 
@@ -158,13 +158,13 @@ public class ContractGenerator : AbstractContractGenerator {
         uint arrivalsDay = arrivalStart;
         int contractIndex = 0;
 
-        List<Logic.Arrival> arrival = new List<Logic.Arrival>();
+        List<Logic.Arrival> arrivals = new List<Logic.Arrival>();
         while (numLeft > 0) {
             int n = UnityEngine.Random.Range(0, numLeft + 1);
-            if (n == 0 && arrival.Count == 0) {
+            if (n == 0 && arrivals.Count == 0) {
                 n++;
             }
-            if (arrival.Count == maxArrivals - 1) {
+            if (arrivals.Count == maxArrivals - 1) {
                 n = numLeft;
             }
             if (n > 0) {
@@ -181,20 +181,20 @@ public class ContractGenerator : AbstractContractGenerator {
                     if (UnityEngine.Random.value < this.contractSettings.timedDelivery) {
                         timer = this.CalculateTimer(storageType, n);
                     }
-                    Logic.Arrival choose = new Logic.Arrival(taskId, arrivalsDay, storageType, timer);
-                    choose.container = this.CreateContainer(taskId, ref contractIndex, n, container, company);
-                    arrival.Add(choose);
-                    storageSchedule.AddTemp(choose);
+                    Logic.Arrival arrival = new Logic.Arrival(taskId, arrivalsDay, storageType, timer);
+                    arrival.container = this.CreateContainer(taskId, ref contractIndex, n, container, company);
+                    arrivals.Add(arrival);
+                    storageSchedule.AddTemp(arrival);
                 }
             }
             numLeft -= n;
             // The day only advances once an arrival exists or existing storage is reused, so empty
             // leading rounds stay on the same day.
-            if (arrival.Count > 0  ||  useExistingQueues  ||  useExistingStorages) {
+            if (arrivals.Count > 0  ||  useExistingQueues  ||  useExistingStorages) {
                 arrivalsDay += (uint)(1 + UnityEngine.Random.Range(0, contractSettings.arrivalInterval));
             }
         }
-        return arrival.ToArray();
+        return arrivals.ToArray();
     }
 
 
