@@ -184,10 +184,10 @@ public class MainMenu : MonoBehaviour
 		
 		GetOptionValues();
 
-		MenuVehicleManager vehicle = GetComponent<MenuVehicleManager>();
-		if (null != vehicle)
+		MenuVehicleManager vehicleManager = GetComponent<MenuVehicleManager>();
+		if (null != vehicleManager)
 		{
-			vehicle.SetVolume(volumeValues[1]);
+			vehicleManager.SetVolume(volumeValues[1]);
 		}
 
 		////////////
@@ -711,10 +711,10 @@ public class MainMenu : MonoBehaviour
 			PlayerPrefs.SetFloat(keyVolumeSpeech,	volumeValues[0]);
 			PlayerPrefs.SetFloat(keyVolumeFX,		volumeValues[1]);
 
-			MenuVehicleManager vehicle = GetComponent<MenuVehicleManager>();
-			if (null != vehicle)
+			MenuVehicleManager vehicleManager = GetComponent<MenuVehicleManager>();
+			if (null != vehicleManager)
 			{
-				vehicle.SetVolume(volumeValues[1]);
+				vehicleManager.SetVolume(volumeValues[1]);
 			}
 
 			PlayerPrefs.SetFloat(keyVolumeMusic,	volumeValues[2]);
@@ -805,8 +805,8 @@ public class MainMenu : MonoBehaviour
 		}
 
 		// Strip "\r" so CRLF files split into the same lines as LF files.
-		string[] ary = locaAsset.text.Replace("\r",string.Empty).Split('\n');
-		foreach (string line in ary)
+		string[] lines = locaAsset.text.Replace("\r",string.Empty).Split('\n');
+		foreach (string line in lines)
 		{
 			if (line.Length < 1)
 			{
