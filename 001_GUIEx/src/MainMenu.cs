@@ -828,8 +828,7 @@ public class MainMenu : MonoBehaviour
 		screenshots = new List<Texture2D>();
 		for (int i = 0; i < SaveGameManager.Instance.NumSaveGames; ++i)
 		{
-			Texture2D tex = SaveGameManager.Instance.GetSaveGameScreenshot(i);
-			screenshots.Add(tex);
+			screenshots.Add(SaveGameManager.Instance.GetSaveGameScreenshot(i));
 		}
 	}
 
