@@ -24,7 +24,7 @@ public class DataTracker : MonoBehaviour
 		texture = new Texture2D(numSamples, resolution, TextureFormat.RGBA32, false);
 		texture.hideFlags = HideFlags.HideAndDontSave;
 		
-		rcpResolution = yScale / (float)resolution;
+		rcpResolution = yScale / resolution;
 		
 		sampleIndex = 0;
 	}
