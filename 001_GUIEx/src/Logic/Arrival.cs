@@ -37,11 +37,11 @@ namespace Logic
 		public override void ActivateTransporter()
 		{
 			// prepare the transporters for arrival with staggered timers
-			float timer = 0f;
+			float delay = 0f;
 			for (int i = 0; i < queueHolder.Count; ++i)
 			{
-				queueHolder[i].PrepareForArrival(timer);
-				timer += 3f;
+				queueHolder[i].PrepareForArrival(delay);
+				delay += 3f;
 			}
 			ActiveToday = true;
 			BeginCountdown();
@@ -53,15 +53,15 @@ namespace Logic
 				return;
 
 			// disable transporters if they got their job done
-			float timer = 3f;
+			float delay = 3f;
 			for (int i = queueHolder.Count - 1; i >= 0; --i)
 			{
 				// IsQueueEmpty: This works, because the container specified in a task is never included in an AvailableBox etc.
 				//   As soon as the container arrives, the query returns true
 				if (queueHolder[i].IsQueueEmpty(container))
 				{
-					queueHolder[i].DisableTransports(timer, true, false);
-					timer += 3f;
+					queueHolder[i].DisableTransports(delay, true, false);
+					delay += 3f;
 					queueHolder.RemoveAt(i);
 				}
 			}
@@ -87,20 +87,20 @@ namespace Logic
         {
 			// This counts containers still waiting in some holder's queue. With 5 containers and 2
 			// still queued, the progress is 3.
-			int other = 0;
+			int stillQueued = 0;
 			for (int i = 0; i < container.Length; ++i)
 			{
 				for (int j = 0; j < queueHolder.Count; ++j)
 				{
 					if (queueHolder[j].Contains(container[i]))
 					{
-						++other;
+						++stillQueued;
 						break;
 					}
 				}
 			}
 
-			return container.Length - other;
+			return container.Length - stillQueued;
 		}
 
 		// debug skip
