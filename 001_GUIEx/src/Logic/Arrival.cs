@@ -53,7 +53,7 @@ namespace Logic
 				return;
 
 			// disable transporters if they got their job done
-			float delay = 3f;
+			float delay = TASK_COMPLETE_DELAY;
 			for (int i = queueHolder.Count - 1; i >= 0; --i)
 			{
 				// IsQueueEmpty: This works, because the container specified in a task is never included in an AvailableBox etc.

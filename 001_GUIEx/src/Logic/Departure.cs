@@ -50,7 +50,7 @@ namespace Logic
         {
             if (!IsComplete)
             {
-                float delay = 3f;
+                float delay = TASK_COMPLETE_DELAY;
 
 				for( int i = queueHolder.Count - 1; i >= 0; i-- )
                 {
