@@ -126,12 +126,12 @@ namespace Logic
 		{
 			for( int i = 0; i < container.Length; i++ )
 			{
-				bool removed = false;
-				for( int k = 0; k < queueHolder.Count && !removed; k++ )
+				bool positionSet = false;
+				for( int k = 0; k < queueHolder.Count && !positionSet; k++ )
 				{
 					if( container[i].Dbg_SetStackHolder( queueHolder[k] ) )
 					{
-						removed = true;
+						positionSet = true;
 						break;
 					}
 				}
