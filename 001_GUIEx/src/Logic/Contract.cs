@@ -578,8 +578,8 @@ namespace Logic
 		{
 			if( firstArrival <= currentDay && lastDeparture >= currentDay )
 			{
-				// Despite its name, this stays true only if every task due today is complete.
-				bool pendingTasks = true;
+				// This stays true only if every task due today is complete.
+				bool allTasksComplete = true;
 				
 				for( int i = 0; i < arrival.Length; i++ )
 				{
@@ -589,7 +589,7 @@ namespace Logic
 						
 						if( arrival[i].IsComplete == false )
 						{
-							pendingTasks = false;
+							allTasksComplete = false;
 						}
 						else
 						{
@@ -606,7 +606,7 @@ namespace Logic
 						
 						if( departure[i].IsComplete == false )
 						{
-							pendingTasks = false;
+							allTasksComplete = false;
 						}
 						else
 						{
@@ -619,7 +619,7 @@ namespace Logic
 				// due that day.
 				if( currentDay == lastDeparture )
 				{
-					if( pendingTasks )
+					if( allTasksComplete )
 					{
 						Result = ContractResult.Success;
 					}
