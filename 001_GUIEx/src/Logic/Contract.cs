@@ -548,8 +548,8 @@ namespace Logic
                     {
                         // The uint difference wraps, and the int cast turns it into -1 for
                         // yesterday.
-                        int day = (int)(arrival[i].day - currentDay);
-                        if (day == -1)
+                        int dayOffset = (int)(arrival[i].day - currentDay);
+                        if (dayOffset == -1)
                         {
                             arrival[i].Skip(storageList);
                         }                        
