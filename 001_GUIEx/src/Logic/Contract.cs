@@ -116,7 +116,7 @@ namespace Logic
             IList<Storage> storageList
         )
 		{
-			company 	= companies[(int)data.company];
+			company 	= companies[data.company];
 			id			= data.id;
 			Difficulty  = data.difficulty;
 			Result 		= (ContractResult)data.result;
