@@ -932,7 +932,7 @@ namespace Logic
 	/// </summary>
 	public class ContractCheckResult
 	{
-		private int subTaskIndex;
+		private int invalidSubTasks;
 		private int missingStorageTypes;
 		private int missingCapacity;
 		
@@ -948,14 +948,14 @@ namespace Logic
 		
 		public void SetMissingStorageType( int index, Storage.Type type )
 		{
-			subTaskIndex 		|= 1 << (index & 0x1f);
+			invalidSubTasks 		|= 1 << (index & 0x1f);
 			missingStorageTypes |= 1 << ((int)type & 0x1f);
 			IsEmpty = false;
 		}
 
 		public void SetMissingCapacity( int index, Storage.Type type )
 		{
-			subTaskIndex	|= 1 << (index & 0x1f);
+			invalidSubTasks	|= 1 << (index & 0x1f);
 			missingCapacity	|= 1 << ((int)type & 0x1f);
 			IsEmpty = false;
 		}
@@ -964,7 +964,7 @@ namespace Logic
 		{
 			IsEmpty = true;
 			
-			subTaskIndex = 0;
+			invalidSubTasks = 0;
 			missingStorageTypes = 0; 
 			missingCapacity = 0;
 		}
@@ -977,7 +977,7 @@ namespace Logic
 		{
 			int flag = 1 << index;
 			
-			return( (subTaskIndex & flag) == flag );
+			return( (invalidSubTasks & flag) == flag );
 		}
 
 		public override string ToString()
