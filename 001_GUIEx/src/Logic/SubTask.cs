@@ -371,10 +371,10 @@ namespace Logic
         {
             // Remaining seconds are rounded before splitting, e.g. timer 90 and 14.6 elapsed give
             // 75 seconds, shown as 1:15.
-            int costSeconds = UnityEngine.Mathf.RoundToInt(timer - activeTime);
-            int costMin = costSeconds / 60;
-            int costSec = costSeconds - 60 * costMin;
-            szCountdown = string.Format("{0:0}:{1:00}", costMin, costSec);
+            int remainingSeconds = UnityEngine.Mathf.RoundToInt(timer - activeTime);
+            int minutes = remainingSeconds / 60;
+            int seconds = remainingSeconds - 60 * minutes;
+            szCountdown = string.Format("{0:0}:{1:00}", minutes, seconds);
         }
 
         public string Countdown
