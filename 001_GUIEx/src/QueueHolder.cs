@@ -42,13 +42,13 @@ public class QueueHolder : StackHolder {
         if (this.taskType != null  &&  this.taskType != taskType) {
             return false;
         }
-        int numFree = Count;
+        int numTaken = Count;
         for (int i=0; i<incoming.Count; ++i) {
             if (!Contains(incoming[i])) {
-                ++numFree;
+                ++numTaken;
             }
         }
-        if (numFree >= Capacity) {
+        if (numTaken >= Capacity) {
             // no space
             return false;
         }
@@ -245,8 +245,8 @@ public class QueueHolder : StackHolder {
             if ( ! incoming.Contains(list[i])) {
                 continue;
             }
-            int j, x, y;
-            if (Find(list[i], out j, out x, out y)) {
+            int x, y, z;
+            if (Find(list[i], out x, out y, out z)) {
                 return false;
             }
         }
