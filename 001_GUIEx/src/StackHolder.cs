@@ -519,10 +519,10 @@ public class StackHolder : MonoBehaviour, IPurchaseable
                             int y = GetFreeHeightAt(x, z);
                             if (y != -1)
                             {
-                                Vector3 localPosition2 = GetLocalPosition(x, y, z);
+                                Vector3 slotLocalPosition = GetLocalPosition(x, y, z);
                                 // For a custom slot GetLocalPosition is zero, so offset is that
                                 // slot transform's world origin; a slot without one is on the grid.
-                                offset = customTransform[x, y, z] != null ? customTransform[x, y, z].TransformPoint(localPosition2) : myTransform.TransformPoint(localPosition2);
+                                offset = customTransform[x, y, z] != null ? customTransform[x, y, z].TransformPoint(slotLocalPosition) : myTransform.TransformPoint(slotLocalPosition);
                                 name = string.Format("{0}: [{1},{2},{3}]", ParentStorage.description.Name, x, y, z);
 
                                 return true;
