@@ -150,7 +150,7 @@ namespace Logic
         /// of capacity 4 and 6 containers give a slot of 4 in queue 0, then a slot of 2 in queue 1,
         /// and it returns true.
         /// </summary>
-        private bool Add(SubTask task, bool tempValue)
+        private bool Add(SubTask task, bool temporary)
         {
             // The indexer throws if no storage of this type exists in the scene; CheckTask guards
             // this with TryGetValue, this path does not.
@@ -168,7 +168,7 @@ namespace Logic
                     Content content = null;
 
                     Dictionary<uint, Content> target;
-                    if (!tempValue) target = queues[k].content;
+                    if (!temporary) target = queues[k].content;
                     else target = queues[k].tempContent;
 
                     if (target.TryGetValue(task.day, out content))
@@ -201,7 +201,7 @@ namespace Logic
                     content.amount = available;
                     required -= available;
 
-                    if (!tempValue)
+                    if (!temporary)
                     {
                         queues[freeIndex].content.Add(task.day, content);
                     }
