@@ -116,7 +116,7 @@ namespace Logic
             IList<Storage> storageList
         )
 		{
-			company 	= companies[(int)data.company];
+			company 	= companies[data.company];
 			id			= data.id;
 			Difficulty  = data.difficulty;
 			Result 		= (ContractResult)data.result;
@@ -548,8 +548,8 @@ namespace Logic
                     {
                         // The uint difference wraps, and the int cast turns it into -1 for
                         // yesterday.
-                        int day = (int)(arrival[i].day - currentDay);
-                        if (day == -1)
+                        int dayOffset = (int)(arrival[i].day - currentDay);
+                        if (dayOffset == -1)
                         {
                             arrival[i].Skip(storageList);
                         }                        
@@ -578,8 +578,8 @@ namespace Logic
 		{
 			if( firstArrival <= currentDay && lastDeparture >= currentDay )
 			{
-				// Despite its name, this stays true only if every task due today is complete.
-				bool pendingTasks = true;
+				// This stays true only if every task due today is complete.
+				bool allTasksComplete = true;
 				
 				for( int i = 0; i < arrival.Length; i++ )
 				{
@@ -589,7 +589,7 @@ namespace Logic
 						
 						if( arrival[i].IsComplete == false )
 						{
-							pendingTasks = false;
+							allTasksComplete = false;
 						}
 						else
 						{
@@ -606,7 +606,7 @@ namespace Logic
 						
 						if( departure[i].IsComplete == false )
 						{
-							pendingTasks = false;
+							allTasksComplete = false;
 						}
 						else
 						{
@@ -619,7 +619,7 @@ namespace Logic
 				// due that day.
 				if( currentDay == lastDeparture )
 				{
-					if( pendingTasks )
+					if( allTasksComplete )
 					{
 						Result = ContractResult.Success;
 					}
@@ -932,7 +932,7 @@ namespace Logic
 	/// </summary>
 	public class ContractCheckResult
 	{
-		private int subTaskIndex;
+		private int invalidSubTasks;
 		private int missingStorageTypes;
 		private int missingCapacity;
 		
@@ -948,14 +948,14 @@ namespace Logic
 		
 		public void SetMissingStorageType( int index, Storage.Type type )
 		{
-			subTaskIndex 		|= 1 << (index & 0x1f);
+			invalidSubTasks 		|= 1 << (index & 0x1f);
 			missingStorageTypes |= 1 << ((int)type & 0x1f);
 			IsEmpty = false;
 		}
 
 		public void SetMissingCapacity( int index, Storage.Type type )
 		{
-			subTaskIndex	|= 1 << (index & 0x1f);
+			invalidSubTasks	|= 1 << (index & 0x1f);
 			missingCapacity	|= 1 << ((int)type & 0x1f);
 			IsEmpty = false;
 		}
@@ -964,7 +964,7 @@ namespace Logic
 		{
 			IsEmpty = true;
 			
-			subTaskIndex = 0;
+			invalidSubTasks = 0;
 			missingStorageTypes = 0; 
 			missingCapacity = 0;
 		}
@@ -977,7 +977,7 @@ namespace Logic
 		{
 			int flag = 1 << index;
 			
-			return( (subTaskIndex & flag) == flag );
+			return( (invalidSubTasks & flag) == flag );
 		}
 
 		public override string ToString()

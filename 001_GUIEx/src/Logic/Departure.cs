@@ -50,7 +50,7 @@ namespace Logic
         {
             if (!IsComplete)
             {
-                float delay = 3f;
+                float delay = TASK_COMPLETE_DELAY;
 
 				for( int i = queueHolder.Count - 1; i >= 0; i-- )
                 {
@@ -126,12 +126,12 @@ namespace Logic
 		{
 			for( int i = 0; i < container.Length; i++ )
 			{
-				bool removed = false;
-				for( int k = 0; k < queueHolder.Count && !removed; k++ )
+				bool positionSet = false;
+				for( int k = 0; k < queueHolder.Count && !positionSet; k++ )
 				{
 					if( container[i].Dbg_SetStackHolder( queueHolder[k] ) )
 					{
-						removed = true;
+						positionSet = true;
 						break;
 					}
 				}
