@@ -716,7 +716,7 @@ public abstract class VehicleControl : MonoBehaviour, GUIEx.IRolloutElement, IVi
 		Vector3 hitPoint = Vector3.zero;
 		
 		// Scan if all of our contacts are wheels, if so, no collision check.
-		bool isWheelCollisonOnly = true;
+		bool isWheelCollisionOnly = true;
 		// thisCollider is our side of each contact. The impact counts unless every one of our
 		// contacts is a WheelCollider.
 		for(int i=0;i<collision.contacts.Length;i++)
@@ -726,13 +726,13 @@ public abstract class VehicleControl : MonoBehaviour, GUIEx.IRolloutElement, IVi
 			System.Type thisType = collision.contacts[i].thisCollider.GetType();
 			if(!thisType.Equals (wheelColliderType))
 			{
-				isWheelCollisonOnly = false;
+				isWheelCollisionOnly = false;
 			}
 		}
 		
 		// A collision with zero contacts also returns here, so the averaging below never divides
 		// by zero.
-		if(isWheelCollisonOnly)
+		if(isWheelCollisionOnly)
 		{
 			return;
 		}
