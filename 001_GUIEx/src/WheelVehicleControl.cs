@@ -423,17 +423,17 @@ public abstract class WheelVehicleControl : VehicleControl
 		}
 		
 		// Iterate all wheels and count grounded (on ground layer) ones.
-		int wheelsOnStreet = 0;
+		int wheelsOnGround = 0;
 		for(int i=0;i<wheels.Length;i++)
 		{
 			if(wheels[i].IsOnGround(groundLayer))
 			{
-				wheelsOnStreet++;
+				wheelsOnGround++;
 			}
 		}
 		
 		// If on average more than half of the wheels are off the street notify the player.
-		if(wheelsOnStreet>wheels.Length/2)
+		if(wheelsOnGround>wheels.Length/2)
 		{
 			isOnStreet = false;
 		}
