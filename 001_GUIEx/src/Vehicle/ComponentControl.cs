@@ -76,11 +76,11 @@ namespace Vehicle
 			}
 
 			// Valid only after Initialize has set axis and with a connectedBody present.
-			Vector3 worldVelocity = joint.transform.InverseTransformDirection(joint.connectedBody.velocity);
-			worldVelocity = jointRotation * worldVelocity;
+			Vector3 localVelocity = joint.transform.InverseTransformDirection(joint.connectedBody.velocity);
+			localVelocity = jointRotation * localVelocity;
 
 			Vector3 targetVelocity = isLinear ? joint.targetVelocity : joint.targetAngularVelocity;
-			return string.Format("{0}: JV={1:f3} RV={2:f3} C={3:f3} LV={4:f3} TV={5:f3}", joint.name, jointValue, relativeValue, change, worldVelocity[axis], targetVelocity[axis]);
+			return string.Format("{0}: JV={1:f3} RV={2:f3} C={3:f3} LV={4:f3} TV={5:f3}", joint.name, jointValue, relativeValue, change, localVelocity[axis], targetVelocity[axis]);
 		}
 		//
 		// Called on Update
