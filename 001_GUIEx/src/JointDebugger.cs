@@ -117,7 +117,7 @@ public class JointDebugger : MonoBehaviour {
 		return Quaternion.Inverse(dR);
 	}
 	
-	static Vector3 UpdateJointMotor(ConfigurableJoint j, bool linear, Quaternion jr, Quaternion ir)
+	static Vector3 GetJointValue(ConfigurableJoint j, bool linear, Quaternion jr, Quaternion ir)
 	{
 		Vector3 jointValue = Vector3.zero;
 		Transform jT = j.transform;
@@ -151,7 +151,7 @@ public class JointDebugger : MonoBehaviour {
 		if (!showGUI || axis < 0)
 			return;
 		
-		jointValue = UpdateJointMotor(joint, isLinear, jointRotation, initRotation);
+		jointValue = GetJointValue(joint, isLinear, jointRotation, initRotation);
 
 		// 0 at the low limit, 1 at the high one; limits -30 and 30 with a value of 15 give 0.75.
 		float localRange = jointValue[axis] - limit[0];
