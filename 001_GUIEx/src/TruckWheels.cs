@@ -25,16 +25,16 @@ public class TruckWheels : MonoBehaviour
 		
 		// Only motion along forward turns the wheels. Sideways drift is ignored, and reversing
 		// gives a negative angle.
-		float agree = Vector3.Dot(myTransform.forward, positionDelta);
+		float forwardDistance = Vector3.Dot(myTransform.forward, positionDelta);
 		// Position is kept when skipping, so tiny moves add up until they count.
-		if (Mathf.Abs(agree) < float.Epsilon)
+		if (Mathf.Abs(forwardDistance) < float.Epsilon)
 			return;
 		
 		// Degrees = 360 * distance / circumference; radius 1 and 3.14 units forward gives about
 		// 180.
-		float anglePerWheelRotation = 360.0f * agree / wheelCircum;
+		float wheelAngle = 360.0f * forwardDistance / wheelCircum;
 		
-		Quaternion rotLocal = Quaternion.Euler(anglePerWheelRotation, 0.0f, 0.0f);
+		Quaternion rotLocal = Quaternion.Euler(wheelAngle, 0.0f, 0.0f);
 		
 		for (int i = 0; i < wheels.Length; ++i)
 		{
