@@ -37,7 +37,7 @@ public class LightControl : MonoBehaviour {
 
         // Set the current intensity and color
         intensity = 0f;
-        List<Material> lights = new List<Material>();
+        List<Material> lightMaterials = new List<Material>();
         foreach (Renderer r in GetComponentsInChildren<Renderer>())
         {
             // Renderer.materials gives per-renderer instances, so _Intensity changes here touch
@@ -48,11 +48,11 @@ public class LightControl : MonoBehaviour {
                 {
                     material.SetFloat("_Intensity", intensity);
                     material.SetColor("_Color", lightColor);
-                    lights.Add(material);
+                    lightMaterials.Add(material);
                 }
             }
         }
-        lightMaterial = lights.ToArray();
+        lightMaterial = lightMaterials.ToArray();
 
         lightOn = false;
 	
