@@ -95,18 +95,18 @@ public class SegmentTrack : MonoBehaviour
 			for (int i = 0; i < segments.Count; ++i)
 			{
 				bool start;
-				bool trafoStart2;
-				// trafoStart2 says which end of the candidate touches, so the piece is traversed
+				bool otherStart;
+				// otherStart says which end of the candidate touches, so the piece is traversed
 				// from that end.
-				minSqDistance = currentSegment.GetMinSqDistance(segments[i], out start, out trafoStart2);
+				minSqDistance = currentSegment.GetMinSqDistance(segments[i], out start, out otherStart);
 				if (minSqDistance < SEGMENT_EPSILON)
 				{
-					trafoTrack = CreateTrack(segments[i], trafoStart2, trackLength);
+					trafoTrack = CreateTrack(segments[i], otherStart, trackLength);
 					sortedTrack.Add(trafoTrack);
 					trackLength += segments[i].length;
 
 					currentSegment = segments[i];
-					currentStart = trafoStart2;
+					currentStart = otherStart;
 					segments.RemoveAt(i);
 
 					segmentFound = true;
