@@ -94,8 +94,8 @@ public class RailMover : MonoBehaviour
 		heading = locHeading;
 		speedMultiplier = locSpeed;
 
-		float wheelDistance = distance * wheelFactor;
-		wheelRotation = ToolFunctions.WrapHeading(wheelRotation + wheelDistance);
+		float wheelAngle = distance * wheelFactor;
+		wheelRotation = ToolFunctions.WrapHeading(wheelRotation + wheelAngle);
 		
 		return true;
 	}
