@@ -96,17 +96,17 @@ namespace RainFXHelper
 		/// </summary>
 		private static Vector3 GetIntersection(Plane p0, Plane p1, Plane p2)
 		{
-			Vector3 p0xp1 = Vector3.Cross(p1.normal, p2.normal);
-			Vector3 p1xp2 = Vector3.Cross(p2.normal, p0.normal);
-			Vector3 p2xp0 = Vector3.Cross(p0.normal, p1.normal);
+			Vector3 p1xp2 = Vector3.Cross(p1.normal, p2.normal);
+			Vector3 p2xp0 = Vector3.Cross(p2.normal, p0.normal);
+			Vector3 p0xp1 = Vector3.Cross(p0.normal, p1.normal);
 
-			float det = Vector3.Dot(p0.normal, p0xp1);
+			float det = Vector3.Dot(p0.normal, p1xp2);
 			if (det == 0.0f)
 			{
 				return Vector3.zero;
 			}
 
-			Vector3 res = p0.distance * p0xp1 + p1.distance * p1xp2 + p2.distance * p2xp0;
+			Vector3 res = p0.distance * p1xp2 + p1.distance * p2xp0 + p2.distance * p0xp1;
 			// Negated because Unity planes satisfy dot(n, x) + distance = 0.
 			return -res / det;
 		}
