@@ -71,9 +71,9 @@ namespace RainFXHelper
 		public void AddTriangles(IList<Vector3> points)
 		{
 			// add all triangles
-			int pointCount = pointOrder.Length/3;
+			int boxTriangleCount = pointOrder.Length/3;
 			
-			for (int i = 0; i < pointCount; i++)
+			for (int i = 0; i < boxTriangleCount; i++)
 			{
 				Triangle	tri = AllocateTriangle();
 				if (tri == null)
@@ -183,7 +183,7 @@ namespace RainFXHelper
 				if (removeTri)
 				{
 					// tri.next is read before FreeTriangle clears it.
-					Triangle next = tri;
+					Triangle removed = tri;
 
 					if (prevTri != null)
 					{
@@ -195,7 +195,7 @@ namespace RainFXHelper
 					}
 
 					tri = tri.next;
-					FreeTriangle(next);
+					FreeTriangle(removed);
 				}
 				else
 				{
