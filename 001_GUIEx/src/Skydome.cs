@@ -457,16 +457,16 @@ public class Skydome : MonoBehaviour
 			
 			if (sunLight != null)
 			{
-				Vector4 tmp = -sunLight.transform.forward;
+				Vector4 sunDirection = -sunLight.transform.forward;
 				
 				// Example: sunIntensity 0.85 gives 0.25 + 1.0625 = 1.3125, which is clamped to 1.
 				// Any value of 0.6 or more reaches 1, and zero or negative also sends 1.
 				if (sunIntensity > 0)
-					tmp.w = Mathf.Clamp01(0.25f + 1.25f * sunIntensity);
+					sunDirection.w = Mathf.Clamp01(0.25f + 1.25f * sunIntensity);
 				else
-					tmp.w = 1;
+					sunDirection.w = 1;
 
-				mat.SetVector("_SunLight", tmp);
+				mat.SetVector("_SunLight", sunDirection);
 			}
 		}
 		
@@ -540,8 +540,8 @@ public class Skydome : MonoBehaviour
 		perez_y[4] = -0.01092f*t + 0.05291f;
 
 		//float : Theta, Phi (of the sun), lvx (cos^2 Theta), PAD
-		float temp	= Mathf.Cos(thetaS);
-		angles		= new Vector4(thetaS, phiS, temp * temp, 0.0f);
+		float cosThetaS	= Mathf.Cos(thetaS);
+		angles		= new Vector4(thetaS, phiS, cosThetaS * cosThetaS, 0.0f);
 		zenith		= new Vector4(Zx, Zy, zenithY, 0);
 	}
 	
@@ -568,13 +568,13 @@ public class Skydome : MonoBehaviour
 				float	theta	= u*0.5f*Mathf.PI;
 				float	gamma 	= w * Mathf.PI;
 				
-				float	Yp = PerezFunction(perez_x,	theta, gamma, angles.x, zenith.x);
+				float	Yx = PerezFunction(perez_x,	theta, gamma, angles.x, zenith.x);
 				float	Yy = PerezFunction(perez_y,	theta, gamma, angles.x, zenith.y);
 				float	YY = PerezFunction(perez_Y,	theta, gamma, angles.x, zenith.z);
 				
 				// Converts xyY to XYZ: X = x / y * Y and Z = (1 - x - y) / y * Y.
-				float	fx = Yp / Yy * YY;
-				float	fy = (1 - Yp - Yy) / Yy * YY;
+				float	fx = Yx / Yy * YY;
+				float	fy = (1 - Yx - Yy) / Yy * YY;
 				
 				Color c = Color.black;
 				if (!perezFailed)
