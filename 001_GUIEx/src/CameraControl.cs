@@ -183,8 +183,8 @@ public class CameraControl : MonoBehaviour, View.ICameraControl {
 
         // Only inputs enabled at this point get this controller; their control stays null until
         // then.
-        CameraInput[] input = GetComponents<CameraInput>();
-        foreach (CameraInput device in input) {
+        CameraInput[] inputs = GetComponents<CameraInput>();
+        foreach (CameraInput device in inputs) {
             if (device.enabled) {
                 device.Control = this;
             }
@@ -273,10 +273,10 @@ public class CameraControl : MonoBehaviour, View.ICameraControl {
         Quaternion rotationY = Quaternion.Euler(0f, cameraRotation.y, 0f);
         // Speed is stored in heading space and turned by yaw only, so forward always follows the
         // current heading.
-        Vector3 yAxis = rotationY * cameraSpeed;
+        Vector3 velocity = rotationY * cameraSpeed;
 
         // Update camera position
-        cameraPosition += yAxis * Time.deltaTime;
+        cameraPosition += velocity * Time.deltaTime;
 
         // Restrict it to be within the world bounds
         Vector2 worldPosition = new Vector2(cameraPosition.x, cameraPosition.z);
