@@ -123,8 +123,7 @@ public class DepthMapGenerator : MonoBehaviour
 
 	public void DebugDraw()
 	{
-		Matrix4x4 mVP = DepthProjection;
-		RainFXHelper.Tools.DrawFrustum(mVP);
+		RainFXHelper.Tools.DrawFrustum(DepthProjection);
 	}
 	
 	/// <summary>
