@@ -451,7 +451,7 @@ public class Main : MonoBehaviour, IGameInterface
 	{
 		GUI.skin = skin;
 		GUI.enabled = true;
-		GUI.depth = 3;
+		GUI.depth = MainUI.DEPTH_DEFAULT;
 
 		if (welcomeScreen != null)
 		{
